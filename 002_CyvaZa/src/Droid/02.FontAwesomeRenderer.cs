@@ -1,0 +1,46 @@
+using Android.Widget;
+using CyvaZa.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(Button), typeof(CyvaZa.Droid.FontAwesomeLabelRenderer))]
+
+namespace CyvaZa.Droid
+{
+    /// <summary>
+    /// Cast assumes every Button it renders is a FontAwesomeLabel, whose family string picks the
+    /// font file.
+    /// </summary>
+    public class FontAwesomeLabelRenderer : ButtonRenderer
+    {
+        public FontAwesomeLabelRenderer(Android.Content.Context context) : base(context)
+        {
+            AutoPackage = false;
+        }
+
+        protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Button> e)
+        {
+            base.OnElementChanged(e);
+            // Typeface is set only on first attach, so a family change on the same element later
+            // is not reapplied.
+            if (e.OldElement == null)
+            {
+                // "solid" and "regular" map to their own files; any other value falls back to the
+                // light font.
+                if (((CyvaZa.UserControls.FontAwesomeLabel)e.NewElement).getFamily() == "solid")
+                {
+                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-solid-900.ttf");
+                }
+                else if (((CyvaZa.UserControls.FontAwesomeLabel)e.NewElement).getFamily() == "regular")
+                {
+                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-regular-400.ttf");
+                }
+                else
+                {
+                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-light-300.ttf");
+                }
+
+            }
+        }
+    }
+}

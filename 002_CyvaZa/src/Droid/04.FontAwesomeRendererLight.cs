@@ -1,0 +1,28 @@
+using Android.Widget;
+using CyvaZa.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(Button), typeof(CyvaZa.Droid.FontAwesomeLabelRendererLight))]
+
+namespace CyvaZa.Droid
+{
+    public class FontAwesomeLabelRendererLight : ButtonRenderer
+    {
+        public FontAwesomeLabelRendererLight(Android.Content.Context context) : base(context)
+        {
+            AutoPackage = false;
+        }
+
+        protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Button> e)
+        {
+            base.OnElementChanged(e);
+            if (e.OldElement == null)
+            {
+              // Loaded only on first attach; uses the same regular-weight asset file as
+              // FontAwesomeLabelRendererRegular.
+              Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-regular-400.otf");
+            }
+        }
+    }
+}
