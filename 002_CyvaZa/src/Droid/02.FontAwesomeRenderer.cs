@@ -3,7 +3,7 @@ using CyvaZa.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Button), typeof(CyvaZa.Droid.FontAwesomeLabelRenderer))]
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(CyvaZa.Droid.FontAwesomeLabelRenderer))]
 
 namespace CyvaZa.Droid
 {
@@ -18,7 +18,7 @@ namespace CyvaZa.Droid
             AutoPackage = false;
         }
 
-        protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Button> e)
+        protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Xamarin.Forms.Button> e)
         {
             base.OnElementChanged(e);
             // Typeface is set only on first attach, so a family change on the same element later

@@ -3,7 +3,7 @@ using CyvaZa.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Button), typeof(CyvaZa.Droid.FontAwesomeLabelRendererSolid))]
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(CyvaZa.Droid.FontAwesomeLabelRendererSolid))]
 
 namespace CyvaZa.Droid
 {
@@ -14,7 +14,7 @@ namespace CyvaZa.Droid
             AutoPackage = false;
         }
 
-        protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Button> e)
+        protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Xamarin.Forms.Button> e)
         {
             base.OnElementChanged(e);
             // Set once, on first attach; the asset is looked up by exact file name, case and .otf

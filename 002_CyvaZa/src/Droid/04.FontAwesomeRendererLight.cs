@@ -3,7 +3,7 @@ using CyvaZa.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Button), typeof(CyvaZa.Droid.FontAwesomeLabelRendererLight))]
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(CyvaZa.Droid.FontAwesomeLabelRendererLight))]
 
 namespace CyvaZa.Droid
 {
@@ -14,7 +14,7 @@ namespace CyvaZa.Droid
             AutoPackage = false;
         }
 
-        protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Button> e)
+        protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Xamarin.Forms.Button> e)
         {
             base.OnElementChanged(e);
             if (e.OldElement == null)

@@ -62,7 +62,7 @@ namespace CyvaZa.Droid
             if (e.PropertyName == RoundedPicker.BorderWidthProperty.PropertyName ||
                 e.PropertyName == RoundedPicker.BorderColorProperty.PropertyName ||
                 e.PropertyName == RoundedPicker.CornerRadiusProperty.PropertyName ||
-                e.PropertyName == BackgroundColorProperty.PropertyName)
+                e.PropertyName == VisualElement.BackgroundColorProperty.PropertyName)
             {
                 UpdateBackground(pickerEx);
             }

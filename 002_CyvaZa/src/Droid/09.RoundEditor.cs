@@ -16,6 +16,7 @@ using Android.OS;
 using static Android.Graphics.BlurMaskFilter;
 using IWindowManager = Android.Views.IWindowManager;
 using static Android.Views.ViewGroup;
+using RoundedEditor = CyvaZa.UserControls.RoundedTextEditor;
 
 [assembly: ExportRenderer(typeof(RoundedEditor), typeof(RoundedEditorRenderer))]
 namespace CyvaZa.Droid
@@ -70,7 +71,7 @@ namespace CyvaZa.Droid
                 return;
             }
 
-            if(e.PropertyName == RoundedEditor.BorderWidthProperty.PropertyName||e.PropertyName == RoundedEditor.BorderColorProperty.PropertyName||e.PropertyName == RoundedEditor.BorderRadiusProperty.PropertyName||e.PropertyName == RoundedEditor.CornerRadiusProperty.PropertyName||e.PropertyName==BackgroundColorProperty.PropertyName)
+            if(e.PropertyName == RoundedEditor.BorderWidthProperty.PropertyName||e.PropertyName == RoundedEditor.BorderColorProperty.PropertyName||e.PropertyName == RoundedEditor.BorderRadiusProperty.PropertyName||e.PropertyName == RoundedEditor.CornerRadiusProperty.PropertyName||e.PropertyName==VisualElement.BackgroundColorProperty.PropertyName)
             {
                 UpdateBackground();
             }

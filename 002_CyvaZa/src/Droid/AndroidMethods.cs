@@ -1,5 +1,5 @@
 using Android.App;
-using dashboard;
+using static CyvaZa.dashboard;
 
 namespace CyvaZa.Droid
 {

@@ -4,10 +4,10 @@ using Android.Runtime;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using CyvaZa.Payment;
+using CyvaZa.Views;
 using Xamarin.Forms.Platform.Android.FastRenderers;
 
-[assembly: ExportRenderer(typeof(MyCustomTabbedPage), typeof(CyvaZa.Droid.CustomTabbedPageRenderer))]
+[assembly: ExportRenderer(typeof(CustomTabbedPage), typeof(CyvaZa.Droid.CustomTabbedPageRenderer))]
 namespace CyvaZa.Droid
 {
     /// <summary>

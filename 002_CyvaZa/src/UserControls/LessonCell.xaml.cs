@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
-using CyvaZa.entity.SchedulingEntity;
+using static CyvaZa.entity.SchedulingEntity;
 using CyvaZa.Views;
 using Xamarin.Forms;
 
 namespace CyvaZa.UserControls
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class LessonCell : Frame
     {
         private string _imageUrl;

@@ -31,7 +31,7 @@ namespace CyvaZa.ViewModels
         /// Any exception thrown by a binding handler is reported to App Center and swallowed, so
         /// one failing subscriber never breaks the setter that raised the event.
         /// </summary>
-        public void NotifyPropertyChanged(string propertyName)
+        public void NotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             try
             {

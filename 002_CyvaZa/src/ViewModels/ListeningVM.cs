@@ -3,6 +3,7 @@ namespace CyvaZa.ViewModels
     using System;
     using System.Linq;
     using System.Threading.Tasks;
+    using Xamarin.Forms;
 
     public class ListeningVM : BaseQuestionVM
     {
@@ -300,12 +301,12 @@ namespace CyvaZa.ViewModels
 
                 // Builds one score row per question in the order they were answered; qsObject must
                 // hold at least numberOfQuestions entries.
-                l<System.Collections.Generic.List<object>> data =
-                    new l<System.Collections.Generic.List<object>>(new System.Collections.Generic.List<object>());
+                var data =
+                    new { scores = new System.Collections.Generic.List<object>() };
                 for (int i = 0; i < numberOfQuestions; i++)
-                    data.scores.Add(new m<string, string, string, int, int>(someID,
-                        qsObject[i].uuid, tempActivityID,
-                        qsObject[i].score, qsObject[i].possible));
+                    data.scores.Add(new { grade_id = someID,
+                        item_id = qsObject[i].uuid, qsr_id = tempActivityID,
+                        score = qsObject[i].score, possible = qsObject[i].possible });
 
                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(data);
 
@@ -326,7 +327,7 @@ namespace CyvaZa.ViewModels
                                 })).Content.ReadAsStringAsync());
 
 
-                var answerJason = Newtonsoft.Json.JsonConvert.SerializeObject(new p<System.Collections.Generic.List<CyvaZa.entity.QuestionArchiveEntity.ReadingListeningGradeInfo>>(_answers));
+                var answerJason = Newtonsoft.Json.JsonConvert.SerializeObject(new { answers = _answers });
                 // The answers upload needs the id of the score record the server returns for the
                 // first upload, so both uploads must stay in this order.
                 var answerUrl = string.Format(CyvaZa.net.UrlConstant.GRADES_ANSWERS, actOrigin.ToLower(), responseDetail.question_set_scores[0].id);
@@ -783,7 +784,7 @@ namespace CyvaZa.ViewModels
                             tempFStr).ToString().Trim();
                     // A sentence fragment with more than one XML attribute is taken to be a
                     // correct insertion point.
-                    if (data.QScontentItemName[0].QSMember[questionStart].insertSen[0].iPoints[0].paraText[i].Attributes.Count >
+                    if (data.QScontentItemName[0].QSMember[questionStart].insertSen[0].iPoints[0].paraText[i] is System.Xml.XmlElement e && e.Attributes.Count >
                         1)
                     {
                         tempAnswer = answerString;

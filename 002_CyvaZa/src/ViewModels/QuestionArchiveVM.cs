@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using CyvaZa.entity;
-using CyvaZa.models;
 using CyvaZa.net;
 using CyvaZa.util;
 using CyvaZa.ViewModels;

@@ -12,7 +12,7 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using CyvaZa.entity;
-using CyvaZa.entity.QuestionArchiveEntity;
+using static CyvaZa.entity.QuestionArchiveEntity;
 using CyvaZa.net;
 using CyvaZa.Services;
 using CyvaZa.util;

@@ -11,7 +11,7 @@ using FFImageLoading.Forms;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using CyvaZa.entity;
-using CyvaZa.entity.QuestionArchiveEntity;
+using static CyvaZa.entity.QuestionArchiveEntity;
 using CyvaZa.net;
 using CyvaZa.util;
 using CyvaZa.Views;
@@ -645,7 +645,7 @@ namespace CyvaZa.ViewModels
 
                     //temp call for answer because iPoint is different for each section
                     if (data.QScontentItemName[0].QSMember[questionStart].insertSen[0].iPoints[0].paraText[i]
-                        .Attributes.Count > 1)
+                        is System.Xml.XmlElement e && e.Attributes.Count > 1)
                     {
                         tempAnswer = tempStr;
                         tempAnswerB.Add(tempAnswer.Trim());

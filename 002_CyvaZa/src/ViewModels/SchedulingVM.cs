@@ -1,7 +1,6 @@
 using DewCore.Xamarin.Localization;
 using CyvaZa.entity;
 using CyvaZa.net;
-using CyvaZa.util;
 using CyvaZa.Services;
 using Rg.Plugins.Popup.Services;
 using System;

@@ -6,7 +6,6 @@ using CyvaZa.entity;
 using CyvaZa.net;
 using CyvaZa.util;
 using Newtonsoft.Json;
-using CyvaZa.Models;
 using Newtonsoft.Json.Serialization;
 using CyvaZa.Services;
 using System.Net;

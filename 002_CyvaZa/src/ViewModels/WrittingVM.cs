@@ -403,8 +403,8 @@ namespace CyvaZa.ViewModels
                 // The checksum is taken over the file WriteText produced, so WriteText must run
                 // first and fileName must already hold the uuid name set in Submit.
                 string md5 = FileUtil.CalculateMD5(filePath + "/" + fileName);
-                UpdateQuestionResponseRequest<List<object>> request = new UpdateQuestionResponseRequest<List<object>>(new List<object>());
-                var resourceReq = new NameValueContainer<string, string, string, string, string>(testId, uuid, questionSetId, ContentType, md5);
+                var request = new { resources = new List<object>() };
+                var resourceReq = new { testId, uuid, questionSetId, contentType = ContentType, md5Checksum = md5 };
                 request.resources.Add(resourceReq);
                 var userData = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
                 string url = string.Format(UrlConstant.QUESTION_SUBMIT_URL, actOrigin.ToLower());

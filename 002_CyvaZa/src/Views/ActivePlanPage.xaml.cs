@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using CyvaZa.entity.BalanceEntity;
+using static CyvaZa.entity.BalanceEntity;
 using CyvaZa.entity.Payment;
 using CyvaZa.net;
 using CyvaZa.Services;

@@ -35,9 +35,9 @@ namespace CyvaZa.Views
 		
 		public CardAddingPage(int prodId, int qty, string price, string currency, SubProductCell subItemList, string customCode, int? courseId)
 		{
-			_apiClient = DependencyService.Get<Api.IApiClient>();
+			_apiClient = DependencyService.Get<Services.Api.IApiClient>();
 
-			_application = (App)Application.Current;
+			_application = (App)Xamarin.Forms.Application.Current;
 			InitializeComponent();
 			_prodId = prodId;
 			_qty = qty;
@@ -70,7 +70,7 @@ namespace CyvaZa.Views
 		/// </summary>
 		private async void OnCardItemClicked(object b, ItemTappedEventArgs e)
 		{
-			var sourceSelected = (Source)e.Item;
+			var sourceSelected = (entity.Source)e.Item;
 			_paymentChoice = "stripe";
 			await PopupNavigation.Instance.RemovePageAsync(this);
 
@@ -142,8 +142,8 @@ namespace CyvaZa.Views
 			return new TokenCardOptions
 			{
 				Number = CC.Text,
-				ExpMonth = month,
-				ExpYear = year,
+				ExpMonth = month.ToString(),
+				ExpYear = year.ToString(),
 				Cvc = CVC.Text,
 				Name = CardName.Text
 			};
@@ -171,7 +171,7 @@ namespace CyvaZa.Views
 				x.Id.StartsWith("card_")
 				&& (x.ExpYear + 2000 > now.Year
 					|| (x.ExpYear + 2000 >= now.Year && x.ExpMonth > now.Month)));
-			var list = new ObservableCollection<Source>(sources);
+			var list = new ObservableCollection<entity.Source>(sources);
 			int max = sources.Count <= 3 ? sources.Count : 3;
 			CardViewLabel.IsVisible = sources.Count != 0;
 			

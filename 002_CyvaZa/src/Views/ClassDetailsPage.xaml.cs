@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using CyvaZa.entity.SchedulingEntity;
+using static CyvaZa.entity.SchedulingEntity;
 using CyvaZa.net;
 using CyvaZa.Services;
 using CyvaZa.ViewModels;

@@ -2,7 +2,7 @@ using System;
 using Xamarin.Forms;
 using CyvaZa.ViewModels;
 using DewCore.Xamarin;
-using CyvaZa.DewInterfaces;
+using Xamarin.Forms.Xaml;
 using CyvaZa.entity;
 using FFImageLoading.Transformations;
 using FFImageLoading.Forms.Platform;

@@ -5,7 +5,6 @@ using CyvaZa.entity;
 using CyvaZa.net;
 using CyvaZa.Views.Base;
 using CyvaZa.Services.Api;
-using CyvaZa.Resources;
 using System.Threading.Tasks;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;

@@ -49,7 +49,7 @@ namespace CyvaZa.Views
             {
                 items.Add(new HomePageMenuItem
                 {
-                    Icon = Icon.UserAlt,
+                    Icon = UserControls.Icon.UserAlt,
                     Title = value,
                     TitleName = key
                 });

@@ -39,27 +39,27 @@ namespace CyvaZa.Views
             {
                 new HomePageMenuItem
                 {
-                    Id = 1, Icon = Icon.User, Title = _.GetString("Profile"), BadgeTxt = " ", BadgeVis = false,
+                    Id = 1, Icon = UserControls.Icon.User, Title = _.GetString("Profile"), BadgeTxt = " ", BadgeVis = false,
                     TitleName = "Profile"
                 },
                 new HomePageMenuItem
                 {
-                    Id = 8, Icon = Icon.ChalkboardTeacher, Title = _.GetString("Courses"), BadgeTxt = " ",
+                    Id = 8, Icon = UserControls.Icon.ChalkboardTeacher, Title = _.GetString("Courses"), BadgeTxt = " ",
                     BadgeVis = false, TitleName = "Courses"
                 },
                 new HomePageMenuItem
                 {
-                    Id = 2, Icon = Icon.UsdCircle, Title = _.GetString("Payments"), BadgeTxt = " ", BadgeVis = false,
+                    Id = 2, Icon = UserControls.Icon.UsdCircle, Title = _.GetString("Payments"), BadgeTxt = " ", BadgeVis = false,
                     TitleName = "Payments"
                 },
                 new HomePageMenuItem
                 {
-                    Id = 3, Icon = Icon.FileInvoiceDollar, Title = _.GetString("Active_Plan"), BadgeTxt = " ",
+                    Id = 3, Icon = UserControls.Icon.FileInvoiceDollar, Title = _.GetString("Active_Plan"), BadgeTxt = " ",
                     BadgeVis = false, TitleName = "Active Plans"
                 },
                 new HomePageMenuItem
                 {
-                    Id = 8, Icon = Icon.Cog, Title = _.GetString("Settings"), BadgeTxt = " ", BadgeVis = false,
+                    Id = 8, Icon = UserControls.Icon.Cog, Title = _.GetString("Settings"), BadgeTxt = " ", BadgeVis = false,
                     TitleName = "Settings"
                 }
             };

@@ -4,7 +4,7 @@ using System.Linq;
 using DewCore.Xamarin.Localization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CyvaZa.entity.SchedulingEntity;
+using static CyvaZa.entity.SchedulingEntity;
 using CyvaZa.Extensions;
 using CyvaZa.Services;
 using CyvaZa.UserControls;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
-using CyvaZa.entity.BalanceEntity;
+using static CyvaZa.entity.BalanceEntity;
 using CyvaZa.Extensions;
 using CyvaZa.net;
 using CyvaZa.Services.Api;

@@ -7,7 +7,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using CyvaZa.entity.BalanceEntity;
+using static CyvaZa.entity.BalanceEntity;
 using CyvaZa.net;
 using Xamarin.Essentials;
 using Xamarin.Forms;

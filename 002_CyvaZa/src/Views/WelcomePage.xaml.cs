@@ -4,7 +4,6 @@ using Plugin.CurrentActivity;
 using CyvaZa.UserControls;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Page = Xamarin.Forms.Page;
 
 namespace CyvaZa.Views

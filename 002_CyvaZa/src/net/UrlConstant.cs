@@ -19,9 +19,9 @@ namespace CyvaZa.net
         /// HOST is mutable but every derived URL below is computed once at type initialisation, so
         /// changing HOST later does not change them.
         /// </summary>
-        public static string HOST = "https://login.studyportal.example";
+        public static string HOST = System.Environment.GetEnvironmentVariable("CYVAZA_HOST") ?? "https://login.studyportal.example";
 
-        public static string STATIC_HOST = "https://static.studyportal.example/static/";
+        public static string STATIC_HOST = System.Environment.GetEnvironmentVariable("CYVAZA_STATIC_HOST") ?? "https://static.studyportal.example/static/";
 
 
         // PDF Viewer

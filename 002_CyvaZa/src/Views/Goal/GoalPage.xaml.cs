@@ -40,7 +40,7 @@ namespace CyvaZa.Views.Goal
 
             InitializeComponent();
             // right fab menu
-            AddMenuItem(Icon.Save, OnSaveButtonClicked);
+            AddMenuItem(UserControls.Icon.Save, OnSaveButtonClicked);
 
             // set max score text
             var maxOverallScore = _testType.ToUpper() == "TOEFL" ? 30 : 9;

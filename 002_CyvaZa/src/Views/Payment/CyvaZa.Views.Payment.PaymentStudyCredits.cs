@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using DewCore.Xamarin.Localization;
 using Rg.Plugins.Popup.Services;
 using CyvaZa.entity;
-using CyvaZa.entity.BalanceEntity;
+using static CyvaZa.entity.BalanceEntity;
 using CyvaZa.entity.Payment;
 using CyvaZa.net;
 using CyvaZa.Services.Api;

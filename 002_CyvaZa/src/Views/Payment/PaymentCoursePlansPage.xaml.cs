@@ -4,7 +4,7 @@ using System.Linq;
 using CyvaZa.Services;
 using CyvaZa.Services.Api;
 using CyvaZa.entity;
-using CyvaZa.entity.BalanceEntity;
+using static CyvaZa.entity.BalanceEntity;
 using CyvaZa.entity.Payment;
 using CyvaZa.net;
 using System.Threading.Tasks;

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using CyvaZa.entity;
+using CyvaZa.net;
+using CyvaZa.Services;
+using CyvaZa.Services.Api;
+using CyvaZa.Services.Auth;
+using CyvaZa.Services.Email;
+using CyvaZa.Services.Localization;
+using CyvaZa.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CyvaZa
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class App : Application
+    {
+        private const string UserKey = "User";
+        private const string ProfilePicKey = "ProfilePic";
+
+        private UserInfo _user;
+        private string _token;
+        private bool _rememberMe;
+
+        public static NavigationPage NavigationPage { get; private set; }
+
+        public App()
+        {
+            InitializeComponent();
+
+            DependencyService.Register<IApiClient, ApiClient>();
+            DependencyService.Register<IAuthService, AuthService>();
+            DependencyService.Register<ILodingPageService, LoadingPageService>();
+            DependencyService.Register<ILocalizationService, LocalizationService>();
+            DependencyService.Register<IEmailService, EmailService>();
+
+            if (Properties.TryGetValue(UserKey, out var user))
+            {
+                _rememberMe = true;
+                _user = JsonConvert.DeserializeObject<UserInfo>((string)user);
+                SetAuthToken(_user.Token);
+            }
+
+            CallMain();
+        }
+
+        public void CallMain()
+        {
+            MainPage = NavigationPage = new NavigationPage(new TabbedHomePage());
+        }
+
+        public Task<UserInfo> GetUser() => Task.FromResult(_user);
+
+        public Task SetUser(UserInfo user)
+        {
+            if (user != null && user.Token == null) user.Token = _token;
+            _user = user;
+            return StoreUserAsync();
+        }
+
+        public void SetRememberMe(bool rememberMe)
+        {
+            _rememberMe = rememberMe;
+            StoreUserAsync();
+        }
+
+        public void SetAuthToken(string token)
+        {
+            _token = token;
+            DependencyService.Get<IApiClient>().SetAuthToken(token);
+        }
+
+        public HttpClient GetHttpClient()
+        {
+            var client = new HttpClient();
+            if (_token != null)
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Token", $"token={_token}");
+            return client;
+        }
+
+        public async Task ClearCurrentUser()
+        {
+            await DependencyService.Get<IApiClient>().PostAsync(new Uri(UrlConstant.LOGINOUT_ACCOUNT_URL), new { });
+            _user = null;
+            SetAuthToken(null);
+            Properties.Remove(ProfilePicKey);
+            await StoreUserAsync();
+        }
+
+        public string GetCulture() => DependencyService.Get<ILocalizationService>().GetCurrentLanguage().CultureInfo.Name;
+
+        public Task<StripeAccount> GetStripeAccount() =>
+            DependencyService.Get<IApiClient>().GetAsync<StripeAccount>(new Uri(UrlConstant.CUSTOMER));
+
+        public ImageSource GetProfilePic()
+        {
+            if (Properties.TryGetValue(ProfilePicKey, out var path) && File.Exists((string)path))
+                return ImageSource.FromFile((string)path);
+            return ImageSource.FromFile("student.png");
+        }
+
+        public void SetProfilePic(string path)
+        {
+            Properties[ProfilePicKey] = path;
+            SavePropertiesAsync();
+        }
+
+        private Task StoreUserAsync()
+        {
+            if (_rememberMe && _user != null)
+                Properties[UserKey] = JsonConvert.SerializeObject(_user);
+            else
+                Properties.Remove(UserKey);
+            return SavePropertiesAsync();
+        }
+    }
+}

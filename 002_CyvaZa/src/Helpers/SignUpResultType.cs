@@ -1,0 +1,9 @@
+namespace CyvaZa.Helpers
+{
+    public enum SignUpResultType
+    {
+        SignUpped,
+        UserExists,
+        BadResponse
+    }
+}

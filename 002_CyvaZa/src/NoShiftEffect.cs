@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace CyvaZa
+{
+    public class NoShiftEffect : RoutingEffect
+    {
+        public NoShiftEffect() : base("CyvaZa.NoShiftEffect")
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace CyvaZa.Services
+{
+    public class BindableStackLayout : StackLayout
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyvaZa.Services.Email
+{
+    public interface IEmailService
+    {
+        void OpenEmailApp();
+    }
+}

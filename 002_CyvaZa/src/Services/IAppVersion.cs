@@ -1,0 +1,8 @@
+namespace CyvaZa.Services
+{
+    public interface IAppVersion
+    {
+        string GetVersion();
+        int GetBuild();
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyvaZa.Services
+{
+    public interface ICloseApplication
+    {
+        void CloseApplication();
+    }
+}

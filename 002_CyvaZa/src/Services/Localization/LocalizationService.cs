@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading.Tasks;
+
+namespace CyvaZa.Services.Localization
+{
+    internal sealed class LocalizationService : ILocalizationService
+    {
+        private readonly List<LanguageObject> _languages = new List<LanguageObject>
+        {
+            new LanguageObject(new CultureInfo("en"), "English"),
+            new LanguageObject(new CultureInfo("zh-CN"), "中文")
+        };
+
+        private LanguageObject _current;
+
+        public LocalizationService()
+        {
+            _current = _languages.Find(l => l.CultureInfo.TwoLetterISOLanguageName == CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+                       ?? _languages[0];
+        }
+
+        public IEnumerable<LanguageObject> GetLanguages() => _languages;
+
+        public LanguageObject GetCurrentLanguage() => _current;
+
+        public Task SetLanguageAsync(LanguageObject language)
+        {
+            _current = language;
+            CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = language.CultureInfo;
+            return Task.CompletedTask;
+        }
+    }
+}

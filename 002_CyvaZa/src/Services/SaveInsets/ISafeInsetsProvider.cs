@@ -1,0 +1,6 @@
+namespace CyvaZa.Services.SaveInsets
+{
+    public interface ISafeInsetsProvider
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyvaZa.Services
+{
+    public enum UserGender
+    {
+        Male,
+        Female
+    }
+}

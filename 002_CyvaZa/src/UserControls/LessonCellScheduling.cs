@@ -1,0 +1,6 @@
+namespace CyvaZa.UserControls
+{
+    public class LessonCellScheduling : LessonCell
+    {
+    }
+}
