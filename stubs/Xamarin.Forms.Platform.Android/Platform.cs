@@ -18,6 +18,7 @@ namespace Xamarin.Forms
             Device.PlatformServices = new AndroidPlatformServices();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<Internals.IDeserializer, PropertiesDeserializer>();
+            DependencyService.Register<Internals.ISystemResourcesProvider, SystemResourcesProvider>();
             Internals.Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
         }
     }
@@ -30,6 +31,12 @@ namespace Xamarin.Forms.Platform.Android
         protected void LoadApplication(Application application)
         {
             Application.Current = application;
+            application.PropertyChanging += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                    while (application.MainPage?.Navigation.ModalStack.Count > 0)
+                        application.MainPage.Navigation.PopModalAsync(false);
+            };
             application.SendStart();
         }
 

@@ -114,4 +114,9 @@ namespace Xamarin.Forms.Platform.Android
             return Task.CompletedTask;
         }
     }
+
+    class SystemResourcesProvider : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+    }
 }
