@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -45,6 +46,7 @@ namespace CyvaZa
                 _user = JsonConvert.DeserializeObject<UserInfo>((string)user);
                 SetAuthToken(_user.Token);
             }
+            ApplyLanguage(_user);
 
             CallMain();
         }
@@ -56,11 +58,19 @@ namespace CyvaZa
 
         public Task<UserInfo> GetUser() => Task.FromResult(_user);
 
-        public Task SetUser(UserInfo user)
+        public async Task SetUser(UserInfo user)
         {
             if (user != null && user.Token == null) user.Token = _token;
             _user = user;
-            return StoreUserAsync();
+            await ApplyLanguage(user);
+            await StoreUserAsync();
+        }
+
+        private static Task ApplyLanguage(UserInfo user)
+        {
+            var localization = DependencyService.Get<ILocalizationService>();
+            var language = localization.GetLanguages().FirstOrDefault(l => l.CultureInfo.Name == user?.language);
+            return language == null ? Task.CompletedTask : localization.SetLanguageAsync(language);
         }
 
         public void SetRememberMe(bool rememberMe)

@@ -21,21 +21,36 @@ namespace CyvaZa.Device
         Page shownPage;
         static int httpInFlight;
 
+        static Driver instance;
+
+        /// <summary>Starts the app as the phone does; a folder gives the app's data (a new one is a new phone).</summary>
         public static Driver Start(string dataFolder = null)
         {
             if (dataFolder != null)
             {
-                System.IO.Directory.CreateDirectory(dataFolder);
-                System.Environment.SetEnvironmentVariable("HOME", dataFolder);
+                System.Environment.SetEnvironmentVariable("HOME", System.IO.Path.GetFullPath(dataFolder));
                 System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+                System.IO.Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create));
             }
-            DiagnosticListener.AllListeners.Subscribe(new HttpObserver());
-            var driver = new Driver();
-            MessagingCenter.Subscribe<Page, AlertArguments>(driver, Page.AlertSignalName, (p, a) => driver.dialogs.Add(a));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(driver, Page.ActionSheetSignalName, (p, a) => driver.dialogs.Add(a));
-            MessagingCenter.Subscribe<Page, PromptArguments>(driver, Page.PromptSignalName, (p, a) => driver.dialogs.Add(a));
-            driver.Launch();
-            return driver;
+            if (instance == null)
+            {
+                DiagnosticListener.AllListeners.Subscribe(new HttpObserver());
+                var driver = instance = new Driver();
+                MessagingCenter.Subscribe<Page, AlertArguments>(driver, Page.AlertSignalName, (p, a) => driver.dialogs.Add(a));
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(driver, Page.ActionSheetSignalName, (p, a) => driver.dialogs.Add(a));
+                MessagingCenter.Subscribe<Page, PromptArguments>(driver, Page.PromptSignalName, (p, a) => driver.dialogs.Add(a));
+            }
+            instance.Restart();
+            return instance;
+        }
+
+        /// <summary>Ends the app's activities and starts it again, as a restart of the phone does.</summary>
+        public void Restart()
+        {
+            OnUi(() => Android.App.Activity.Current?.FinishAffinity());
+            dialogs.Clear();
+            shownPage = null;
+            Launch();
         }
 
         public void Launch()
@@ -188,7 +203,7 @@ namespace CyvaZa.Device
             Screen();
             if (int.TryParse(target, out var n) && n >= 1 && n <= lines.Count)
                 return lines[n - 1];
-            return lines.FirstOrDefault(l => NameOf(l.Element) == target || l.Element?.AutomationId == target)
+            return lines.FirstOrDefault(l => NameOf(l.Element) is string name && (name == target || name.Split('.').Contains(target)))
                 is var named && named.Text != null ? named
                 : lines.FirstOrDefault(l => TextOf(l.Target) == target) is var exact && exact.Text != null ? exact
                 : lines.FirstOrDefault(l => l.Text.Contains(target)) is var part && part.Text != null ? part
@@ -220,6 +235,9 @@ namespace CyvaZa.Device
 
         string Render()
         {
+            if (Android.App.Activity.Current == null)
+                return "(the app is closed)";
+            var app = Application.Current;
             var top = TopPage();
             var leaf = top == null ? null : Leaf(top);
             if (leaf != shownPage)
@@ -232,6 +250,8 @@ namespace CyvaZa.Device
             var sb = new StringBuilder();
             if (top == null)
                 return "(no page)";
+            foreach (var page in Chain(app.MainPage).Concat(app.MainPage.Navigation.ModalStack.SelectMany(Chain)))
+                page.IsPlatformEnabled = true;
             sb.AppendLine("== " + string.Join(" > ", Chain(top).Select(p => p.GetType().Name + (string.IsNullOrEmpty(p.Title) ? "" : " \"" + p.Title + "\""))));
             foreach (var p in Chain(top).OfType<TabbedPage>())
                 foreach (var tab in p.Children)
@@ -262,6 +282,8 @@ namespace CyvaZa.Device
         {
             if (element is VisualElement ve && !ve.IsVisible)
                 return;
+            if (element is VisualElement shown)
+                shown.IsPlatformEnabled = true;
             var text = Describe(element);
             if (text != null)
                 Add(sb, element, element, text, depth);
@@ -336,18 +358,16 @@ namespace CyvaZa.Device
         {
             if (element == null)
                 return null;
-            if (!string.IsNullOrEmpty(element.AutomationId))
-                return element.AutomationId;
             for (var owner = element.Parent; owner != null; owner = owner.Parent)
             {
-                if (!(owner is Page || owner is ContentView || owner is ViewCell || owner.Parent == null || owner.GetType().Assembly != typeof(Element).Assembly))
+                if (owner.GetType().Assembly == typeof(Element).Assembly && !(owner is ListView))
                     continue;
                 for (var type = owner.GetType(); type != null && type.Assembly != typeof(Element).Assembly; type = type.BaseType)
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (typeof(Element).IsAssignableFrom(field.FieldType) && field.GetValue(owner) == element)
-                            return field.Name;
+                            return owner is Page || NameOf(owner) is not string outer ? field.Name : outer + "." + field.Name;
             }
-            return null;
+            return string.IsNullOrEmpty(element.AutomationId) ? null : element.AutomationId;
         }
 
         static string TextOf(object target) => target switch
@@ -362,7 +382,7 @@ namespace CyvaZa.Device
 
         static string DialogText(object dialog) => dialog switch
         {
-            AlertArguments a => "ALERT " + a.Title + ": " + a.Message + " [" + a.Accept + "]" + (a.Cancel != null ? " [" + a.Cancel + "]" : ""),
+            AlertArguments a => "ALERT " + a.Title + ": " + a.Message + (a.Accept != null ? " [" + a.Accept + "]" : "") + " [" + a.Cancel + "]",
             ActionSheetArguments s => "SHEET " + s.Title + ": " + string.Join(" ", s.Buttons.Select(b => "[" + b + "]")) + (s.Cancel != null ? " [" + s.Cancel + "]" : ""),
             PromptArguments p => "PROMPT " + p.Title + ": " + p.Message + " [" + p.Accept + "] [" + p.Cancel + "]",
             _ => dialog.ToString(),

@@ -10,6 +10,7 @@ namespace CyvaZa.Services
         public string Email { get; set; }
         public int? Sex { get; set; }
         public string time_zone { get; set; }
+        public string language { get; set; }
         public bool can_book_half_hour { get; set; }
         public School school { get; set; }
         public Account account { get; set; }

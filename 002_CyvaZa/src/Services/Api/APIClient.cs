@@ -46,6 +46,8 @@ namespace CyvaZa.Services.Api
 
         public Task<HttpResponseMessage> PostAsync<T>(Uri uri, T data)
         {
+            if (data is HttpContent httpContent)
+                return PostAsync(uri, httpContent);
             var content = CreateJsonContent(data);
             return _httpClient.PostAsync(uri, content);
         }

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Threading.Tasks;
+using DewCore.Xamarin.Localization;
+using Newtonsoft.Json;
 
 namespace CyvaZa.Services.Localization
 {
@@ -18,6 +21,7 @@ namespace CyvaZa.Services.Localization
         {
             _current = _languages.Find(l => l.CultureInfo.TwoLetterISOLanguageName == CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
                        ?? _languages[0];
+            LoadStrings(_current);
         }
 
         public IEnumerable<LanguageObject> GetLanguages() => _languages;
@@ -28,7 +32,15 @@ namespace CyvaZa.Services.Localization
         {
             _current = language;
             CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = language.CultureInfo;
+            LoadStrings(language);
             return Task.CompletedTask;
+        }
+
+        private static void LoadStrings(LanguageObject language)
+        {
+            using (var stream = typeof(LocalizationService).Assembly.GetManifestResourceStream($"Strings.{language.CultureInfo.Name}.json"))
+            using (var reader = new StreamReader(stream))
+                _.Strings = JsonConvert.DeserializeObject<Dictionary<string, string>>(reader.ReadToEnd());
         }
     }
 }
