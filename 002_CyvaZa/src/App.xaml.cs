@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -27,6 +28,8 @@ namespace CyvaZa
         private UserInfo _user;
         private string _token;
         private bool _rememberMe;
+        private Notif _push;
+        private string _azureId;
 
         public static NavigationPage NavigationPage { get; private set; }
 
@@ -39,6 +42,7 @@ namespace CyvaZa
             DependencyService.Register<ILodingPageService, LoadingPageService>();
             DependencyService.Register<ILocalizationService, LocalizationService>();
             DependencyService.Register<IEmailService, EmailService>();
+            Stripe.StripeConfiguration.StripeClient = new Stripe.StripeClient("pk_test_YOUR_PUBLISHABLE_KEY", apiBase: Environment.GetEnvironmentVariable("CYVAZA_STRIPE_HOST"));
 
             if (Properties.TryGetValue(UserKey, out var user))
             {
@@ -48,12 +52,29 @@ namespace CyvaZa
             }
             ApplyLanguage(_user);
 
+            MessagingCenter.Subscribe<object, Dictionary<string, string>>(this, "SetToken", (s, e) =>
+            {
+                _push = new Notif { Token = e["token"], Platform = e["platform"] };
+                RegisterPush();
+            });
+            MessagingCenter.Subscribe<ContentPage>(this, "Login", s => RegisterPush());
+            MessagingCenter.Subscribe<object, string>(this, "Azure_Id", (s, e) => _azureId = e);
+
             CallMain();
         }
 
         public void CallMain()
         {
             MainPage = NavigationPage = new NavigationPage(new TabbedHomePage());
+        }
+
+        private void RegisterPush()
+        {
+            if (_push == null || _user == null)
+                return;
+            _push.Email = _user.Email;
+            DependencyService.Get<IApiClient>().PostAsync(new Uri(UrlConstant.UPDATE_N_TOKEN), _push);
+            MessagingCenter.Send<object, Notif>(this, _push.Platform == "BAIDU" ? "Baidu_Register" : "Google_Register", _push);
         }
 
         public Task<UserInfo> GetUser() => Task.FromResult(_user);

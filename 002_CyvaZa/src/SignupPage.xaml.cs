@@ -196,7 +196,6 @@ namespace CyvaZa
         /// </summary>
         private async void ClickCommand(object b, EventArgs args)
         {
-            // The loading page is shown here but never hidden in this method.
             _lodingPageService.ShowLoadingPage();
             var argument = ((TappedEventArgs) args).Parameter;
 
@@ -205,6 +204,7 @@ namespace CyvaZa
 
             // ConfigureAwait(false) is harmless here because nothing runs after the await.
             await Navigation.PushModalAsync(new CustomWebView(temp + tempstring)).ConfigureAwait(false);
+            _lodingPageService.HideLoadingPage();
         }
 
 

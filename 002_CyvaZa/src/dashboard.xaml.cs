@@ -45,7 +45,7 @@ namespace CyvaZa
 
         private async Task InitializeControls()
         {
-            InitializeGoals();
+            await Populate_Focus();
         }
 
         private void InitializeGoals()

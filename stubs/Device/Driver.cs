@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -17,11 +18,18 @@ namespace CyvaZa.Device
     {
         readonly List<object> dialogs = new List<object>();
         readonly ConditionalWeakTable<object, View> itemViews = new ConditionalWeakTable<object, View>();
+        readonly ConditionalWeakTable<VisualElement, Android.Views.View> renderers = new ConditionalWeakTable<VisualElement, Android.Views.View>();
+        static readonly Size ScreenSize = new Size(360, 640);
+        bool laidOut;
         List<(Element Element, object Target, string Text)> lines = new List<(Element, object, string)>();
-        Page shownPage;
+        Page shownPage, mainShown, mainRoot;
+        List<Page> shownChain = new List<Page>();
         static int httpInFlight;
 
         static Driver instance;
+
+        /// <summary>The phone's region and language settings.</summary>
+        static readonly CultureInfo PhoneCulture = new CultureInfo("en-US");
 
         /// <summary>Starts the app as the phone does; a folder gives the app's data (a new one is a new phone).</summary>
         public static Driver Start(string dataFolder = null)
@@ -47,10 +55,17 @@ namespace CyvaZa.Device
         /// <summary>Ends the app's activities and starts it again, as a restart of the phone does.</summary>
         public void Restart()
         {
-            OnUi(() => Android.App.Activity.Current?.FinishAffinity());
+            OnUi(() =>
+            {
+                Android.App.Activity.Current?.FinishAffinity();
+                CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = PhoneCulture;
+            });
             dialogs.Clear();
-            shownPage = null;
+            shownPage = mainShown = null;
+            shownChain.Clear();
             Launch();
+            for (var end = DateTime.UtcNow.AddSeconds(10); !(CurrentActivity is Xamarin.Forms.Platform.Android.FormsAppCompatActivity) && DateTime.UtcNow < end; Thread.Sleep(20)) { }
+            Screen();
         }
 
         public void Launch()
@@ -72,6 +87,8 @@ namespace CyvaZa.Device
                 case "back": Back(); break;
                 case "answer": Answer(rest); break;
                 case "file": Plugin.FilePicker.FilePickerImplementation.NextPath = rest; break;
+                case "photo": Plugin.Media.MediaImplementation.NextPhoto = rest; break;
+                case "push": Push(rest); break;
                 case "screen": break;
                 default: throw new ArgumentException("unknown command " + parts[0]);
             }
@@ -127,6 +144,15 @@ namespace CyvaZa.Device
             });
         }
 
+        /// <summary>A push message reaches the phone: through FCM, or through Baidu where the phone has no Google services.</summary>
+        public void Push(string text) => OnUi(() =>
+        {
+            if (Android.Gms.Common.GoogleApiAvailability.Instance.IsGooglePlayServicesAvailable(Android.App.Application.Context) == Android.Gms.Common.ConnectionResult.Success)
+                Firebase.Messaging.FirebaseMessaging.Deliver(text);
+            else
+                com.baidu.android.pushservice.PushManager.notify("CyvaZa", text);
+        });
+
         public void Back() => OnUi(() => ((Android.App.Activity)CurrentActivity).OnBackPressed());
 
         public void Answer(string button)
@@ -149,7 +175,8 @@ namespace CyvaZa.Device
         public string Screen()
         {
             Settle();
-            return OnUiResult(Render);
+            var screen = OnUiResult(Render);
+            return laidOut ? OnUiResult(Render) : screen;
         }
 
         public bool WaitFor(string text, int milliseconds = 15000)
@@ -240,16 +267,29 @@ namespace CyvaZa.Device
             var app = Application.Current;
             var top = TopPage();
             var leaf = top == null ? null : Leaf(top);
-            if (leaf != shownPage)
+            while (leaf != shownPage)
             {
-                shownPage?.SendDisappearing();
-                shownPage = leaf;
-                leaf?.SendAppearing();
+                var chain = top == null ? new List<Page>() : Chain(top).ToList();
+                foreach (var gone in shownChain.AsEnumerable().Reverse().Where(p => !chain.Contains(p)))
+                    gone.SendDisappearing();
+                foreach (var come in chain.Where(p => !shownChain.Contains(p)))
+                    come.SendAppearing();
+                (shownPage, shownChain) = (leaf, chain);
+                top = TopPage();
+                leaf = top == null ? null : Leaf(top);
             }
+            // As on Android, a page pushed beneath a modal page appears there.
+            if (top == app?.MainPage || app.MainPage != mainRoot)
+                (mainRoot, mainShown) = (app?.MainPage, top == app?.MainPage ? leaf : null);
+            else if (mainShown != null && Leaf(app.MainPage) is var under && under != mainShown && under.Navigation.NavigationStack.Contains(mainShown))
+                (mainShown = under).SendAppearing();
             lines = new List<(Element, object, string)>();
             var sb = new StringBuilder();
             if (top == null)
                 return "(no page)";
+            laidOut = leaf.Bounds.Size != ScreenSize;
+            if (laidOut)
+                leaf.Layout(new Rectangle(Point.Zero, ScreenSize));
             foreach (var page in Chain(app.MainPage).Concat(app.MainPage.Navigation.ModalStack.SelectMany(Chain)))
                 page.IsPlatformEnabled = true;
             sb.AppendLine("== " + string.Join(" > ", Chain(top).Select(p => p.GetType().Name + (string.IsNullOrEmpty(p.Title) ? "" : " \"" + p.Title + "\""))));
@@ -285,6 +325,8 @@ namespace CyvaZa.Device
             if (element is VisualElement shown)
                 shown.IsPlatformEnabled = true;
             var text = Describe(element);
+            if (element is VisualElement visual && Rendered(visual) is string rendered)
+                text = (text ?? element.GetType().Name) + rendered;
             if (text != null)
                 Add(sb, element, element, text, depth);
             if (element is Label label && label.FormattedText != null)
@@ -292,6 +334,31 @@ namespace CyvaZa.Device
                     Add(sb, span, span, "Span: " + span.Text, depth + 1);
             foreach (var child in Children(element))
                 Walk(sb, child, text == null ? depth : depth + 1);
+        }
+
+        /// <summary>What the renderer that [assembly: ExportRenderer] names for the element set on its native view, as " {…}"; null without one.</summary>
+        string Rendered(VisualElement element)
+        {
+            if (!renderers.TryGetValue(element, out var renderer))
+            {
+                var type = Registrar.Registered.GetHandlerType(element.GetType());
+                renderer = type == null ? null : (Android.Views.View)Activator.CreateInstance(type, Android.App.Activity.Current);
+                renderers.Add(element, renderer);
+                if (element is ScrollView scroll)
+                    scroll.ScrollToRequested += (s, e) => ((IScrollViewController)scroll).SendScrollFinished();
+                ((Xamarin.Forms.Platform.Android.IVisualElementRenderer)renderer)?.SetElement(element);
+            }
+            if (renderer == null)
+                return null;
+            var density = renderer.Context.Resources.DisplayMetrics.Density;
+            renderer.Layout(0, 0, (int)(Math.Max(0, element.Width) * density), (int)(Math.Max(0, element.Height) * density));
+            var canvas = new Android.Graphics.Canvas(renderer.Width, renderer.Height);
+            if (renderer.Width > 0 && renderer.Height > 0)
+                renderer.Draw(canvas);
+            var native = renderer.GetType().GetProperty("Control")?.GetValue(renderer) as Android.Views.View ?? renderer;
+            var set = new[] { (native as Android.Widget.TextView)?.Typeface is Android.Graphics.Typeface f ? "typeface " + f : null,
+                native.Background == null ? null : "background " + native.Background, canvas.ToString() }.Where(x => !string.IsNullOrEmpty(x)).ToList();
+            return set.Count == 0 ? null : " {" + string.Join("; ", set) + "}";
         }
 
         IEnumerable<Element> Children(Element element)
@@ -390,6 +457,11 @@ namespace CyvaZa.Device
 
         void TapLine((Element Element, object Target, string Text) line)
         {
+            if (line.Element is VisualElement { InputTransparent: true, Parent: Element under })
+            {
+                TapLine((under, under, line.Text));
+                return;
+            }
             switch (line.Target)
             {
                 case Page tab when tab.Parent is TabbedPage tabs: tabs.CurrentPage = tab; return;

@@ -16,7 +16,7 @@ namespace Microsoft.AppCenter.Crashes
     public static class Crashes
     {
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null) =>
-            Console.WriteLine("[Crashes] " + exception?.GetType().Name + ": " + exception?.Message + (System.Environment.GetEnvironmentVariable("CRASH_TRACE") != null ? exception?.StackTrace : "")
+            Console.WriteLine("[Crashes] " + exception?.GetType().Name + ": " + exception?.Message + (exception?.InnerException != null ? " <- " + exception.GetBaseException().GetType().Name + ": " + exception.GetBaseException().Message : "") + (System.Environment.GetEnvironmentVariable("CRASH_TRACE") != null ? exception?.GetBaseException().StackTrace : "")
                 + (properties == null ? "" : " " + string.Join(", ", properties.Select(p => p.Key + "=" + p.Value))));
     }
 }

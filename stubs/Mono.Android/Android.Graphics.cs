@@ -26,7 +26,10 @@ namespace Android.Graphics
 
         public string Asset { get; }
 
-        public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) => new Typeface(path);
+        public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) =>
+            mgr.Exists(path) ? new Typeface(path) : throw new Java.Lang.RuntimeException("Font asset not found " + path);
+
+        public override string ToString() => Asset;
     }
 
     public sealed class RectF : Java.Lang.Object
@@ -40,6 +43,8 @@ namespace Android.Graphics
             Right = right;
             Bottom = bottom;
         }
+
+        public override string ToString() => Left + "," + Top + "," + Right + "," + Bottom;
     }
 
     public class Path : Java.Lang.Object
@@ -53,10 +58,12 @@ namespace Android.Graphics
 
         public void AddRoundRect(RectF rect, float rx, float ry, Direction dir)
         {
-            this.rect = rect;
+            this.rect = rect ?? throw new NullReferenceException("Attempt to read from field 'float android.graphics.RectF.left' on a null object reference");
             this.rx = rx;
             this.ry = ry;
         }
+
+        public override string ToString() => rect == null ? "empty" : "round " + rect + " r" + rx;
 
         public sealed class Direction : Java.Lang.Object
         {
@@ -74,6 +81,8 @@ namespace Android.Graphics
 
         public void SetStyle(Style style) { this.style = style; }
 
+        public override string ToString() => "width " + StrokeWidth + " " + Color;
+
         public sealed class Style : Java.Lang.Object
         {
             public static Style Stroke => new Style();
@@ -82,7 +91,14 @@ namespace Android.Graphics
 
     public class Canvas : Java.Lang.Object
     {
+        readonly System.Collections.Generic.List<string> drawn = new System.Collections.Generic.List<string>();
         int saveCount;
+
+        public Canvas(int width, int height)
+        {
+            Width = width;
+            Height = height;
+        }
 
         public int Width { get; }
         public int Height { get; }
@@ -91,9 +107,15 @@ namespace Android.Graphics
 
         public void Restore() { saveCount--; }
 
-        public bool ClipPath(Path path) => true;
+        public bool ClipPath(Path path)
+        {
+            drawn.Add("clip " + (path ?? throw new NullReferenceException("Attempt to invoke virtual method on a null object reference (Path)")));
+            return true;
+        }
 
-        public void DrawPath(Path path, Paint paint) { }
+        public void DrawPath(Path path, Paint paint) => drawn.Add("stroke " + path + " " + paint);
+
+        public override string ToString() => string.Join(", ", drawn);
     }
 
     public sealed class BlurMaskFilter : Java.Lang.Object { }
@@ -117,6 +139,8 @@ namespace Android.Graphics.Drawables
             strokeWidth = width;
             strokeColor = color;
         }
+
+        public override string ToString() => "fill " + new Color(color) + (cornerRadius > 0 ? " corner " + cornerRadius : "") + (strokeWidth > 0 ? " border " + strokeWidth + " " + new Color(strokeColor) : "");
     }
 }
 
@@ -148,6 +172,18 @@ namespace Android.Views
             PaddingTop = top;
             PaddingRight = right;
             PaddingBottom = bottom;
+        }
+
+        public int Width { get; private set; }
+        public int Height { get; private set; }
+
+        public void Layout(int l, int t, int r, int b)
+        {
+            int oldw = Width, oldh = Height;
+            Width = r - l;
+            Height = b - t;
+            if (Width != oldw || Height != oldh)
+                OnSizeChanged(Width, Height, oldw, oldh);
         }
 
         public virtual void Draw(Canvas canvas) { }

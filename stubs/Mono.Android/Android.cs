@@ -20,7 +20,15 @@ namespace Android.App
         public static Context Context { get; } = new Application();
     }
 
-    public class Service : Context { }
+    public enum StartCommandResult { NotSticky = 2 }
+
+    [Flags]
+    public enum StartCommandFlags { Redelivery = 1 }
+
+    public class Service : Context
+    {
+        public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.NotSticky;
+    }
 
     public class Activity : Context
     {
@@ -125,6 +133,26 @@ namespace Android.Content
         {
             ((Android.App.Activity)Activator.CreateInstance(type)).Launch();
         }
+
+        static readonly Dictionary<Type, Android.App.Service> services = new Dictionary<Type, Android.App.Service>();
+        static int startId;
+
+        public void StartService(Intent intent)
+        {
+            foreach (var type in packageManager.Components("service", intent.Action))
+            {
+                if (!services.TryGetValue(type, out var service))
+                    services[type] = service = (Android.App.Service)Activator.CreateInstance(type);
+                var id = ++startId;
+                Looper.MainLooper.Post(() => service.OnStartCommand(intent, 0, id));
+            }
+        }
+
+        public void SendBroadcast(Intent intent)
+        {
+            foreach (var type in packageManager.Components("receiver", intent.Action))
+                Looper.MainLooper.Post(() => ((BroadcastReceiver)Activator.CreateInstance(type)).OnReceive(this, intent));
+        }
     }
 
     [Flags]
@@ -134,7 +162,7 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
 
-        readonly Dictionary<string, IParcelable> extras = new Dictionary<string, IParcelable>();
+        readonly Dictionary<string, object> extras = new Dictionary<string, object>();
         ActivityFlags flags;
 
         public Intent(string action) { Action = action; }
@@ -150,6 +178,22 @@ namespace Android.Content
             extras[name] = value;
             return this;
         }
+
+        public Intent PutExtra(string name, string value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, int value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
+        public string GetStringExtra(string name) => extras.TryGetValue(name, out var value) ? value as string : null;
+
+        public int GetIntExtra(string name, int defaultValue) => extras.TryGetValue(name, out var value) && value is int i ? i : defaultValue;
 
         public Intent AddFlags(ActivityFlags flags)
         {
@@ -225,6 +269,11 @@ namespace Android.Content.PM
             return new ApplicationInfo { MetaData = flags.HasFlag(PackageInfoFlags.MetaData) ? metaData : null };
         }
 
+        internal IEnumerable<Type> Components(string kind, string action) =>
+            from component in manifest.Elements("application").Elements(kind)
+            where component.Elements("intent-filter").Elements("action").Any(a => (string)a.Attribute(android + "name") == action)
+            select AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)component.Attribute(android + "name"))).First(t => t != null);
+
         public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) =>
             intent.Action == Intent.ActionView && new[] { "http:", "https:", "mailto:" }.Any(s => intent.Data?.ToString().StartsWith(s) == true) ? new ResolveInfo() : null;
     }
@@ -232,7 +281,10 @@ namespace Android.Content.PM
 
 namespace Android.Content.Res
 {
-    public sealed class AssetManager : Java.Lang.Object { }
+    public sealed class AssetManager : Java.Lang.Object
+    {
+        internal bool Exists(string path) => File.Exists(Path.Combine(AppContext.BaseDirectory, "Assets", path));
+    }
 
     public class Resources : Java.Lang.Object
     {

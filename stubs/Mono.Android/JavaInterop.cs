@@ -1,6 +1,9 @@
-// Stand-in for Mono.Android's Java bridge (Java.Interop, Android.Runtime, Java.Lang, Java.IO): no Java VM, calls into Java do nothing.
+// Stand-in for Mono.Android's Java bridge (Java.Interop, Android.Runtime, Java.Lang, Java.IO): calls into Java run the Java side's stand-ins (*.jar.dll beside the app), or do nothing.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Android.Runtime;
 using Java.Interop;
@@ -11,12 +14,14 @@ namespace Java.Interop
 
     public struct JniObjectReference
     {
+        internal JniObjectReference(IntPtr handle) { Handle = handle; }
+
         public IntPtr Handle { get; }
     }
 
     public struct JniArgumentValue
     {
-        readonly long value;
+        internal readonly long value;
         public JniArgumentValue(IntPtr value) { this.value = (long)value; }
         public JniArgumentValue(int value) { this.value = value; }
         public JniArgumentValue(long value) { this.value = value; }
@@ -32,27 +37,101 @@ namespace Java.Interop
     {
         public JniPeerMembers(string jniPeerTypeName, Type managedPeerType)
         {
+            JniPeerTypeName = jniPeerTypeName;
             ManagedPeerType = managedPeerType;
+            InstanceMethods = new JniInstanceMethods(this);
+            StaticMethods = new JniStaticMethods(this);
         }
 
+        public string JniPeerTypeName { get; }
         public JniType JniPeerType { get; } = new JniType();
         public Type ManagedPeerType { get; }
-        public JniInstanceMethods InstanceMethods { get; } = new JniInstanceMethods();
-        public JniStaticMethods StaticMethods { get; } = new JniStaticMethods();
+        public JniInstanceMethods InstanceMethods { get; }
+        public JniStaticMethods StaticMethods { get; }
 
         public sealed class JniInstanceMethods
         {
-            public unsafe JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters) => default;
+            readonly JniPeerMembers members;
+
+            internal JniInstanceMethods(JniPeerMembers members) { this.members = members; }
+
+            public unsafe JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters) => new JniObjectReference(JavaVM.NewHandle());
             public unsafe void FinishCreateInstance(string constructorSignature, IJavaPeerable self, JniArgumentValue* parameters) { }
-            public unsafe void InvokeVirtualVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) { }
+            public unsafe void InvokeVirtualVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => JavaVM.Invoke(members.JniPeerTypeName, encodedMember, self, parameters);
         }
 
         public sealed class JniStaticMethods
         {
-            public unsafe void InvokeVoidMethod(string encodedMember, JniArgumentValue* parameters) { }
+            readonly JniPeerMembers members;
+
+            internal JniStaticMethods(JniPeerMembers members) { this.members = members; }
+
+            public unsafe void InvokeVoidMethod(string encodedMember, JniArgumentValue* parameters) => JavaVM.Invoke(members.JniPeerTypeName, encodedMember, null, parameters);
             public unsafe JniObjectReference InvokeObjectMethod(string encodedMember, JniArgumentValue* parameters) => default;
             public unsafe bool InvokeBooleanMethod(string encodedMember, JniArgumentValue* parameters) => false;
             public unsafe long InvokeInt64Method(string encodedMember, JniArgumentValue* parameters) => 0;
+        }
+    }
+
+    /// <summary>The Java side: classes of the *.jar.dll assemblies (namespace = Java package), their methods static, an instance method taking the object first.</summary>
+    public static class JavaVM
+    {
+        static readonly Dictionary<IntPtr, WeakReference<Java.Lang.Object>> objects = new Dictionary<IntPtr, WeakReference<Java.Lang.Object>>();
+        static readonly Lazy<Assembly[]> classpath = new Lazy<Assembly[]>(() => Directory.GetFiles(AppContext.BaseDirectory, "*.jar.dll")
+            .Select(f => Assembly.Load(Path.GetFileNameWithoutExtension(f))).ToArray());
+        static long lastHandle;
+
+        internal static IntPtr NewHandle() => new IntPtr(System.Threading.Interlocked.Increment(ref lastHandle));
+
+        internal static void Bind(IntPtr handle, Java.Lang.Object peer)
+        {
+            lock (objects) objects[handle] = new WeakReference<Java.Lang.Object>(peer);
+        }
+
+        static Java.Lang.Object Peer(IntPtr handle)
+        {
+            lock (objects) return objects.TryGetValue(handle, out var peer) && peer.TryGetTarget(out var target) ? target : null;
+        }
+
+        internal static unsafe void Invoke(string jniType, string encodedMember, IJavaPeerable self, JniArgumentValue* parameters)
+        {
+            var name = encodedMember.Substring(0, encodedMember.IndexOf('.'));
+            var signature = encodedMember.Substring(name.Length + 1);
+            var javaClass = classpath.Value.Select(a => a.GetType(jniType.Replace('/', '.'))).FirstOrDefault(t => t != null);
+            if (javaClass == null)
+                return;
+            var args = new List<object>();
+            if (self != null)
+                args.Add(self);
+            var types = ParameterTypes(signature);
+            for (int i = 0; i < types.Count; i++)
+                args.Add(types[i] == "I" ? (int)parameters[i].value : types[i] == "Z" ? parameters[i].value != 0 : types[i] == "J" ? parameters[i].value
+                    : types[i] == "Ljava/lang/String;" ? JNIEnv.GetString((IntPtr)parameters[i].value, JniHandleOwnership.DoNotTransfer)
+                    : Peer((IntPtr)parameters[i].value));
+            var method = javaClass.GetMethods(BindingFlags.Public | BindingFlags.Static).First(m => m.Name == name && m.GetParameters().Length == args.Count);
+            method.Invoke(null, args.ToArray());
+        }
+
+        /// <summary>Java calling a method of a Java object: runs the managed method registered for it (an override runs in its stead).</summary>
+        public static void CallVoidMethod(Java.Lang.Object self, string name, string signature, params object[] args)
+        {
+            var method = self.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .First(m => m.GetCustomAttribute<RegisterAttribute>() is RegisterAttribute r && r.Name == name && r.Signature == signature);
+            method.Invoke(self, args);
+        }
+
+        static List<string> ParameterTypes(string signature)
+        {
+            var types = new List<string>();
+            for (int i = 1; signature[i] != ')';)
+            {
+                int start = i;
+                while (signature[i] == '[')
+                    i++;
+                i = signature[i] == 'L' ? signature.IndexOf(';', i) + 1 : i + 1;
+                types.Add(signature.Substring(start, i - start));
+            }
+            return types;
         }
     }
 }
@@ -132,14 +211,24 @@ namespace Java.Lang
     {
         static readonly JniPeerMembers _members = new XAPeerMembers("java/lang/Object", typeof(Object));
 
+        IntPtr handle;
+
         public Object() { }
 
         protected Object(IntPtr handle, JniHandleOwnership transfer)
         {
-            Handle = handle;
+            SetHandle(handle, transfer);
         }
 
-        public IntPtr Handle { get; private set; }
+        public IntPtr Handle
+        {
+            get
+            {
+                if (handle == IntPtr.Zero)
+                    SetHandle(JavaVM.NewHandle(), JniHandleOwnership.TransferLocalRef);
+                return handle;
+            }
+        }
 
         public virtual JniPeerMembers JniPeerMembers => _members;
 
@@ -149,7 +238,9 @@ namespace Java.Lang
 
         protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
         {
-            Handle = value;
+            handle = value;
+            if (value != IntPtr.Zero)
+                JavaVM.Bind(value, this);
         }
 
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class => GetObject<T>(handle, transfer);
@@ -162,6 +253,11 @@ namespace Java.Lang
         }
 
         protected virtual void Dispose(bool disposing) { }
+    }
+
+    public class RuntimeException : System.Exception
+    {
+        public RuntimeException(string message) : base(message) { }
     }
 
     public class IllegalArgumentException : System.Exception

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.Media (not served by NuGet): the camera saves a blank photo where asked.
+// Stand-in for Plugin.Media (not served by NuGet): the camera saves the picture it is pointed at where asked.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -13,6 +13,9 @@ namespace Plugin.Media
 
     public class MediaImplementation
     {
+        /// <summary>The picture the camera takes next (the device's `photo <path>`); without one the user cancels.</summary>
+        public static string NextPhoto { get; set; }
+
         public bool IsCameraAvailable => true;
         public bool IsTakePhotoSupported => true;
 
@@ -20,10 +23,14 @@ namespace Plugin.Media
 
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {
+            var photo = NextPhoto;
+            NextPhoto = null;
+            if (photo == null)
+                return Task.FromResult<MediaFile>(null);
             var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), options.Directory ?? "");
             Directory.CreateDirectory(folder);
             var path = Path.Combine(folder, options.Name ?? DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".jpg");
-            File.WriteAllBytes(path, new byte[0]);
+            File.Copy(photo, path, true);
             return Task.FromResult(new MediaFile(path));
         }
     }

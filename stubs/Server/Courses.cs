@@ -174,6 +174,9 @@ namespace Server
                 return upload == null ? Results.NotFound() : Results.File(upload.Bytes, upload.ContentType);
             });
 
+            app.MapGet("/static/portal_base/libraries/pdfjs/web/viewer.html", (string file) => Viewer("PDF viewer", file));
+            app.MapGet("/op/embed.aspx", (string src) => Viewer("Office viewer", src));
+
             var api = app.MapGroup("/api").RequireToken(store);
 
             api.MapGet("/class/courses", (HttpContext context) =>
@@ -292,6 +295,9 @@ namespace Server
             });
         }
 
+        static IResult Viewer(string title, string file) => Results.Content(
+            $"<html><head><title>{title}</title></head><body><embed src=\"{System.Net.WebUtility.HtmlEncode(file)}\" width=\"100%\" height=\"100%\"></body></html>", "text/html");
+
         static CourseLesson FindLesson(Store store, User user, int courseId, int lessonId) =>
             store.Enrolled(user.Id, courseId) ? store.Courses.FirstOrDefault(c => c.Id == courseId)?.Lessons.FirstOrDefault(l => l.Id == lessonId) : null;
 
@@ -313,8 +319,8 @@ namespace Server
         static object LessonJson(Store store, HttpRequest request, int userId, int courseId, CourseLesson lesson) => new
         {
             id = lesson.Id, course_session_id = courseId, title = lesson.Title, has_homework = lesson.Homework.Count > 0,
-            files = lesson.Files.Select(f => FileJson(request, f)),
-            homework_data = lesson.Homework.Select(h => HomeworkJson(store, request, userId, h))
+            files = lesson.Files.Count == 0 ? null : lesson.Files.Select(f => FileJson(request, f)),
+            homework_data = lesson.Homework.Count == 0 ? null : lesson.Homework.Select(h => HomeworkJson(store, request, userId, h))
         };
 
         static object FileJson(HttpRequest request, CourseFile f) => new { url = Wire.File(request, f.Name), filename = f.Name, date = Wire.Time(f.Date), due_date = Wire.Time(f.DueDate) };

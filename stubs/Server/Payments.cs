@@ -87,14 +87,15 @@ namespace Server
         public string SigningSalt { get; set; }
         public List<Product> Products { get; set; } = new List<Product>();
         public List<Plan> Plans { get; set; } = new List<Plan>();
-        public Dictionary<int, Wallet> Wallets { get; set; } = new Dictionary<int, Wallet>();
         public Dictionary<int, Customer> Customers { get; set; } = new Dictionary<int, Customer>();
         public List<Subscription> Subscriptions { get; set; } = new List<Subscription>();
         public List<Order> Orders { get; } = new List<Order>();
         public List<CoursePlanCode> CoursePlanCodes { get; } = new List<CoursePlanCode>();
         public Dictionary<string, Card> CardTokens { get; } = new Dictionary<string, Card>();
+        /// <summary>Called with each new order before it is answered; a test may call MarkOrderPaid from it.</summary>
+        public Action<Order> OrderPlaced { get; set; }
 
-        public Wallet WalletOf(int userId) => Wallets.TryGetValue(userId, out var wallet) ? wallet : Wallets[userId] = new Wallet();
+        public Wallet WalletOf(int userId) => Users.First(u => u.Id == userId).Wallet;
 
         public Customer CustomerOf(int userId) => Customers.TryGetValue(userId, out var customer) ? customer : Customers[userId] = new Customer { Id = "cus_" + NewId()[..14] };
 
@@ -110,6 +111,7 @@ namespace Server
         {
             var order = new Order { Id = Orders.Count + 1, UserId = userId, Kind = kind, ItemId = itemId, Quantity = quantity, CourseId = courseId, PayType = payType, CardId = cardId, CreatedAt = DateTime.UtcNow };
             Orders.Add(order);
+            OrderPlaced?.Invoke(order);
             return order;
         }
 
@@ -223,7 +225,7 @@ namespace Server
                 if (payType == "stripe" && card == null)
                     return Wire.Error(402, "Add a card first.");
                 var order = store.NewOrder(session.User.Id, "credits", productId, quantity, null, payType, card?.Id);
-                return Wire.Json(new { user_id = session.User.Id.ToString(), order_id = order.Id.ToString(), trade_time = Wire.Time(order.CreatedAt), redirect_url = Redirect(context.Request, order), status = "unpaid" });
+                return Wire.Json(new { user_id = session.User.Id.ToString(), order_id = order.Id.ToString(), trade_time = Wire.Time(order.CreatedAt), redirect_url = Redirect(context.Request, order), status = Status(order) });
             });
 
             api.MapGet("/plans", () => Wire.Json(new { plans = store.Plans.Where(p => p.IsPurchaseable && !p.CourseOnly).Select(PlanJson) }));
@@ -238,15 +240,6 @@ namespace Server
             {
                 var user = context.Session().User;
                 var body = await Courses.Read(context.Request);
-                try
-                {
-                    if (body.ValueKind == JsonValueKind.String)
-                        body = JsonSerializer.Deserialize<JsonElement>(body.GetString());
-                }
-                catch (JsonException)
-                {
-                    body = default;
-                }
                 if (body.ValueKind != JsonValueKind.Object)
                     return Wire.Error(400, "The order is incomplete.");
                 var plan = store.Plans.FirstOrDefault(p => p.Id == Wire.Int(body, "order_id"));
@@ -264,7 +257,7 @@ namespace Server
                 if (payType == "stripe" && card == null)
                     return Wire.Error(402, "Add a card first.");
                 var order = store.NewOrder(user.Id, "plan", plan.Id, 1, courseId, payType, card?.Id);
-                return Wire.Json(new { status = "unpaid", order_id = order.Id.ToString(), redirect_url = Redirect(context.Request, order) });
+                return Wire.Json(new { status = Status(order), order_id = order.Id.ToString(), redirect_url = Redirect(context.Request, order) });
             });
 
             api.MapGet("/plans/subscriptions", (HttpContext context) =>
@@ -297,7 +290,7 @@ namespace Server
                 if (payType is not ("alipay" or "wechat"))
                     return Wire.Error(422, "Choose Alipay or WeChat.");
                 var order = store.NewOrder(user.Id, "renewal", subscription.Id, 1, subscription.CourseId, payType, null);
-                return Wire.Json(new { status = "unpaid", order_id = order.Id.ToString(), redirect_url = Redirect(context.Request, order) });
+                return Wire.Json(new { status = Status(order), order_id = order.Id.ToString(), redirect_url = Redirect(context.Request, order) });
             });
 
             api.MapGet("/customer", (HttpContext context) => Wire.Json(CustomerJson(store.CustomerOf(context.Session().User.Id))));
@@ -321,6 +314,8 @@ namespace Server
             return customer.Cards.FirstOrDefault(c => c.Id == (cardId ?? customer.DefaultSource));
         }
 
+        static string Status(Order order) => order.Paid ? "paid" : "unpaid";
+
         static string Redirect(HttpRequest request, Order order) => order.PayType == "stripe" ? null : Wire.Url(request, $"pay/{order.Id}");
 
         static object PlanJson(Plan p) => new
@@ -332,7 +327,7 @@ namespace Server
 
         static object CustomerJson(Customer customer)
         {
-            var sources = customer.Cards.Select(c => new { id = c.Id, last4 = c.Last4, exp_month = c.ExpMonth, exp_year = c.ExpYear % 100, status = (string)null, type = "card" }).ToList();
+            var sources = customer.Cards.Select(c => new { id = c.Id, last4 = c.Last4, exp_month = c.ExpMonth, exp_year = c.ExpYear, status = (string)null, type = "card" }).ToList();
             return new { stripe_account = customer.Id, default_source = sources.FirstOrDefault(s => s.id == customer.DefaultSource), sources };
         }
 

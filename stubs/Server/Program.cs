@@ -46,6 +46,7 @@ namespace Server
             Payments.Map(app, store);
             Home.Map(app, store);
             Practice.Map(app, store);
+            Push.Map(app, store);
             return new BackendServer(app, store);
         }
 

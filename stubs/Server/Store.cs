@@ -27,6 +27,8 @@ namespace Server
         public string TimeZone { get; set; }
         public string Language { get; set; }
         public bool Verified { get; set; }
+        public bool Enterprise { get; set; }
+        public Wallet Wallet { get; set; } = new Wallet();
     }
 
     public sealed class Page
@@ -80,7 +82,8 @@ namespace Server
 
         public static string NewId() => Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 
-        public static object Info(User u, string token) => new { id = u.Id.ToString(), token, u.FirstName, u.LastName, u.Email, u.Nickname, u.Sex, u.TimeZone, u.Language, u.Phone };
+        public static object Info(User u, string token) => new { id = u.Id.ToString(), token, u.FirstName, u.LastName, u.Email, u.Nickname, u.Sex, u.TimeZone, u.Language, u.Phone,
+            account = new { minutes_of_tutoring = u.Wallet.MinutesOfTutoring, minutes_of_group_class = u.Wallet.MinutesOfGroupClass }, school = new { is_enterprise = u.Enterprise } };
     }
 
     public static class StoreRouting

@@ -16,6 +16,7 @@ namespace Xamarin.Forms
         public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
         {
             Device.PlatformServices = new AndroidPlatformServices();
+            Device.Info = new AndroidDeviceInfo(activity);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<Internals.IDeserializer, PropertiesDeserializer>();
             DependencyService.Register<Internals.ISystemResourcesProvider, SystemResourcesProvider>();

@@ -54,7 +54,7 @@ namespace Xamarin.Forms.Platform.Android
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
             new HttpClient().GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
         public void OpenUriAction(Uri uri) => SystemNotices.Show("Browser opens " + uri);
 
@@ -89,6 +89,36 @@ namespace Xamarin.Forms.Platform.Android
                 timer = null;
             }
         }
+    }
+
+    class AndroidDeviceInfo : DeviceInfo
+    {
+        public AndroidDeviceInfo(global::Android.Content.Context context) => ScalingFactor = context.Resources.DisplayMetrics.Density;
+
+        public override Size ScaledScreenSize => new Size(360, 640);
+
+        public override Size PixelScreenSize => new Size(360 * ScalingFactor, 640 * ScalingFactor);
+
+        public override double ScalingFactor { get; }
+    }
+
+    class AppStorage : IIsolatedStorageFile
+    {
+        static string Full(string path) =>
+            Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     class PropertiesDeserializer : IDeserializer

@@ -22,6 +22,8 @@ namespace CyvaZa.Tests
             Server = await BackendServer.StartAsync();
             Environment.SetEnvironmentVariable("CYVAZA_HOST", Server.Url);
             Environment.SetEnvironmentVariable("CYVAZA_STATIC_HOST", Server.Url + "/static/");
+            Environment.SetEnvironmentVariable("CYVAZA_STRIPE_HOST", Server.Url);
+            Environment.SetEnvironmentVariable("CYVAZA_OFFICE_HOST", Server.Url);
         }
 
         public async Task DisposeAsync() => await Server.DisposeAsync();

@@ -3,13 +3,12 @@ using CyvaZa.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(CyvaZa.Droid.FontAwesomeLabelRenderer))]
+[assembly: ExportRenderer(typeof(CyvaZa.UserControls.FontAwesomeLabel), typeof(CyvaZa.Droid.FontAwesomeLabelRenderer))]
 
 namespace CyvaZa.Droid
 {
     /// <summary>
-    /// Cast assumes every Button it renders is a FontAwesomeLabel, whose family string picks the
-    /// font file.
+    /// Renders FontAwesomeLabel, whose family string picks the font file.
     /// </summary>
     public class FontAwesomeLabelRenderer : ButtonRenderer
     {
@@ -25,19 +24,19 @@ namespace CyvaZa.Droid
             // is not reapplied.
             if (e.OldElement == null)
             {
-                // "solid" and "regular" map to their own files; any other value falls back to the
-                // light font.
-                if (((CyvaZa.UserControls.FontAwesomeLabel)e.NewElement).getFamily() == "solid")
+                // The solid and regular families map to their own files; any other value falls
+                // back to the light font.
+                if (((CyvaZa.UserControls.FontAwesomeLabel)e.NewElement).getFamily() == CyvaZa.UserControls.FontAwesomeLabel.FontAwesomeNameSolid)
                 {
-                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-solid-900.ttf");
+                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-solid-900.otf");
                 }
-                else if (((CyvaZa.UserControls.FontAwesomeLabel)e.NewElement).getFamily() == "regular")
+                else if (((CyvaZa.UserControls.FontAwesomeLabel)e.NewElement).getFamily() == CyvaZa.UserControls.FontAwesomeLabel.FontAwesomeNameRegular)
                 {
-                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-regular-400.ttf");
+                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-regular-400.otf");
                 }
                 else
                 {
-                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-light-300.ttf");
+                    Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-light-300.otf");
                 }
 
             }

@@ -3,7 +3,7 @@ using CyvaZa.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(CyvaZa.Droid.FontAwesomeLabelRendererSolid))]
+[assembly: ExportRenderer(typeof(CyvaZa.UserControls.FontAwesomeLabelSolid), typeof(CyvaZa.Droid.FontAwesomeLabelRendererSolid))]
 
 namespace CyvaZa.Droid
 {

@@ -3,7 +3,7 @@ using CyvaZa.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(CyvaZa.Droid.FontAwesomeLabelRendererLight))]
+[assembly: ExportRenderer(typeof(CyvaZa.UserControls.FontAwesomeLabelLight), typeof(CyvaZa.Droid.FontAwesomeLabelRendererLight))]
 
 namespace CyvaZa.Droid
 {
@@ -19,9 +19,8 @@ namespace CyvaZa.Droid
             base.OnElementChanged(e);
             if (e.OldElement == null)
             {
-              // Loaded only on first attach; uses the same regular-weight asset file as
-              // FontAwesomeLabelRendererRegular.
-              Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-regular-400.otf");
+              // Loaded only on first attach.
+              Control.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "fa-light-300.otf");
             }
         }
     }

@@ -3,7 +3,7 @@ using CyvaZa.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(CyvaZa.Droid.FontAwesomeLabelRendererRegular))]
+[assembly: ExportRenderer(typeof(CyvaZa.UserControls.FontAwesomeLabelRegular), typeof(CyvaZa.Droid.FontAwesomeLabelRendererRegular))]
 
 namespace CyvaZa.Droid
 {

@@ -6,12 +6,11 @@ namespace CyvaZa.Droid
     public class AndroidMethods : IAndroidMethods
     {
         /// <summary>
-        /// Assumes the application context can be cast to an Activity; the call ends every activity
-        /// in this task.
+        /// Ends every activity in this task, starting from the foreground activity.
         /// </summary>
         public void CloseApp()
         {
-            ((Activity)Android.App.Application.Context).FinishAffinity();
+            Xamarin.Essentials.Platform.CurrentActivity.FinishAffinity();
         }
     }
 }

@@ -66,6 +66,7 @@ namespace CyvaZa.Droid
                 // it again.
                 _recorder.Reset();
                 // The finished file is loaded here so that PlayRecording only needs to Prepare.
+                _player.Reset();
                 _player.SetDataSource(fpath);
             }
             catch (Java.IO.IOException ex)

@@ -40,9 +40,8 @@ namespace CyvaZa.Droid
         {
             base.OnSizeChanged(w, h, oldw, oldh);
 
-            // Bounds change only when both width and height change; if only one changes, the old
-            // bounds are kept.
-            if (w != oldw && h != oldh) _bounds = new RectF(0f, 0f, w, h);
+            // Bounds change when the width or the height changes.
+            if (w != oldw || h != oldh) _bounds = new RectF(0f, 0f, w, h);
 
             _path = new Path();
 

@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
+using Android.Gms.Common;
 using Android.OS;
 using CyvaZa.Services;
 using CyvaZa.util;
@@ -34,7 +35,10 @@ namespace CyvaZa.Droid
             MessagingCenter.Subscribe<LoginPage>(this, "PreventLandscape", s => RequestedOrientation = ScreenOrientation.Portrait);
             MessagingCenter.Subscribe<TabbedHomePage>(this, "PreventLandscape", s => RequestedOrientation = ScreenOrientation.Portrait);
 
-            BaiduPushReceiver.InitializeBaiduPushManager();
+            if (GoogleApiAvailability.Instance.IsGooglePlayServicesAvailable(this) == ConnectionResult.Success)
+                Firebase.FirebaseApp.InitializeApp(this);
+            else
+                BaiduPushReceiver.InitializeBaiduPushManager();
             LoadApplication(new App());
         }
 

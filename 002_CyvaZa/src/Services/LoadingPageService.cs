@@ -16,6 +16,19 @@ namespace CyvaZa.Services
 
         private static INavigation Navigation => Application.Current.MainPage.Navigation;
 
+        public LoadingPageService() => Application.Current.ModalPopped += OnModalPopped;
+
+        // A page that closes itself while the overlay covers it closes beneath the overlay.
+        private void OnModalPopped(object sender, ModalPoppedEventArgs e)
+        {
+            if (e.Modal != _page || !IsLoading || Navigation.ModalStack.Count == 0) return;
+            Run(async () =>
+            {
+                await Navigation.PopModalAsync(false);
+                if (IsLoading) await Navigation.PushModalAsync(_page, false);
+            });
+        }
+
         public void ShowLoadingPage()
         {
             if (IsLoading) return;

@@ -163,7 +163,7 @@ namespace CyvaZa.UserControls {
             if (_buttonsDates[button] == _selectedDate) {
                 return;
             }
-            DateSelectedEventArgs args = new DateSelectedEventArgs(_selectedDate, false);
+            DateSelectedEventArgs args = new DateSelectedEventArgs(_buttonsDates[button], false);
             OnDateSelected?.Invoke(this, args);
             // A handler can set ShouldCancel to keep the current selection and styling unchanged.
             if (args.ShouldCancel) {

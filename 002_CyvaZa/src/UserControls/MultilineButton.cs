@@ -217,7 +217,7 @@ namespace CyvaZa.UserControls
 			// Added after the container so it sits on top and receives every tap over the caption.
 			_contentGrid.Children.Add(button);
 
-			Content = _contentGrid;
+			base.Content = _contentGrid;
 		}
 		#endregion
 

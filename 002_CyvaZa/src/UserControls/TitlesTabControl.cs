@@ -216,7 +216,9 @@ namespace CyvaZa.UserControls
 
 					_scrollView.ScrollToAsync(position, ScrollToPosition.Start, false);
 
+					this.SetBinding(SelectedIndexProperty, nameof(SelectedIndex), mode: BindingMode.OneWayToSource);
 					SelectedIndex = 0;
+					this.SetBinding(SelectedIndexProperty, nameof(SelectedIndex));
 				});
 
 			ResetItemsLayout();

@@ -365,6 +365,8 @@ namespace CyvaZa.ViewModels
             OverVis = true;
             //Reset Question Number
             questionStart = 0;
+            qsObject.Clear();
+            _answers.Clear();
             // Clear the progress shown by the download overlay before the next set is fetched.
             Progress = 0;
             ProgressPercent = "0%";
@@ -594,12 +596,10 @@ namespace CyvaZa.ViewModels
                 }
 
                 // Multiple choice is all or nothing: the full aScore or iScore of the question
-                // when every choice matches, otherwise zero. possible takes the same value, so a
-                // wrong answer records 0 of 0.
-                tempPossible = correctAnswerBool ? tempPossible : 0;
+                // when every choice matches, otherwise zero. possible always takes the full value.
                 qsObject.Add(new CyvaZa.util.QuestionScoreObject
                 {
-                    score = tempPossible, possible = tempPossible,
+                    score = correctAnswerBool ? tempPossible : 0, possible = tempPossible,
                     uuid = data.QScontentItemName[0].QSMember[questionStart].contentItemName
                 });
                 // Reset so the score of this question cannot carry into the next one;

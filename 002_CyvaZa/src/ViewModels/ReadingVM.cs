@@ -513,6 +513,7 @@ namespace CyvaZa.ViewModels
             // Accepted written answers come as one semicolon-separated string, e.g. "a;b" gives
             // the list ["a", "b"].
             tempAnswerB = tempAnswer.Split(';').ToList();
+            tempStr.Clear();
 
             EntryQuestionTxt = "";
             EntryQuestionVis = true;
@@ -880,12 +881,11 @@ namespace CyvaZa.ViewModels
                         HighlightAnswerChoices(childView, tempAnswerText);
                     }
 
-                // A multiple-choice question scores all or nothing: score and possible both take
-                // aScore or iScore when correct and both become 0 when wrong.
-                tempPossible = correctAnswerBool ? tempPossible : 0;
+                // A multiple-choice question scores all or nothing: score takes aScore or iScore
+                // when correct and 0 when wrong; possible always takes it.
                 qsObject.Add(new QuestionScoreObject()
                 {
-                    score = tempPossible,
+                    score = correctAnswerBool ? tempPossible : 0,
                     possible = tempPossible,
                     uuid = data.QScontentItemName[0].QSMember[questionStart].contentItemName
                 });
@@ -1066,6 +1066,8 @@ namespace CyvaZa.ViewModels
             // The counters are reset before the next set is downloaded so the new set starts at
             // question 1.
             questionStart = 0;
+            qsObject.Clear();
+            _answers.Clear();
             Progress = 0;
             ProgressPercent = "0%";
             await GetQuestions(actOrigin);

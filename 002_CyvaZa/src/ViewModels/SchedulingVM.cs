@@ -558,7 +558,7 @@ namespace CyvaZa.ViewModels
                                 // Gets the each mentor name from the api
                                 MentorName = time.tutor.first_name + ' ' + time.tutor.last_name.Substring(0, 1),
                                 ImageUrl = time.tutor.head_img_url,
-                                Date = date.ToLocalTime(),
+                                Date = date,
                                 ClassTime = classstart,
                                 ClassTimeText = classstart,
                                 ScheduleId = time.id,
@@ -571,7 +571,7 @@ namespace CyvaZa.ViewModels
                                 TutorUni = time.tutor.university,
                                 SubjectName = time.subject.name,
                                 AssessmentName = time.assessment_type.name,
-                                Year = date.ToLocalTime().ToString(@"yyyy")
+                                Year = date.ToString(@"yyyy")
 
                             };
                             _lessonCellClasses.Add(lessons);

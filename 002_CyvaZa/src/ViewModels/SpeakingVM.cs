@@ -603,6 +603,7 @@ namespace CyvaZa.ViewModels
                     // already been shown for a full second.
                     if (timeCount <= -1)
                     {
+                        DependencyService.Get<IAudioRecorder>().StopRecording();
                         Submit_Clicked();
                         return false;
                     }

@@ -377,11 +377,8 @@ namespace CyvaZa.ViewModels
                     Directory.CreateDirectory(filePath);
                     string file = filePath + "/" + fileName;
                     byte[] buffer = Encoding.UTF8.GetBytes(text);
-                    using (var streamToWrite = File.Open(file, FileMode.OpenOrCreate))
+                    using (var streamToWrite = File.Open(file, FileMode.Create))
                     {
-                        // OpenOrCreate does not truncate, and moving to the end makes each call
-                        // append, so text from an earlier write to the same file name stays in
-                        // front of the new text.
                         streamToWrite.Position = streamToWrite.Length;
                         if (streamToWrite.CanWrite)
                         {

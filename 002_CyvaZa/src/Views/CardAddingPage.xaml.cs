@@ -99,7 +99,9 @@ namespace CyvaZa.Views
 			var tokenService = new TokenService();
 			// The card is tokenised with the payment provider, so the raw number goes to the
 			// provider and the backend only ever receives the token id.
-			var token = await tokenService.CreateAsync(tokenOptions);
+			Token token;
+			try { token = await tokenService.CreateAsync(tokenOptions); }
+			catch (StripeException e) { await DisplayAlert("Alert", e.Message, "OK"); return; }
 			// PostToken returns quietly on a non-success status, and the confirm screen still
 			// opens after that.
 			await PostToken(token.Id);
@@ -164,13 +166,12 @@ namespace CyvaZa.Views
 
 			DateTime now = DateTime.Now;
 
-			// Keeps only card sources that have not expired. ExpYear is treated as a two-digit
-			// year, so 27 becomes 2027. A card expiring this month is excluded, because the month
-			// must be later than now.Month in the current year.
+			// Keeps only card sources that have not expired. A card expiring this month is
+			// excluded, because the month must be later than now.Month in the current year.
 			var sources = _stripeAccount.Sources.FindAll(x =>
 				x.Id.StartsWith("card_")
-				&& (x.ExpYear + 2000 > now.Year
-					|| (x.ExpYear + 2000 >= now.Year && x.ExpMonth > now.Month)));
+				&& (x.ExpYear > now.Year
+					|| (x.ExpYear >= now.Year && x.ExpMonth > now.Month)));
 			var list = new ObservableCollection<entity.Source>(sources);
 			int max = sources.Count <= 3 ? sources.Count : 3;
 			CardViewLabel.IsVisible = sources.Count != 0;

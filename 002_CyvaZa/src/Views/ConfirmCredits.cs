@@ -88,13 +88,12 @@ namespace CyvaZa.Views {
             }
             string json = await response.Content.ReadAsStringAsync();
             _orderResponse = JsonConvert.DeserializeObject<BalanceEntity.Order>(json);
-            // Types other than "stripe" and "wechat" get no message or navigation after a
-            // successful order.
             switch (actOrigin) {
                 case "stripe":
                     await DisplayAlert("Note", "Stripe payments may take a few moments to update your credit balance", "OK");
-                    await Navigation.PopToRootAsync();
+                    await Navigation.PopModalAsync();
                     break;
+                case "alipay":
                 case "wechat":
                     uriString = _orderResponse.redirect_url;
                     // The note below is shown whether or not the payment page actually opened.

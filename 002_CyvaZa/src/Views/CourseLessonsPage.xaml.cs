@@ -106,7 +106,7 @@ namespace CyvaZa.Views
                     var end = selectedQuiz.EndDate;
                     var now = DateTime.Now;
 
-                    if (start > now && end <= now)
+                    if (start > now || end <= now)
                     {
                         // After the alert, the quiz page is still pushed.
                         await DisplayAlert("Quiz", "You cannot currently take the quiz at this time", _.GetString("Cancel"));

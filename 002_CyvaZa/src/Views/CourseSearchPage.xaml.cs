@@ -85,8 +85,6 @@ namespace CyvaZa.Views
             // next OnAppearing tries again.
             if (_filterParameters == null) return;
 
-            // Setting SelectedItem in InitializeFilterPicker may raise the picked handlers, which
-            // read _filterParameters, so it has to be assigned before the pickers are filled.
             var curriculums = _filterParameters.Curriculum.Keys.ToList();
             InitializeFilterPicker(CurriculumPicker, curriculums);
 
@@ -95,6 +93,10 @@ namespace CyvaZa.Views
 
             var subjects = _filterParameters.Subjects.Keys.ToList();
             InitializeFilterPicker(SubjectPicker, subjects);
+
+            _curriculum = _filterParameters.Curriculum.Values.FirstOrDefault();
+            _grade = _filterParameters.Grades.Values.FirstOrDefault();
+            _subject = _filterParameters.Subjects.Values.FirstOrDefault();
         }
 
         private async void OnCurriculumPicked(object sender, object selectedItem)

@@ -32,8 +32,8 @@ namespace CyvaZa.Views
 			IsLoadingIndicator.IsRunning = true;
 			Uri webpageURL = new Uri(UrlConstant.COURSE_URL);
 			var coursesEntity = await _apiClient.GetAsync<CoursesEntity>(webpageURL);
-			// A null result shows the notice and stops the spinner; the course frame stays hidden.
-			if(coursesEntity == null)
+			// A null or empty result shows the notice and stops the spinner; the course frame stays hidden.
+			if(coursesEntity == null || coursesEntity.Courses.Count == 0)
             {
 				NoContentLabel.IsVisible = true;
 				IsLoadingIndicator.IsRunning = false;

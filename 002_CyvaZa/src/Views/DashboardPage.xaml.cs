@@ -324,7 +324,7 @@ namespace CyvaZa.Views
             }
             else if (_isExit)
             {
-                DependencyService.Get<dashboard.IAndroidMethods>().CloseApp();
+                DependencyService.Get<ICloseApplication>().CloseApplication();
                 return base.OnBackButtonPressed();
             }
 

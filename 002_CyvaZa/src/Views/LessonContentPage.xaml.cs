@@ -63,8 +63,8 @@ namespace CyvaZa.Views
 
             // Folders are added before files, so they are always listed first.
             var lessonsMenuItems = new ObservableCollection<ContentMenuItem>();
-            _files = lesson.Lesson.Files;
-            _folders = lesson.Lesson.HomeworkData;
+            _files = lesson.Lesson.Files ?? new List<FileEntity>();
+            _folders = lesson.Lesson.HomeworkData ?? new List<HomeworkData>();
 
             _folders.ForEach(folder =>
             {

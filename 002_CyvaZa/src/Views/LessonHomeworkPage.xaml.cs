@@ -142,6 +142,7 @@ namespace CyvaZa.Views
       var uploadUrl = new Uri(string.Format(UrlConstant.LESSON_URL, _course.Id, _lesson.Id));
 
       await _apiClient.PostAsync(uploadUrl, multipartFormContent);
+      _files = (await _apiClient.GetAsync<LessonEntity>(uploadUrl))?.Lesson.HomeworkData?.FirstOrDefault(h => h.Id == _homeworkData.Id)?.Files ?? _files;
       LoadLessonData();
     }
 

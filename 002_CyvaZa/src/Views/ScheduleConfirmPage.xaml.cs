@@ -242,13 +242,13 @@ namespace CyvaZa.Views
                 //Takes class Date and splits it on the space which will give date then the time, selects the
                 //first item from it and then parses it into date time.
                 var date = DateTime.Parse(_classTime.Split(" ")[0]);
-                var dateString = date.ToString("yyyy-MM-dd");
                 
                 //Takes the selected time slot and splits it on the dash, selects the start time
                 //and then parses it into date time.
-                date = DateTime.Parse(_selectedTime.Split("-")[0]);
+                date = date.Add(DateTime.Parse(_selectedTime.Split("-")[0]).TimeOfDay);
                 //The date is converted from current time to UTC as this is required by the API
                 date = date.ToUniversalTime();
+                var dateString = date.ToString("yyyy-MM-dd");
                 var timeString = date.ToString("HH:mm:ss");
                 
                 // Date and time are joined as "yyyy-MM-ddTHH:mm:ss".

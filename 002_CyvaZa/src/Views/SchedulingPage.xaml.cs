@@ -172,6 +172,10 @@ namespace CyvaZa.Views
                 ClassesGrid.Children.Remove(InformationLabel);
             }
 
+            var groupClassIndex = _groupClassChoice.IndexOf(GroupDropdown.SelectedItem as string);
+            // Index 1 means group classes. A missing or unmatched selection gives -1, which counts
+            // as individual.
+            VM.GroupSelected = groupClassIndex == 1;
             try
             {
                 await VM.RequestSchedule(_assessmentTypeId, _subjectId, newSelectedTime, _selectedTime);
@@ -191,11 +195,6 @@ namespace CyvaZa.Views
                 return;
             }
 
-
-            var groupClassIndex = _groupClassChoice.IndexOf(GroupDropdown.SelectedItem as string);
-            // Index 1 means group classes. A missing or unmatched selection gives -1, which counts
-            // as individual. This line is reached only when the request succeeds.
-            VM.GroupSelected = groupClassIndex == 1;
         }
 
         public void AssessmentSelected(int id)
@@ -225,7 +224,8 @@ namespace CyvaZa.Views
                 Crashes.TrackError(ex);
             }
 
-            SubjectDropdown.ItemsSource = VM.SubjectList;
+            SubjectDropdown.ItemsSource = VM.SubjectList.ToList();
+            SubjectDropdown.IsVisible = GroupDropdown.IsVisible = true;
         }
 
         void ResetFilters_Clicked(object sender, System.EventArgs e)

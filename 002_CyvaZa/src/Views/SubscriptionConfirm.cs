@@ -55,7 +55,7 @@ namespace CyvaZa.Views
 
             var subPlanUri = new Uri(string.Format(UrlConstant.SUBPLANS));
 
-            var response = await _apiClient.PostAsync(subPlanUri, marshalled);
+            var response = await _apiClient.PostAsync(subPlanUri, new StringContent(marshalled, System.Text.Encoding.UTF8, "application/json"));
 
             // A failed response returns silently, with no alert and no navigation, so the user
             // stays on this page.
@@ -69,18 +69,18 @@ namespace CyvaZa.Views
             if(!string.IsNullOrEmpty(_orderResponse.redirect_url))
             {
                 _uriString = _orderResponse.redirect_url;
-                // The success alert below appears once the browser call returns, not after the
-                // server confirms payment.
                 await Browser.OpenAsync(new Uri(_uriString), BrowserLaunchMode.SystemPreferred);
-                await DisplayAlert("Payment Successful", "Your payment has been recieved.", "OK");
             }
 
-            // With no course, a redirect order shows the success alert twice: once above and again
-            // here.
-            if(_courseId == null)
+            if(_orderResponse.status != "paid")
+            {
+                await DisplayAlert("Note", "Payments may take a few moments to update your plan", "OK");
+                await Navigation.PopModalAsync();
+            }
+            else if(_courseId == null)
             {
                 await DisplayAlert("Payment Successful", "Your payment has been recieved.", "OK");
-                await Navigation.PopToRootAsync();
+                await Navigation.PopModalAsync();
             }
             else
             {

@@ -25,10 +25,10 @@ namespace CyvaZa.net
 
 
         // PDF Viewer
-        public static string PDF_VIEWER = "https://static.studyportal.example/static/portal_base/libraries/pdfjs/web/viewer.html?file={0}";
+        public static string PDF_VIEWER = STATIC_HOST + "portal_base/libraries/pdfjs/web/viewer.html?file={0}";
         
         // Office Viewer
-        public static string OFFICE_VIEWER = "https://view.officeapps.live.com/op/embed.aspx?wdDownloadButton=0&wdPrint=0&src={0}";
+        public static string OFFICE_VIEWER = (System.Environment.GetEnvironmentVariable("CYVAZA_OFFICE_HOST") ?? "https://view.officeapps.live.com") + "/op/embed.aspx?wdDownloadButton=0&wdPrint=0&src={0}";
         
         // About 
         public static string ABOUT_URL = HOST + "/about";

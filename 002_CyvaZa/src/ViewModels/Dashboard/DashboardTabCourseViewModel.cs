@@ -14,12 +14,11 @@ namespace CyvaZa.ViewModels.Dashboard
         public ICommand OpenCommand { get; }
 
         /// <summary>
-        /// Any string that Uri.TryCreate accepts, including relative paths, is used as the image
-        /// source. A null path, or any path TryCreate rejects, falls back to the embedded default
-        /// image.
+        /// Any absolute URL is used as the image source. A null path, or any path TryCreate rejects,
+        /// falls back to the embedded default image.
         /// </summary>
         public ImageSource Image =>
-            Uri.TryCreate(ImagePath, UriKind.RelativeOrAbsolute, out var uriResult) == true
+            Uri.TryCreate(ImagePath, UriKind.Absolute, out var uriResult) == true
                 ? uriResult
                 : ImageSource.FromResource("defaultClass.png");
 

@@ -82,7 +82,7 @@ namespace CyvaZa.Views.Payment
                 // Converts from the smallest currency unit to whole units before formatting; "C"
                 // uses the current culture's currency symbol, while Currency below is fixed to
                 // "USD".
-                var prodPrice = (item.amount / 100).ToString("C");
+                var prodPrice = (item.amount / 100.0).ToString("C");
                 var featureList = item.features
                     .Select(feature => "• " + feature)
                     .Select(formattedFeature => formattedFeature.Trim())
