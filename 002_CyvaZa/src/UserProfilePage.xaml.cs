@@ -127,9 +127,9 @@ namespace CyvaZa
 
         private async Task SaveUserDataAsync()
         {
-            // Empty input sends nothing and shows no message.
             if (!IsValidData())
             {
+                await DisplayAlert("Info Update Failed", "Please fill in every field and choose a gender.", "OK");
                 return;
             }
 

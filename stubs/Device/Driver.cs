@@ -38,8 +38,9 @@ namespace CyvaZa.Device
             {
                 System.Environment.SetEnvironmentVariable("HOME", System.IO.Path.GetFullPath(dataFolder));
                 System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-                System.IO.Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create));
             }
+            foreach (var folder in new[] { System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolder.MyDocuments })
+                System.Environment.GetFolderPath(folder, System.Environment.SpecialFolderOption.Create);
             if (instance == null)
             {
                 DiagnosticListener.AllListeners.Subscribe(new HttpObserver());

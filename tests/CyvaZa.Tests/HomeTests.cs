@@ -145,7 +145,7 @@ namespace CyvaZa.Tests
         [InlineData("FirstNameEditor", " ")]
         [InlineData("LastNameEditor", "")]
         [InlineData("GenderEditor", null)]
-        public void H6_EditProfile_EmptyFieldOrNoGender_SendsNothing(string field, string text)
+        public void H6_EditProfile_EmptyFieldOrNoGender_AlertsAndSendsNothing(string field, string text)
         {
             var user = backend.NewUser();
             var phone = backend.LoggedIn(user);
@@ -158,7 +158,8 @@ namespace CyvaZa.Tests
                 phone.Type(field, text);
             }
             phone.Tap("EditButton");
-            Assert.Empty(phone.Dialogs);
+            Assert.Contains("ALERT Info Update Failed", phone.Screen());
+            phone.Answer("OK");
             Assert.Contains("FirstNameLabel: " + user.FirstName, phone.Screen());
             Assert.Null(user.Sex);
         }

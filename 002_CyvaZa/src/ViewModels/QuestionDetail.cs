@@ -1072,10 +1072,10 @@ namespace CyvaZa.ViewModels
                 int.TryParse(rlData.question_set.number_of_questions, out var number);
                 tempPrompt = "";
                 // The passage prompt is the same for every question, yet it is rebuilt on each
-                // pass. tempPrompt keeps growing, because it is cleared only once, before the
-                // loop.
+                // pass, so tempPrompt is cleared at the start of each pass.
                 for (var i = 0; i < number; i++)
                 {
+                    tempPrompt = "";
                     promptNum = QuestionData.QScontentItemName[0].stimulus[0].passage[0].para.Length;
                     for (var j = 0; j < promptNum; j++)
                         if (QuestionData.QScontentItemName[0].stimulus[0].passage[0].para[j].mediaExhibit == null)

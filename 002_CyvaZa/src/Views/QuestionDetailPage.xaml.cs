@@ -80,6 +80,8 @@ namespace CyvaZa.Views
         public async void Payment_For_GradeClicked(object sender, EventArgs e)
         {
             await _viewModel.Payment_For_Grade_Clicked(_questionIdSelected);
+            if (!_viewModel.FeedbackVis)
+                await LoadPage();
         }
 
         #region ↓↓Score list item template ---------------------------------------------------------------------

@@ -1,0 +1,311 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using CyvaZa.Device;
+using Server;
+using Xunit;
+
+namespace CyvaZa.Tests
+{
+    [Collection("device")]
+    public class PracticeTests
+    {
+        readonly Backend backend;
+
+        public PracticeTests(Backend backend) => this.backend = backend;
+
+        T WithStore<T>(Func<Store, T> action)
+        {
+            backend.Store.Gate.Wait();
+            try { return action(backend.Store); }
+            finally { backend.Store.Gate.Release(); }
+        }
+
+        /// <summary>Content tab → Study → IELTS: the test dashboard.</summary>
+        Driver Dashboard(User user)
+        {
+            var phone = backend.LoggedIn(user);
+            phone.Tap("Tab Content");
+            phone.Tap("Tab Study");
+            phone.Tap("ieltsButton");
+            Assert.True(phone.WaitFor("FocusText: "), phone.Screen());
+            return phone;
+        }
+
+        StudyRecord Record(User user, string category) => WithStore(s => s.StudyRecords.Last(r => r.UserId == user.Id && r.Category == category));
+
+        StudyRecord AddRecord(User user, string category, string setId, Action<Store, StudyRecord> fill) => WithStore(s =>
+        {
+            var record = new StudyRecord { Id = s.StudyRecords.Max(r => r.Id) + 1, UserId = user.Id, Test = "ielts", QuestionSetId = setId, Category = category, CreatedAt = DateTime.UtcNow };
+            fill(s, record);
+            s.StudyRecords.Add(record);
+            return record;
+        });
+
+        StudyRecord GradedEssay(User user) => WithStore(s =>
+        {
+            var key = "essay-" + user.Id;
+            s.StudyUploads[key] = new StudyUpload { UserId = user.Id, Uuid = "W301-Q1", QuestionSetId = "301", ContentType = "text/plain", Data = Encoding.UTF8.GetBytes("Online study saves time.") };
+            var record = new StudyRecord { Id = s.StudyRecords.Max(r => r.Id) + 1, UserId = user.Id, Test = "ielts", QuestionSetId = "301", Category = "writing", CreatedAt = DateTime.UtcNow, Uploads = { key } };
+            s.StudyRecords.Add(record);
+            return s.GradeSubmission(record.Id, "6.5", new Dictionary<string, string> { ["Task Achievement"] = "0.7" }, "Give one example per view.", 1);
+        });
+
+        Driver GradeDetail(User user)
+        {
+            var phone = Dashboard(user);
+            phone.Tap("[Results]");
+            phone.Tap("WritingButton");
+            Assert.True(phone.WaitFor("Label: GRADED"), phone.Screen());
+            phone.Tap("GRADED");
+            Assert.True(phone.WaitFor("Online study saves time."), phone.Screen());
+            return phone;
+        }
+
+        [Fact]
+        public void P1_TestDashboard_ShowsGoalsGradedCountAndFocus()
+        {
+            var user = backend.NewUser();
+            WithStore(s => { s.StudyGoals.Add(new StudyGoal { Id = 900 + user.Id, UserId = user.Id, Test = "ielts", Score = 6, Section = "reading", Expires = DateTime.UtcNow.AddMonths(1) }); return 0; });
+            var phone = Dashboard(user);
+            var screen = phone.Screen();
+            Assert.Contains("GoalLabel: Score 6 points overall on Reading", screen);
+            Assert.Contains("Goals: 0 new questions graded", screen);
+            Assert.Contains("FocusText: You have no graded reading practice yet.", screen);
+        }
+
+        [Fact]
+        public void P2_AddGoal_RejectsAnOutOfRangeScoreThenSaves()
+        {
+            var user = backend.NewUser();
+            var phone = Dashboard(user);
+            phone.Tap("[Create goal]");
+            phone.Type("ScoreEntry", "12");
+            phone.Tap("FontAwesomeLabelRegular");
+            Assert.Contains("ALERT Alert: Entry invalid.", phone.Screen());
+            phone.Answer("OK");
+            phone.Type("ScoreEntry", "7");
+            phone.Tap("ReadingButton");
+            phone.Tap("FontAwesomeLabelRegular");
+            Assert.True(phone.WaitFor("GoalLabel: Score 7 points overall on Reading"), phone.Screen());
+            var goal = WithStore(s => s.StudyGoals.Single(g => g.UserId == user.Id));
+            Assert.Equal((7, "reading"), (goal.Score, goal.Section));
+        }
+
+        [Fact]
+        public void P3_DeleteGoal_AfterConfirmItIsGone()
+        {
+            var user = backend.NewUser();
+            WithStore(s => { s.StudyGoals.Add(new StudyGoal { Id = 900 + user.Id, UserId = user.Id, Test = "ielts", Score = 5, Section = "writing", Expires = DateTime.UtcNow.AddMonths(1) }); return 0; });
+            var phone = Dashboard(user);
+            phone.Tap("GoalDeleteButton");
+            phone.Answer("OK");
+            Assert.True(phone.WaitFor("NoGoalsLabel: Create goal"), phone.Screen());
+            Assert.DoesNotContain("GoalLabel", phone.Screen());
+            Assert.False(WithStore(s => s.StudyGoals.Any(g => g.UserId == user.Id)));
+        }
+
+        [Fact]
+        public void P4_RefreshGradedCount_ShowsANewGrade()
+        {
+            var user = backend.NewUser();
+            var phone = Dashboard(user);
+            Assert.Contains("Goals: 0 new questions graded", phone.Screen());
+            GradedEssay(user);
+            phone.Tap("RefreshGradesButton");
+            Assert.True(phone.WaitFor("Goals: 1 new questions graded"), phone.Screen());
+        }
+
+        [Fact]
+        public void P5_Reading_SubmitsScoresAndAnswersThenNextSet()
+        {
+            var user = backend.NewUser();
+            var phone = Dashboard(user);
+            phone.Tap("[Reading]");
+            Assert.True(phone.WaitFor("Honeybees live in colonies"), phone.Screen());
+            phone.Tap("[Activity]");
+            phone.Type("EntryQuestion", "one");
+            phone.Tap("CheckAnswerButton");
+            Assert.Contains("The passage says each colony has a single queen", phone.Screen());
+            phone.Tap("NextAnswerButton");
+            phone.Tap("How old the queen is");
+            phone.Tap("CheckAnswerButton");
+            phone.Tap("NextAnswerButton");
+            phone.Tap("[B] After the sentence about the colony.");
+            phone.Tap("CheckAnswerButton");
+            phone.Tap("NextAnswerButton");
+            Assert.True(phone.WaitFor("Upload Complete!"), phone.Screen());
+            var record = Record(user, "reading");
+            Assert.Equal((2, 3), (record.Scores.Sum(s => s.Score), record.Scores.Sum(s => s.Possible)));
+            Assert.Equal(new[] { "one" }, record.Answers["R101-Q1"]);
+            Assert.Equal(new[] { "How old the queen is" }, record.Answers["R101-Q2"]);
+
+            phone.Tap("Next Question");
+            Assert.True(phone.WaitFor("The first public libraries"), phone.Screen());
+            phone.Tap("[Activity]");
+            phone.Tap("Computers");
+            phone.Tap("Classes");
+            phone.Tap("CheckAnswerButton");
+            phone.Tap("NextAnswerButton");
+            phone.Type("EntryQuestion", "1850s");
+            phone.Tap("CheckAnswerButton");
+            phone.Tap("NextAnswerButton");
+            Assert.True(phone.WaitFor("Upload Complete!"), phone.Screen());
+            record = Record(user, "reading");
+            Assert.Equal("102", record.QuestionSetId);
+            Assert.Equal(new[] { "R102-Q1", "R102-Q2" }, record.Scores.Select(s => s.Uuid));
+            Assert.Equal((3, 3), (record.Scores.Sum(s => s.Score), record.Scores.Sum(s => s.Possible)));
+            Assert.Equal(new[] { "1850s" }, record.Answers["R102-Q2"]);
+        }
+
+        [Fact]
+        public void P6_Listening_PlaysTheAudioAndSubmits()
+        {
+            var user = backend.NewUser();
+            var phone = Dashboard(user);
+            phone.Tap("[Listening]");
+            Assert.True(phone.WaitFor("Listen to a student asking"), phone.Screen());
+            phone.Tap("FontAwesomeLabelSolid");
+            Assert.Equal(2, phone.Screen().Split('\n').Count(l => l.Contains("FontAwesomeLabelSolid")));
+            phone.Tap("[Activity]");
+            phone.Tap("At noon");
+            phone.Tap("Check Answer");
+            phone.Tap("Next Question");
+            phone.Type("EntryQuestion", "card");
+            phone.Tap("Check Answer");
+            phone.Tap("Submit");
+            Assert.True(phone.WaitFor("Upload Complete!"), phone.Screen());
+            var record = Record(user, "listening");
+            Assert.Equal((1, 2), (record.Scores.Sum(s => s.Score), record.Scores.Sum(s => s.Possible)));
+            Assert.Equal(new[] { "card" }, record.Answers["L201-Q2"]);
+        }
+
+        [Fact]
+        public void P7_Writing_CountsWordsAndUploadsTheEssay()
+        {
+            var user = backend.NewUser();
+            var phone = Dashboard(user);
+            phone.Tap("[Writing]");
+            Assert.True(phone.WaitFor("study at home online"), phone.Screen());
+            phone.Tap("[Activity]");
+            phone.Tap("[Submit]");
+            Assert.Contains("ALERT Alert: Entry Empty", phone.Screen());
+            phone.Answer("OK");
+            phone.Type("RoundedTextEditor", "Schools give students daily contact");
+            Assert.Contains("Word Count: 5", phone.Screen());
+            phone.Tap("[Submit]");
+            phone.Answer("Yes");
+            Assert.True(phone.WaitFor("Upload Complete!"), phone.Screen());
+            var record = Record(user, "writing");
+            Assert.Equal("Schools give students daily contact", WithStore(s => Encoding.UTF8.GetString(s.StudyUploads[record.Uploads.Single()].Data)));
+            phone.Tap("Next Question");
+            Assert.True(phone.WaitFor("building more roads"), phone.Screen());
+        }
+
+        [Fact]
+        public void P8_Speaking_RecordsAndUploadsTheAnswer()
+        {
+            var user = backend.NewUser();
+            var phone = Dashboard(user);
+            phone.Tap("[Speaking]");
+            Assert.True(phone.WaitFor("Listen to the question"), phone.Screen());
+            phone.Tap("[Activity]");
+            phone.Tap("[Ready]");
+            Assert.True(phone.WaitFor("Get ready to Record your response!"), phone.Screen());
+            phone.Tap("FontAwesomeLabelSolid");
+            Assert.True(phone.WaitFor("Upload Complete!", 30000), phone.Screen());
+            var record = Record(user, "speaking");
+            Assert.True(WithStore(s => s.StudyUploads[record.Uploads.Single()].Data.Length) > 44);
+        }
+
+        [Fact]
+        public void P9_GradeHistory_ListsScoresAndHoldsBackUngradedRows()
+        {
+            var user = backend.NewUser();
+            AddRecord(user, "reading", "101", (s, r) => { r.Scores.Add(new ItemScore { Uuid = "R101-Q1", Score = 2, Possible = 3 }); r.GradedAt = r.CreatedAt; });
+            AddRecord(user, "writing", "301", (s, r) => r.Uploads.Add("pending-" + user.Id));
+            var phone = Dashboard(user);
+            phone.Tap("[Results]");
+            phone.Tap("ReadingButton");
+            Assert.True(phone.WaitFor("Label: 2/3"), phone.Screen());
+            phone.Tap("WritingButton");
+            Assert.True(phone.WaitFor("Label: Processing"), phone.Screen());
+            phone.Tap("Processing");
+            Assert.Contains("ALERT Please Wait: These results will be available soon", phone.Screen());
+        }
+
+        [Fact]
+        public void P10_WritingGradeDetail_ShowsQuestionAnswerAndTeacher()
+        {
+            var user = backend.NewUser();
+            GradedEssay(user);
+            var screen = GradeDetail(user).Screen();
+            Assert.Contains("Some people think that students should study at home online", screen);
+            Assert.Contains("Ms Grace Hall", screen);
+            Assert.Contains("Purchase credits to unlock teacher feedback.", screen);
+        }
+
+        [Fact]
+        public void P11_Unlock_StaysLockedUntilPaid()
+        {
+            var user = backend.NewUser();
+            var grade = GradedEssay(user);
+            var phone = GradeDetail(user);
+            phone.Tap("[Unlock]");
+            Assert.Contains("[Unlock]", phone.Screen());
+            Assert.DoesNotContain("Give one example per view.", phone.Screen());
+            WithStore(s => { s.MarkGradePaid(grade.Id); return 0; });
+            phone.Tap("[Unlock]");
+            Assert.True(phone.WaitFor("Give one example per view."), phone.Screen());
+            Assert.Contains("Task achievement", phone.Screen());
+            Assert.DoesNotContain("[Unlock]", phone.Screen());
+        }
+
+        [Fact]
+        public void P12_TeacherProfile_OpensFromTheGrade()
+        {
+            var user = backend.NewUser();
+            GradedEssay(user);
+            var phone = GradeDetail(user);
+            phone.Tap("Ms Grace Hall");
+            Assert.True(phone.WaitFor("TeacherDegree: MA Applied Linguistics"), phone.Screen());
+            Assert.Contains("TeacherUni: University of Leeds", phone.Screen());
+        }
+
+        [Fact]
+        public void P13_ReadingReview_ShowsQuestionsAndChoices()
+        {
+            var user = backend.NewUser();
+            AddRecord(user, "reading", "101", (s, r) => { r.Scores.Add(new ItemScore { Uuid = "R101-Q2", Score = 0, Possible = 1 }); r.Answers["R101-Q2"] = new List<string> { "How old the queen is" }; r.GradedAt = r.CreatedAt; });
+            var phone = Dashboard(user);
+            phone.Tap("[Results]");
+            phone.Tap("ReadingButton");
+            phone.Tap("GRADED");
+            Assert.True(phone.WaitFor("Honeybees live in colonies"), phone.Screen());
+            Assert.Single(phone.Screen().Split('\n'), l => l.Contains("Honeybees live in colonies"));
+            phone.Tap("[Activity]");
+            Assert.True(phone.WaitFor("What does the waggle dance tell other workers?"), phone.Screen());
+            Assert.Contains("Where to find flowers", phone.Screen());
+        }
+
+        [Fact]
+        public void P14_QuestionImage_OpensFullScreenAndBackKeepsTheQuestion()
+        {
+            var user = backend.NewUser();
+            var phone = Dashboard(user);
+            phone.Tap("[Reading]");
+            Assert.True(phone.WaitFor("Honeybees live in colonies"), phone.Screen());
+            phone.Tap("[Activity]");
+            phone.Type("EntryQuestion", "one");
+            phone.Tap("CheckAnswerButton");
+            phone.Tap("NextAnswerButton");
+            phone.Tap("Uri: http://");
+            Assert.True(phone.WaitFor("LessonImage: Uri: "), phone.Screen());
+            Assert.Contains("passage-101.png", phone.Screen());
+            phone.Back();
+            Assert.True(phone.WaitFor("Question 2:"), phone.Screen());
+            Assert.Contains("2/3", phone.Screen());
+        }
+    }
+}
