@@ -308,7 +308,7 @@ namespace Server
             course_description = c.CourseDescription, course_outline_semester_1 = c.Outline.ElementAtOrDefault(0), course_outline_semester_2 = c.Outline.ElementAtOrDefault(1),
             graded_components = c.GradedComponents, course_schedule = c.CourseSchedule, is_searchable = true,
             banner = Wire.File(request, c.Banner), logo = Wire.File(request, c.Logo), image = Wire.File(request, c.Banner),
-            BannerImg = Wire.File(request, c.Banner), LogoImg = Wire.File(request, c.Logo), SinglePlanId = c.SinglePlanId,
+            single_plan_id = c.SinglePlanId,
             teachers = c.TeacherIds.Select(id => store.Tutors.First(t => t.Id == id)).Select(t => new
             {
                 id = t.Id, first_name = t.FirstName, last_name = t.LastName, nickname = t.Nickname, degree = t.Degree, university = t.University,

@@ -36,7 +36,7 @@ namespace CyvaZa.ViewModels
             get => (courseDetail != null) ? courseDetail.Title.Capitalize() : "";
         }
 
-        public string Banner { get => (courseDetail != null) ? courseDetail.BannerImg.ToString() : ""; }
+        public string Banner { get => (courseDetail != null) ? courseDetail.Banner.ToString() : ""; }
 
         public string BannerTitle
         {
@@ -65,7 +65,7 @@ namespace CyvaZa.ViewModels
             }
         }
 
-        public string Logo { get => (courseDetail != null) ? courseDetail.LogoImg.ToString() : ""; }
+        public string Logo { get => (courseDetail != null) ? courseDetail.Logo.ToString() : ""; }
 
         public string SchoolDescription { get => (courseDetail != null) ? courseDetail.SchoolDescription : ""; }
 

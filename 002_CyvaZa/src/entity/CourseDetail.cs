@@ -93,7 +93,7 @@ namespace CyvaZa.entity
 
 
         /// <summary>
-        /// These four properties have no JsonProperty attribute and are matched by their own names,
+        /// These three properties have no JsonProperty attribute and are matched by their own names,
         /// so payloads without those keys leave them unset.
         /// </summary>
         public Uri LogoImg { get; set; }
@@ -102,6 +102,7 @@ namespace CyvaZa.entity
 
         public Uri PageImage { get; set; }
 
+        [JsonProperty("single_plan_id")]
         public int SinglePlanId { get; set; }
     }
 
