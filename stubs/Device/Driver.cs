@@ -44,10 +44,7 @@ namespace CyvaZa.Device
             if (instance == null)
             {
                 DiagnosticListener.AllListeners.Subscribe(new HttpObserver());
-                var driver = instance = new Driver();
-                MessagingCenter.Subscribe<Page, AlertArguments>(driver, Page.AlertSignalName, (p, a) => driver.dialogs.Add(a));
-                MessagingCenter.Subscribe<Page, ActionSheetArguments>(driver, Page.ActionSheetSignalName, (p, a) => driver.dialogs.Add(a));
-                MessagingCenter.Subscribe<Page, PromptArguments>(driver, Page.PromptSignalName, (p, a) => driver.dialogs.Add(a));
+                instance = new Driver();
             }
             instance.Restart();
             return instance;
@@ -59,6 +56,11 @@ namespace CyvaZa.Device
             OnUi(() =>
             {
                 Android.App.Activity.Current?.FinishAffinity();
+                // The app's process ends with its activities: nothing it subscribed to stays behind.
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+                MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, a) => dialogs.Add(a));
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (p, a) => dialogs.Add(a));
+                MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (p, a) => dialogs.Add(a));
                 CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = PhoneCulture;
             });
             dialogs.Clear();
