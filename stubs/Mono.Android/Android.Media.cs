@@ -90,8 +90,13 @@ namespace Android.Media
 
         void Complete()
         {
-            if (!clock.IsRunning || clock.ElapsedMilliseconds < Duration)
+            if (!clock.IsRunning)
                 return;
+            if (clock.ElapsedMilliseconds < Duration)
+            {
+                Schedule();
+                return;
+            }
             if (Looping)
             {
                 clock.Restart();
