@@ -144,6 +144,7 @@ namespace CyvaZa.Tests
             phone.Tap("Next Question");
             Assert.True(phone.WaitFor("The first public libraries"), phone.Screen());
             phone.Tap("[Activity]");
+            Assert.DoesNotContain("passage-101.png", phone.Screen());
             phone.Tap("Computers");
             phone.Tap("Classes");
             phone.Tap("CheckAnswerButton");
@@ -240,8 +241,13 @@ namespace CyvaZa.Tests
         {
             var user = backend.NewUser();
             GradedEssay(user);
-            var screen = GradeDetail(user).Screen();
-            Assert.Contains("Some people think that students should study at home online", screen);
+            var phone = GradeDetail(user);
+            phone.Tap("Ms Grace Hall");
+            Assert.True(phone.WaitFor("TeacherDegree: "), phone.Screen());
+            phone.Back();
+            Assert.True(phone.WaitFor("Ms Grace Hall"), phone.Screen());
+            var screen = phone.Screen();
+            Assert.Single(screen.Split("Some people think that students should study at home online").Skip(1));
             Assert.Contains("Ms Grace Hall", screen);
             Assert.Contains("Purchase credits to unlock teacher feedback.", screen);
         }
@@ -287,6 +293,7 @@ namespace CyvaZa.Tests
             phone.Tap("[Activity]");
             Assert.True(phone.WaitFor("What does the waggle dance tell other workers?"), phone.Screen());
             Assert.Contains("Where to find flowers", phone.Screen());
+            Assert.DoesNotContain("How many queens", phone.Screen());
         }
 
         [Fact]
@@ -297,15 +304,22 @@ namespace CyvaZa.Tests
             phone.Tap("[Reading]");
             Assert.True(phone.WaitFor("Honeybees live in colonies"), phone.Screen());
             phone.Tap("[Activity]");
-            phone.Type("EntryQuestion", "one");
-            phone.Tap("CheckAnswerButton");
-            phone.Tap("NextAnswerButton");
             phone.Tap("Uri: http://");
             Assert.True(phone.WaitFor("LessonImage: Uri: "), phone.Screen());
             Assert.Contains("passage-101.png", phone.Screen());
             phone.Back();
+            Assert.True(phone.WaitFor("Question 1:"), phone.Screen());
+            phone.Type("EntryQuestion", "one");
+            phone.Tap("CheckAnswerButton");
+            phone.Tap("NextAnswerButton");
+            phone.Tap("Where to find flowers");
+            phone.Tap("Uri: http://");
+            Assert.True(phone.WaitFor("LessonImage: Uri: "), phone.Screen());
+            phone.Back();
             Assert.True(phone.WaitFor("Question 2:"), phone.Screen());
-            Assert.Contains("2/3", phone.Screen());
+            phone.Tap("CheckAnswerButton");
+            phone.Tap("NextAnswerButton");
+            Assert.True(phone.WaitFor("Question 3:"), phone.Screen());
         }
     }
 }

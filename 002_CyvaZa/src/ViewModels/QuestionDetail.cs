@@ -238,6 +238,7 @@ namespace CyvaZa.ViewModels
 
         public void SetupWritingQuestion()
         {
+            tempActivity = new FormattedString();
             // passageB is optional. When it is missing, the paragraphs sit directly under
             // stimulusB.
             if (QuestionData.QScontentItemName[0].QSMember[0].essayQuestion[0].essayTopic[0].stimulusB[0].passageB !=
@@ -1331,11 +1332,12 @@ namespace CyvaZa.ViewModels
 
         /// <summary>
         /// SetupRLUi is called once for every stem paragraph while acsSet exists, so a stem with
-        /// several paragraphs builds several cards for the same question. tempActivity is reset
-        /// after each card.
+        /// several paragraphs builds several cards for the same question. tempActivity starts
+        /// empty for each question and is reset after each card.
         /// </summary>
         public void SetupRLQuestions(int q, int questionNum, int qNum)
         {
+            tempActivity = string.Empty;
             for (var j = 0; j < qNum; j++)
             {
                 tempActivity = TextBuilder.XTB_TextOrElement(QuestionData.QScontentItemName[0].QSMember[q]

@@ -316,6 +316,7 @@ namespace CyvaZa.ViewModels
             try
             {
                 var tempActivity = new FormattedString();
+                ImageStack.Children.Clear();
                 // Only the first content item, stimulus and passage are read; paragraphs with a
                 // media object show the image, and all other paragraphs are added to the passage
                 // text in order.

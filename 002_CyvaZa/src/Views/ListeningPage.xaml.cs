@@ -82,7 +82,8 @@ namespace CyvaZa.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            await _viewModel.TimedDownload(_testType);
+            if (_viewModel.data == null)
+                await _viewModel.TimedDownload(_testType);
         }
 
         protected override void OnDisappearing()

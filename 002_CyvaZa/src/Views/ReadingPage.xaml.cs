@@ -44,8 +44,6 @@ namespace CyvaZa.Views
             ImageStack.BindingContextChanged += (s, e) => {
                 _viewModel.ImageStack.Children.Add(_viewModel.ImageStack);
             };
-
-            EntryQuestion.TextChanged += OnAnswerTextEntryChanged;
         }
 
         void OnAnswerTextEntryChanged(object sender, EventArgs e)
@@ -88,9 +86,11 @@ namespace CyvaZa.Views
         {
             base.OnAppearing();
 
-            // This runs on every appearance, so returning to the page downloads again; as async
-            // void, a failure surfaces on the UI thread, not to the caller.
-            await _viewModel.TimedDownload(_testType);
+            EntryQuestion.TextChanged += OnAnswerTextEntryChanged;
+            // Only the first appearance downloads, so returning from the full-screen image keeps
+            // the question; as async void, a failure surfaces on the UI thread, not to the caller.
+            if (_viewModel.data == null)
+                await _viewModel.TimedDownload(_testType);
         }
 
         protected override void OnDisappearing()
