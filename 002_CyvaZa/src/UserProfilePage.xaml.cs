@@ -58,6 +58,14 @@ namespace CyvaZa
 
             InitializeComponent();
             HideToolbar();
+
+            // add tap gesture recognizer for picture changes
+            var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += async (_, __) =>
+            {
+                await GetPictureFromCameraAsync();
+            };
+            ProfilePicture.GestureRecognizers.Add(tapGestureRecognizer);
         }
 
         private void InitializeControls()
@@ -70,14 +78,6 @@ namespace CyvaZa
             GenderEditor.ItemsSource = genderData;
 
             UpdateUserInfoData();
-
-            // add tap gesture recognizer for picture changes
-            var tapGestureRecognizer = new TapGestureRecognizer();
-            tapGestureRecognizer.Tapped += async (_, __) =>
-            {
-                await GetPictureFromCameraAsync();
-            };
-            ProfilePicture.GestureRecognizers.Add(tapGestureRecognizer);
         }
 
         private void UpdateUserInfoData()

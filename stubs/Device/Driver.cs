@@ -92,6 +92,7 @@ namespace CyvaZa.Device
                 case "file": Plugin.FilePicker.FilePickerImplementation.NextPath = rest; break;
                 case "photo": Plugin.Media.MediaImplementation.NextPhoto = rest; break;
                 case "push": Push(rest); break;
+                case "swipe": var back = rest.EndsWith(" back"); Swipe(back ? rest[..^5] : rest, back); break;
                 case "screen": break;
                 default: throw new ArgumentException("unknown command " + parts[0]);
             }
@@ -155,6 +156,23 @@ namespace CyvaZa.Device
             else
                 com.baidu.android.pushservice.PushManager.notify("CyvaZa", text);
         });
+
+        /// <summary>A swipe across a carousel: its next item, or with back the one before.</summary>
+        public void Swipe(string target, bool back = false)
+        {
+            var line = Find(target);
+            OnUi(() =>
+            {
+                var element = line.Element;
+                while (element != null && !(element is global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl))
+                    element = element.Parent;
+                if (!(element is global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl carousel))
+                    throw new InvalidOperationException("cannot swipe " + line.Text);
+                var last = (carousel.ItemsSource?.Cast<object>().Count() ?? 0) - 1;
+                if (carousel.IsSwipeEnabled)
+                    carousel.Position = Math.Max(0, Math.Min(last, carousel.Position + (back ? -1 : 1)));
+            });
+        }
 
         public void Back() => OnUi(() => ((Android.App.Activity)CurrentActivity).OnBackPressed());
 
@@ -416,6 +434,7 @@ namespace CyvaZa.Device
                 case ActivityIndicator a: return a.IsRunning ? head + ": running" : null;
                 case ProgressBar pb: return head + ": " + pb.Progress.ToString("0.##");
                 case WebView w: return head + ": " + (w.Source is UrlWebViewSource u ? u.Url : "html");
+                case global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl c: return head + ": item " + (c.Position + 1) + " of " + (c.ItemsSource?.Cast<object>().Count() ?? 0);
             }
             if (element is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
                 return head + ": (tappable)";

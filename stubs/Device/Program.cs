@@ -9,7 +9,7 @@ namespace CyvaZa.Device
         {
             var driver = Driver.Start(args.Length > 0 ? args[0] : null);
             Console.WriteLine(driver.Screen());
-            Console.WriteLine("commands: tap <n|name|text>, type <n|name> <text>, pick <n|name> <item>, back, answer <button>, file <path>, photo <path>, screen, quit");
+            Console.WriteLine("commands: tap <n|name|text>, type <n|name> <text>, pick <n|name> <item>, back, answer <button>, file <path>, photo <path>, push <text>, swipe <n|name> [back], screen, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {

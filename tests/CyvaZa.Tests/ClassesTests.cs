@@ -146,10 +146,16 @@ namespace CyvaZa.Tests
         [Fact]
         public void K5_BookIndividualClass_StoredAndListed()
         {
+            InStore(s => s.Book(2, 1, 1, 3, null, Day.AddHours(1).ToUniversalTime(), 120, ""));
             var (user, phone) = Scheduling();
             TapDay(phone, Day);
             Assert.True(phone.WaitFor("NameLabel: Ann Lee"), phone.Screen());
             phone.Tap("Ann Lee");
+            Choose(phone, "DurationPicker", "3 hours");
+            phone.Tap("StartTimePicker.HeaderTitleLabel");
+            Assert.DoesNotContain("TitleLabel: 12:00AM-03:00AM", phone.Screen());
+            phone.Back();
+            phone.Tap("03:00 am");
             Choose(phone, "DurationPicker", "1 hour");
             Choose(phone, "StartTimePicker", "03:00AM-04:00AM");
             phone.Type("AdditionalNotesEntry", "Part 2");

@@ -102,9 +102,7 @@ namespace CyvaZa.Tests
         [InlineData(true, "Contact your Manager")]
         public void C5_Purchase_OpensTheCoursePlan_EnterpriseContactsManager(bool enterprise, string button)
         {
-            var user = Student();
-            OnStore(s => user.Enterprise = enterprise);
-            var phone = Catalogue(user);
+            var phone = Catalogue(enterprise ? backend.Store.FindUser("cara@example.com") : Student());
             Open(phone, "Algebra I", button);
             phone.Tap(button);
             Assert.Equal(!enterprise, phone.WaitFor("One on One Course: Algebra I", enterprise ? 3000 : 15000));
@@ -175,7 +173,11 @@ namespace CyvaZa.Tests
                 phone.Tap("Unit 1 quiz");
                 Assert.Equal(!open, phone.WaitFor("ALERT Quiz: You cannot currently take the quiz at this time", 2000));
                 if (!open)
+                {
                     phone.Answer("Cancel");
+                    Assert.False(phone.WaitFor("QuizTitleLabel", 2000), phone.Screen());
+                    return;
+                }
                 Assert.True(phone.WaitFor("QuizTitleLabel: Unit 1 quiz"), phone.Screen());
                 Assert.Contains("This feature isn't available yet", phone.Screen());
             }

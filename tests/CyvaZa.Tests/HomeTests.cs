@@ -173,13 +173,18 @@ namespace CyvaZa.Tests
             var phone = backend.LoggedIn(user);
             phone.Tap("Tab Menu");
             phone.Tap("Profile");
+            phone.Tap("Tab Dashboard");
+            phone.Tap("Tab Menu");
             phone.Run("photo " + photo);
             phone.Tap("ProfilePicture");
             Assert.True(phone.WaitFor("ProfilePic/profile.jpg"), phone.Screen());
             Assert.Equal(File.ReadAllBytes(photo), backend.Store.ProfilePictures[user.Id]);
             phone.Back();
+            phone.Tap("Tab Dashboard");
+            phone.Tap("Tab Menu");
             var saved = phone.Screen().Split('\n').Single(l => l.Contains("ProfilePicture: File: ")).Split("File: ")[1].Trim();
             Assert.EndsWith("ProfilePic/profile.jpg", saved);
+            Assert.True(File.Exists(saved));
             phone.Tap("Settings");
             phone.Tap("Sign out");
             Assert.True(phone.WaitFor("== LoginPage"), phone.Screen());

@@ -58,6 +58,11 @@ namespace CyvaZa.Tests
             Assert.True(phone.WaitFor("Label: Starter"), phone.Screen());
             Assert.Contains("49.50]", phone.Screen());
             Assert.DoesNotContain("One on One Course", phone.Screen());
+            phone.Run("swipe SubPListView");
+            Assert.Contains("Label: Plus", phone.Screen());
+            Assert.Contains("89.00]", phone.Screen());
+            phone.Run("swipe SubPListView back");
+            Assert.Contains("Label: Starter", phone.Screen());
         }
 
         [Fact]
@@ -149,14 +154,13 @@ namespace CyvaZa.Tests
         [Fact]
         public void B7_ActivePlans_ShowsNextPaymentAndRenewsThroughAlipay()
         {
-            var user = backend.NewUser();
-            MarkPaid(Locked(() => backend.Store.NewOrder(user.Id, "plan", 2, 1, null, "alipay", null)));
+            var user = backend.Store.FindUser("amy@example.com");
             var phone = backend.LoggedIn(user);
             phone.Tap("Tab Menu");
             phone.Tap("Active Plan");
-            Assert.True(phone.WaitFor("Label: Plus"), phone.Screen());
-            Assert.Contains(DateTime.UtcNow.AddMonths(1).ToString("MM/dd/yyyy"), phone.Screen());
-            phone.Tap("89.00");
+            Assert.True(phone.WaitFor("Label: Starter"), phone.Screen());
+            Assert.Contains("01/01/2027", phone.Screen());
+            phone.Tap("49.50");
             phone.Answer("Alipay");
             Assert.True(phone.WaitFor("Browser opens"), phone.Screen());
             var order = LastOrder(user);

@@ -108,8 +108,8 @@ namespace CyvaZa.Views
 
                     if (start > now || end <= now)
                     {
-                        // After the alert, the quiz page is still pushed.
                         await DisplayAlert("Quiz", "You cannot currently take the quiz at this time", _.GetString("Cancel"));
+                        return;
                     }
 
                     await Navigation.PushAsync(new CourseQuizPage(selectedQuiz));

@@ -137,7 +137,8 @@ namespace CyvaZa.Views
 
         /// <summary>
         /// Builds one slot every 30 minutes from the class start, each slot lasting the chosen
-        /// duration. The loop stops after adding the first slot whose end reaches the window end.
+        /// duration. The loop stops after adding the first slot whose end reaches the window end,
+        /// and a slot that would end after the window is not listed.
         /// For example, with a 09:00–11:00 window and 60 minutes, this gives 09:00-10:00,
         /// 09:30-10:30 and 10:00-11:00.
         /// </summary>
@@ -169,6 +170,8 @@ namespace CyvaZa.Views
                 }
 
                 classStartTime = workingStart.AddMinutes(duration);
+                if (classStartTime > classEndTime)
+                    break;
 
                 // The "hh:mmtt-hh:mmtt" text is parsed again on submit, so the dash separator and
                 // this format must stay in step with that code.
