@@ -21,11 +21,22 @@ namespace CyvaZa.Tests
             phone.Tap("SignInButton");
         }
 
+        string CodeSentTo(string to) => Regex.Match(backend.Store.Outbox.Last(m => m.To == to).Text, @"\d{6}").Value;
+
+        static void EnterCode(Driver phone, string code)
+        {
+            foreach (var (entry, digit) in new[] { "First", "Second", "Third", "Fourth", "Fifth", "Sixth" }.Zip(code))
+                phone.Type(entry + "PinCodeEntry", digit.ToString());
+        }
+
+        static ScreenOrientation Orientation() => ((Android.App.Activity)Driver.CurrentActivity).RequestedOrientation;
+
         [Fact]
         public void A1_Start_WithoutUser_ShowsLoginOverTheTabShell()
         {
             var phone = backend.NewPhone();
             Assert.True(phone.Screen().Contains("== LoginPage"), phone.Screen());
+            Assert.IsType<CyvaZa.Droid.MainActivity>(Driver.CurrentActivity);
             Assert.IsType<CyvaZa.Views.TabbedHomePage>(App.NavigationPage.CurrentPage);
         }
 
@@ -38,7 +49,7 @@ namespace CyvaZa.Tests
             Assert.Contains("ALERT Error: Email cannot be blank", phone.Screen());
             phone.Answer("OK");
             LogIn(phone, user.Email, "wrong");
-            Assert.Contains("The email or password is incorrect.", phone.Screen());
+            Assert.True(phone.WaitFor("The email or password is incorrect."), phone.Screen());
             phone.Answer("OK");
             phone.Type("Password", user.Password);
             phone.Tap("SignInButton");
@@ -52,6 +63,7 @@ namespace CyvaZa.Tests
             user.Verified = false;
             var phone = backend.NewPhone();
             LogIn(phone, user.Email, user.Password);
+            Assert.True(phone.WaitFor("[Verify]"), phone.Screen());
             phone.Answer("Verify");
             Assert.Contains("== VerificationPage", phone.Screen());
         }
@@ -94,18 +106,12 @@ namespace CyvaZa.Tests
             phone.Tap("SmsLabel");
             phone.Tap("Request Code");
             Assert.True(phone.WaitFor("FirstPinCodeEntry"), phone.Screen());
-            string Code() => Regex.Match(backend.Store.Outbox.Last(m => m.To == "+15550777").Text, @"\d{6}").Value;
-            void Enter(string code)
-            {
-                foreach (var (entry, digit) in new[] { "First", "Second", "Third", "Fourth", "Fifth", "Sixth" }.Zip(code))
-                    phone.Type(entry + "PinCodeEntry", digit.ToString());
-            }
-            Enter(new string(Code().Select(c => c == '9' ? '0' : (char)(c + 1)).ToArray()));
+            EnterCode(phone, new string(CodeSentTo("+15550777").Select(c => c == '9' ? '0' : (char)(c + 1)).ToArray()));
             Assert.True(phone.WaitFor("ALERT Error"), phone.Screen());
             phone.Answer("OK");
             Assert.Contains("== VerificationPage", phone.Screen());
             phone.Tap("Request Code");
-            Enter(Code());
+            EnterCode(phone, CodeSentTo("+15550777"));
             Assert.True(phone.WaitFor("NameLabel: Zoe Wu"), phone.Screen());
         }
 
@@ -115,7 +121,7 @@ namespace CyvaZa.Tests
             var phone = backend.NewPhone();
             phone.Tap("SignUpButton");
             phone.Tap("中文");
-            Assert.DoesNotContain("(First name)", phone.Screen());
+            Assert.Contains("FirstNameEntry.Entry:  (名)", phone.Screen());
         }
 
         [Fact]
@@ -164,20 +170,25 @@ namespace CyvaZa.Tests
         }
 
         [Fact]
-        public void A12_A13_LoginShowsTheLoadingOverlayAndAllowsLandscapeUntilTheShellAppears()
+        public void A12_A13_LoginShowsTheLoadingOverlay_OrientationFollowsThePages()
         {
             var user = backend.NewUser();
+            user.Verified = false;
             var phone = backend.NewPhone();
-            var activity = (Android.App.Activity)Driver.CurrentActivity;
             var pushed = new System.Collections.Generic.List<Xamarin.Forms.Page>();
             Xamarin.Forms.Application.Current.ModalPushed += (s, e) => pushed.Add(e.Modal);
-            Assert.Equal(ScreenOrientation.Portrait, activity.RequestedOrientation);
-            Xamarin.Forms.MessagingCenter.Send((LoginPage)Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.Last(), "AllowLandscape");
-            Assert.Equal(ScreenOrientation.Unspecified, activity.RequestedOrientation);
+            Assert.Equal(ScreenOrientation.Portrait, Orientation());
             LogIn(phone, user.Email, user.Password);
+            Assert.True(phone.WaitFor("[Verify]"), phone.Screen());
             Assert.Contains(pushed, p => p is CyvaZa.Views.LoadingPage);
+            phone.Answer("Verify");
             Assert.DoesNotContain("LoadingPage", phone.Screen());
-            Assert.Equal(ScreenOrientation.Portrait, activity.RequestedOrientation);
+            phone.Tap("Request Code");
+            Assert.True(phone.WaitFor("FirstPinCodeEntry"), phone.Screen());
+            EnterCode(phone, CodeSentTo(user.Phone));
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => Orientation() == ScreenOrientation.Unspecified, 15000));
+            Assert.True(phone.WaitFor("Tab Dashboard"), phone.Screen());
+            Assert.Equal(ScreenOrientation.Portrait, Orientation());
         }
 
         [Fact]

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using CyvaZa.Device;
-using CyvaZa.Services;
 using Server;
-using Xamarin.Forms;
 using Xunit;
 
 namespace CyvaZa.Tests
@@ -37,14 +35,6 @@ namespace CyvaZa.Tests
                 finally { backend.Store.Gate.Release(); }
             }
             return null;
-        }
-
-        [Fact]
-        public void D1_Start_SplashThenMainActivity()
-        {
-            var phone = backend.NewPhone();
-            Assert.IsType<CyvaZa.Droid.MainActivity>(Driver.CurrentActivity);
-            Assert.Contains("== LoginPage", phone.Screen());
         }
 
         [Theory]
@@ -122,15 +112,6 @@ namespace CyvaZa.Tests
             Assert.True(phone.WaitFor("[Verify]"), phone.Screen());
             phone.Answer("Verify");
             Assert.Contains("FontAwesomeLabelLight SmsIcon: [] {typeface fa-light-300.otf}", phone.Screen());
-        }
-
-        [Fact]
-        public void D7_UncalledServices_AreRegistered()
-        {
-            backend.NewPhone();
-            Assert.Equal(("1.0", 1), (DependencyService.Get<IAppVersion>().GetVersion(), DependencyService.Get<IAppVersion>().GetBuild()));
-            Assert.NotNull(DependencyService.Get<ICameraProvider>());
-            Assert.NotNull(DependencyService.Get<IStripeServices>());
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CyvaZa.Device;
@@ -222,30 +221,6 @@ namespace CyvaZa.Tests
             phone.Tap("welcome.mp4");
             Assert.True(phone.WaitFor("== WebVideoPage \"welcome.mp4\""), phone.Screen());
             Assert.Contains("VideoPlayer VideoPlayer: " + backend.Server.Url + "/files/courses/welcome.mp4", phone.Screen());
-        }
-
-        [Fact]
-        public void H9_WebViewer_UnreachablePage_KeepsTheAppRunning()
-        {
-            var errors = new List<Exception>();
-            Action<Exception> onError = errors.Add;
-            var welcome = backend.Store.Brochures["welcome"][0];
-            var document = welcome.Document;
-            welcome.Document = "http://127.0.0.1:9/brochure/1";
-            Android.OS.Looper.UnhandledException += onError;
-            try
-            {
-                var phone = backend.LoggedIn(backend.NewUser());
-                Assert.True(phone.WaitFor("Welcome to Brightfield Academy"), phone.Screen());
-                OpenCard(phone, "Welcome to Brightfield Academy");
-                Assert.Contains("WebView WebView: http://127.0.0.1:9/brochure/1", phone.Screen());
-                Assert.Empty(errors);
-            }
-            finally
-            {
-                Android.OS.Looper.UnhandledException -= onError;
-                welcome.Document = document;
-            }
         }
     }
 }

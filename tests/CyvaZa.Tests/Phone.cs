@@ -26,7 +26,12 @@ namespace CyvaZa.Tests
             Environment.SetEnvironmentVariable("CYVAZA_OFFICE_HOST", Server.Url);
         }
 
-        public async Task DisposeAsync() => await Server.DisposeAsync();
+        public async Task DisposeAsync()
+        {
+            await Server.DisposeAsync();
+            if (phoneFolder != null)
+                Directory.Delete(phoneFolder, true);
+        }
 
         /// <summary>A verified account that no other test uses.</summary>
         public User NewUser()
@@ -42,8 +47,18 @@ namespace CyvaZa.Tests
             finally { Store.Gate.Release(); }
         }
 
-        /// <summary>A new phone with the app started on it.</summary>
-        public Driver NewPhone() => Driver.Start(Path.Combine(Path.GetTempPath(), "cyvaza-phone-" + Guid.NewGuid().ToString("N")));
+        string phoneFolder;
+
+        /// <summary>A new phone with the app started on it; the data folder of the phone before it is deleted.</summary>
+        public Driver NewPhone()
+        {
+            var done = phoneFolder;
+            phoneFolder = Path.Combine(Path.GetTempPath(), "cyvaza-phone-" + Guid.NewGuid().ToString("N"));
+            var phone = Driver.Start(phoneFolder);
+            if (done != null)
+                Directory.Delete(done, true);
+            return phone;
+        }
 
         /// <summary>A new phone on which the user has logged in and sees the tab shell.</summary>
         public Driver LoggedIn(User user)

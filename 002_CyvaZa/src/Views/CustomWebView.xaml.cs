@@ -1,6 +1,5 @@
 using HtmlAgilityPack;
 using System;
-using Microsoft.AppCenter.Crashes;
 using CyvaZa.Extensions;
 using CyvaZa.Views.Base;
 using Xamarin.Forms.Xaml;
@@ -45,16 +44,7 @@ namespace CyvaZa.Views
             var web = new HtmlWeb();
             // The page is fetched a second time here, apart from the WebView, only to read its
             // title.
-            HtmlDocument document;
-            try
-            {
-                document = await web.LoadFromWebAsync(_url);
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-                return;
-            }
+            var document = await web.LoadFromWebAsync(_url);
 
             var titleNode = document.DocumentNode.SelectSingleNode("//title");
 

@@ -324,7 +324,7 @@ namespace CyvaZa.Views
             }
             else if (_isExit)
             {
-                DependencyService.Get<ICloseApplication>().CloseApplication();
+                DependencyService.Get<dashboard.IAndroidMethods>().CloseApp();
                 return base.OnBackButtonPressed();
             }
 
