@@ -25,15 +25,8 @@ namespace CyvaZa.Tests
         PushToken TokenOf(User user)
         {
             for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end; Thread.Sleep(100))
-            {
-                backend.Store.Gate.Wait();
-                try
-                {
-                    if (backend.Store.PushTokens.FirstOrDefault(t => t.UserId == user.Id) is PushToken token)
-                        return token;
-                }
-                finally { backend.Store.Gate.Release(); }
-            }
+                if (backend.InStore(s => s.PushTokens.FirstOrDefault(t => t.UserId == user.Id)) is PushToken token)
+                    return token;
             return null;
         }
 

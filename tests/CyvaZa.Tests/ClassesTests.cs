@@ -48,14 +48,7 @@ namespace CyvaZa.Tests
             return (user, phone);
         }
 
-        T InStore<T>(Func<Store, T> change)
-        {
-            backend.Store.Gate.Wait();
-            try { return change(backend.Store); }
-            finally { backend.Store.Gate.Release(); }
-        }
-
-        Booking Booked(User user, DateTime start) => InStore(s => s.Book(user.Id, 1, 1, 3, null, start.ToUniversalTime(), 60, ""));
+        Booking Booked(User user, DateTime start) => backend.InStore(s => s.Book(user.Id, 1, 1, 3, null, start.ToUniversalTime(), 60, ""));
 
         Driver MyClasses(User user)
         {
@@ -146,7 +139,7 @@ namespace CyvaZa.Tests
         [Fact]
         public void K5_BookIndividualClass_StoredAndListed()
         {
-            InStore(s => s.Book(2, 1, 1, 3, null, Day.AddHours(1).ToUniversalTime(), 120, ""));
+            backend.InStore(s => s.Book(2, 1, 1, 3, null, Day.AddHours(1).ToUniversalTime(), 120, ""));
             var (user, phone) = Scheduling();
             TapDay(phone, Day);
             Assert.True(phone.WaitFor("NameLabel: Ann Lee"), phone.Screen());
@@ -161,7 +154,7 @@ namespace CyvaZa.Tests
             phone.Type("AdditionalNotesEntry", "Part 2");
             phone.Tap("SubmitButton");
             Assert.Contains("== NavigationPage", phone.Screen());
-            var booking = InStore(s => s.Bookings.Single(b => b.UserId == user.Id));
+            var booking = backend.InStore(s => s.Bookings.Single(b => b.UserId == user.Id));
             Assert.Equal((1, Day.AddHours(3).ToUniversalTime(), 60, "Part 2"), (booking.TutorId, booking.ClassTime, booking.Duration, booking.Notes));
             phone.Tap("Tab Dashboard");
             phone.Tap("Tab Classes");
@@ -172,7 +165,7 @@ namespace CyvaZa.Tests
         [Fact]
         public void K6_BookGroupClass_StoredOnTheClass()
         {
-            var group = InStore(s =>
+            var group = backend.InStore(s =>
             {
                 var g = new GroupClass { Id = s.GroupClasses.Max(x => x.Id) + 1, Title = "Test club", TutorId = 2, AssessmentId = 1, SubjectId = 3, StartAt = Day.AddHours(10).ToUniversalTime(), Duration = 60, Capacity = 5 };
                 s.GroupClasses.Add(g);
@@ -187,7 +180,7 @@ namespace CyvaZa.Tests
             Assert.Contains("DurationValueLabel: 1 hours 0 minutes", phone.Screen());
             phone.Tap("SubmitButton");
             Assert.Contains("== NavigationPage", phone.Screen());
-            Assert.Equal(1, InStore(s => s.Bookings.Count(b => b.UserId == user.Id && b.GroupClassId == group.Id)));
+            Assert.Equal(1, backend.InStore(s => s.Bookings.Count(b => b.UserId == user.Id && b.GroupClassId == group.Id)));
             Assert.Equal(1, group.Reserved);
         }
 
@@ -244,12 +237,12 @@ namespace CyvaZa.Tests
         public void K10_CancelClass_RefusedByServer_ShowsError()
         {
             var phone = Details(backend.NewUser(), Day.AddHours(9), out var booking);
-            InStore(s => booking.Status = Store.Cancelled);
+            backend.InStore(s => booking.Status = Store.Cancelled);
             phone.Tap("CancelClass");
             Assert.Contains("ALERT Alert: there was an error in canceling the class", phone.Screen());
         }
 
-        MessageThread Thread(User user) => InStore(s =>
+        MessageThread Thread(User user) => backend.InStore(s =>
         {
             var id = s.Threads.SelectMany(t => t.Messages).Max(m => m.Id);
             var thread = new MessageThread
@@ -302,7 +295,7 @@ namespace CyvaZa.Tests
             phone.Type("SendMessage", "See you Tuesday");
             phone.Tap("SendButton");
             Assert.True(phone.WaitFor("Label: See you Tuesday"), phone.Screen());
-            Assert.Equal(("See you Tuesday", "0"), InStore(s => (thread.Messages.Last().Message, thread.Messages.Last().SenderType)));
+            Assert.Equal(("See you Tuesday", "0"), backend.InStore(s => (thread.Messages.Last().Message, thread.Messages.Last().SenderType)));
             phone.Tap("SendButton");
             Assert.Contains("ALERT Alert: Nothing", phone.Screen());
             Assert.Equal(3, thread.Messages.Count);
@@ -317,7 +310,7 @@ namespace CyvaZa.Tests
             phone.Run("file " + file);
             phone.Tap("FontAwesomeLabelRegular");
             Assert.True(phone.WaitFor("Label: " + Path.GetFileName(file)), phone.Screen());
-            var upload = InStore(s => s.Uploads.Single(u => u.Id == thread.Messages.Last().UploadId));
+            var upload = backend.InStore(s => s.Uploads.Single(u => u.Id == thread.Messages.Last().UploadId));
             Assert.Equal(("my essay", Path.GetFileName(file)), (System.Text.Encoding.UTF8.GetString(upload.Bytes), upload.Name));
         }
     }

@@ -14,20 +14,6 @@ namespace CyvaZa.Tests
 
         public CourseTests(Backend backend) => this.backend = backend;
 
-        void OnStore(Action<Store> change)
-        {
-            backend.Store.Gate.Wait();
-            try { change(backend.Store); }
-            finally { backend.Store.Gate.Release(); }
-        }
-
-        User Student(params int[] courses)
-        {
-            var user = backend.NewUser();
-            OnStore(s => { foreach (var id in courses) s.Enrol(user.Id, id); });
-            return user;
-        }
-
         static void Open(Driver phone, string text, string shows)
         {
             Assert.True(phone.WaitFor(text), phone.Screen());
@@ -38,7 +24,7 @@ namespace CyvaZa.Tests
         /// <summary>Content tab, then Algebra I: the lessons page of course 1.</summary>
         Driver AlgebraLessons(User user = null)
         {
-            var phone = backend.LoggedIn(user ?? Student(1));
+            var phone = backend.LoggedIn(user ?? backend.Student(1));
             phone.Tap("Tab Content");
             Open(phone, "Algebra I", "Label: Grades");
             return phone;
@@ -55,11 +41,11 @@ namespace CyvaZa.Tests
         [Fact]
         public void C1_MyCourses_ListsEnrolledCoursesOrNotice()
         {
-            var phone = backend.LoggedIn(Student());
+            var phone = backend.LoggedIn(backend.Student());
             phone.Tap("Tab Content");
             Assert.True(phone.WaitFor("No content at this time"), phone.Screen());
 
-            phone = backend.LoggedIn(Student(1, 2));
+            phone = backend.LoggedIn(backend.Student(1, 2));
             phone.Tap("Tab Content");
             Assert.True(phone.WaitFor("World History"), phone.Screen());
             Assert.Contains("Label: Algebra I", phone.Screen());
@@ -77,7 +63,7 @@ namespace CyvaZa.Tests
         [Fact]
         public void C3_CatalogueSearch_FiltersByThePicks()
         {
-            var phone = Catalogue(Student());
+            var phone = Catalogue(backend.Student());
             Assert.DoesNotContain("World History", phone.Screen());
             phone.Tap("History");
             phone.Tap("Grade 10");
@@ -88,7 +74,7 @@ namespace CyvaZa.Tests
         [Fact]
         public void C4_CourseDetails_ShowsTheCourse()
         {
-            var phone = Catalogue(Student());
+            var phone = Catalogue(backend.Student());
             Open(phone, "Algebra I", "Duration: 120 Class Hours");
             var screen = phone.Screen();
             Assert.Contains("Grade 9 Mathematics Algebra I", screen);
@@ -102,7 +88,7 @@ namespace CyvaZa.Tests
         [InlineData(true, "Contact your Manager")]
         public void C5_Purchase_OpensTheCoursePlan_EnterpriseContactsManager(bool enterprise, string button)
         {
-            var phone = Catalogue(enterprise ? backend.Store.FindUser("cara@example.com") : Student());
+            var phone = Catalogue(enterprise ? backend.Store.FindUser("cara@example.com") : backend.Student());
             Open(phone, "Algebra I", button);
             phone.Tap(button);
             Assert.Equal(!enterprise, phone.WaitFor("One on One Course: Algebra I", enterprise ? 3000 : 15000));
@@ -146,7 +132,7 @@ namespace CyvaZa.Tests
         [Fact]
         public void C9_UploadHomework_SendsTheFileAndListsIt()
         {
-            var user = Student(1);
+            var user = backend.Student(1);
             var phone = AlgebraLessons(user);
             Open(phone, "Linear equations", "Equations practice");
             Open(phone, "Equations practice", "BackButton: [Homework]");
@@ -155,7 +141,7 @@ namespace CyvaZa.Tests
             phone.Run("file " + path);
             phone.Tap("UploadButton");
             Assert.True(phone.WaitFor(Path.GetFileName(path)), phone.Screen());
-            OnStore(s => Assert.Equal("x = 2", System.Text.Encoding.UTF8.GetString(s.Uploads.Single(u => u.UserId == user.Id && u.HomeworkId == 21).Bytes)));
+            backend.InStore(s => Assert.Equal("x = 2", System.Text.Encoding.UTF8.GetString(s.Uploads.Single(u => u.UserId == user.Id && u.HomeworkId == 21).Bytes)));
         }
 
         [Theory]
@@ -166,7 +152,7 @@ namespace CyvaZa.Tests
             var quiz = backend.Store.Courses[0].Quizzes[0];
             var (date, end) = (quiz.Date, quiz.EndDate);
             if (open)
-                OnStore(s => (quiz.Date, quiz.EndDate) = (DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)));
+                backend.InStore(s => (quiz.Date, quiz.EndDate) = (DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)));
             try
             {
                 var phone = AlgebraLessons();
@@ -181,14 +167,14 @@ namespace CyvaZa.Tests
                 Assert.True(phone.WaitFor("QuizTitleLabel: Unit 1 quiz"), phone.Screen());
                 Assert.Contains("This feature isn't available yet", phone.Screen());
             }
-            finally { OnStore(s => (quiz.Date, quiz.EndDate) = (date, end)); }
+            finally { backend.InStore(s => (quiz.Date, quiz.EndDate) = (date, end)); }
         }
 
         [Fact]
         public void C11_Grades_ShowsHomeworkQuizAndOverall()
         {
-            var user = Student(1);
-            OnStore(s => s.HomeworkGrades.Add(new Grade(user.Id, 21, 7, "Good")));
+            var user = backend.Student(1);
+            backend.InStore(s => s.HomeworkGrades.Add(new Grade(user.Id, 21, 7, "Good")));
             var phone = AlgebraLessons(user);
             Open(phone, "Grades", "7/10");
             var screen = phone.Screen();

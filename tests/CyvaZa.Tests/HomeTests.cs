@@ -23,15 +23,6 @@ namespace CyvaZa.Tests
             phone.Tap(lines[i + 1].Trim().Split(' ')[0]);
         }
 
-        User Enrolled()
-        {
-            var user = backend.NewUser();
-            backend.Store.Gate.Wait();
-            try { backend.Store.Enrol(user.Id, 1); }
-            finally { backend.Store.Gate.Release(); }
-            return user;
-        }
-
         [Fact]
         public void H1_TabChange_LoadsTheListeningPages()
         {
@@ -61,7 +52,7 @@ namespace CyvaZa.Tests
         [InlineData("Full course catalogues", "TOEFL Preparation Catalogue", "CustomWebView \"TOEFL Preparation Catalogue\"")]
         public void H3_QuickLinks_OpenTheirPages(string tab, string card, string expected)
         {
-            var phone = backend.LoggedIn(Enrolled());
+            var phone = backend.LoggedIn(backend.Student(1));
             Assert.True(phone.WaitFor("Full course catalogues"), phone.Screen());
             if (tab != "Welcome")
                 phone.Tap(tab);
@@ -207,7 +198,7 @@ namespace CyvaZa.Tests
         [Fact]
         public void H9_Viewers_ShowTheImageAndTheVideo()
         {
-            var phone = backend.LoggedIn(Enrolled());
+            var phone = backend.LoggedIn(backend.Student(1));
             phone.Tap("Tab Content");
             Assert.True(phone.WaitFor("Algebra I"), phone.Screen());
             phone.Tap("Algebra I");

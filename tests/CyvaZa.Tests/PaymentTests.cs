@@ -13,19 +13,12 @@ namespace CyvaZa.Tests
 
         public PaymentTests(Backend backend) => this.backend = backend;
 
-        T Locked<T>(Func<T> read)
-        {
-            backend.Store.Gate.Wait();
-            try { return read(); }
-            finally { backend.Store.Gate.Release(); }
-        }
-
         void SaveCard(User user, int expYear) =>
-            Locked(() => { backend.Store.CustomerOf(user.Id).Cards.Add(new Card("card_" + expYear + user.Id, "Visa", "4242", 12, expYear, "T")); return 0; });
+            backend.InStore(s => s.CustomerOf(user.Id).Cards.Add(new Card("card_" + expYear + user.Id, "Visa", "4242", 12, expYear, "T")));
 
-        Order LastOrder(User user) => Locked(() => backend.Store.Orders.Last(o => o.UserId == user.Id));
+        Order LastOrder(User user) => backend.InStore(s => s.Orders.Last(o => o.UserId == user.Id));
 
-        void MarkPaid(Order order) => Assert.True(Locked(() => backend.Store.MarkOrderPaid(order.Id)));
+        void MarkPaid(Order order) => Assert.True(backend.InStore(s => s.MarkOrderPaid(order.Id)));
 
         Driver OpenPayments(User user, string tab = null)
         {
@@ -124,7 +117,7 @@ namespace CyvaZa.Tests
                 Assert.True(phone.WaitFor("== PaymentModalPage"), phone.Screen());
             }
             finally { backend.Store.OrderPlaced = null; }
-            Assert.True(Locked(() => backend.Store.Enrolled(user.Id, 1)));
+            Assert.True(backend.InStore(s => s.Enrolled(user.Id, 1)));
         }
 
         [Fact]
@@ -143,7 +136,7 @@ namespace CyvaZa.Tests
             phone.Type("CC", "4242424242424242");
             phone.Tap("Add");
             Assert.True(phone.WaitFor("== ConfirmCredits"), phone.Screen());
-            Assert.Equal("4242", Locked(() => backend.Store.CustomerOf(user.Id).Cards.Single().Last4));
+            Assert.Equal("4242", backend.InStore(s => s.CustomerOf(user.Id).Cards.Single().Last4));
             phone.Tap("_backButton");
             phone.Tap("Course plans");
             phone.Tap("Purchase");

@@ -33,18 +33,31 @@ namespace CyvaZa.Tests
                 Directory.Delete(phoneFolder, true);
         }
 
-        /// <summary>A verified account that no other test uses.</summary>
-        public User NewUser()
+        /// <summary>Reads or changes the server's state under its gate, as a request does.</summary>
+        public T InStore<T>(Func<Store, T> change)
         {
             Store.Gate.Wait();
-            try
-            {
-                var id = Store.Users.Max(u => u.Id) + 1;
-                var user = new User { Id = id, FirstName = "Test" + id, LastName = "User", Email = $"user{id}@example.com", Password = "pass-" + id, Phone = "+1555" + id, TimeZone = "UTC", Language = "en", Verified = true };
-                Store.Users.Add(user);
-                return user;
-            }
+            try { return change(Store); }
             finally { Store.Gate.Release(); }
+        }
+
+        public void InStore(Action<Store> change) => InStore(s => { change(s); return 0; });
+
+        /// <summary>A verified account that no other test uses.</summary>
+        public User NewUser() => InStore(s =>
+        {
+            var id = s.Users.Max(u => u.Id) + 1;
+            var user = new User { Id = id, FirstName = "Test" + id, LastName = "User", Email = $"user{id}@example.com", Password = "pass-" + id, Phone = "+1555" + id, TimeZone = "UTC", Language = "en", Verified = true };
+            s.Users.Add(user);
+            return user;
+        });
+
+        /// <summary>A new account enrolled in the given courses.</summary>
+        public User Student(params int[] courses)
+        {
+            var user = NewUser();
+            InStore(s => { foreach (var id in courses) s.Enrol(user.Id, id); });
+            return user;
         }
 
         string phoneFolder;

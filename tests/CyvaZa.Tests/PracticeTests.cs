@@ -15,13 +15,6 @@ namespace CyvaZa.Tests
 
         public PracticeTests(Backend backend) => this.backend = backend;
 
-        T WithStore<T>(Func<Store, T> action)
-        {
-            backend.Store.Gate.Wait();
-            try { return action(backend.Store); }
-            finally { backend.Store.Gate.Release(); }
-        }
-
         /// <summary>Content tab → Study → IELTS: the test dashboard.</summary>
         Driver Dashboard(User user)
         {
@@ -33,9 +26,9 @@ namespace CyvaZa.Tests
             return phone;
         }
 
-        StudyRecord Record(User user, string category) => WithStore(s => s.StudyRecords.Last(r => r.UserId == user.Id && r.Category == category));
+        StudyRecord Record(User user, string category) => backend.InStore(s => s.StudyRecords.Last(r => r.UserId == user.Id && r.Category == category));
 
-        StudyRecord AddRecord(User user, string category, string setId, Action<Store, StudyRecord> fill) => WithStore(s =>
+        StudyRecord AddRecord(User user, string category, string setId, Action<Store, StudyRecord> fill) => backend.InStore(s =>
         {
             var record = new StudyRecord { Id = s.StudyRecords.Max(r => r.Id) + 1, UserId = user.Id, Test = "ielts", QuestionSetId = setId, Category = category, CreatedAt = DateTime.UtcNow };
             fill(s, record);
@@ -43,7 +36,7 @@ namespace CyvaZa.Tests
             return record;
         });
 
-        StudyRecord GradedEssay(User user) => WithStore(s =>
+        StudyRecord GradedEssay(User user) => backend.InStore(s =>
         {
             var key = "essay-" + user.Id;
             s.StudyUploads[key] = new StudyUpload { UserId = user.Id, Uuid = "W301-Q1", QuestionSetId = "301", ContentType = "text/plain", Data = Encoding.UTF8.GetBytes("Online study saves time.") };
@@ -67,7 +60,7 @@ namespace CyvaZa.Tests
         public void P1_TestDashboard_ShowsGoalsGradedCountAndFocus()
         {
             var user = backend.NewUser();
-            WithStore(s => { s.StudyGoals.Add(new StudyGoal { Id = 900 + user.Id, UserId = user.Id, Test = "ielts", Score = 6, Section = "reading", Expires = DateTime.UtcNow.AddMonths(1) }); return 0; });
+            backend.InStore(s => s.StudyGoals.Add(new StudyGoal { Id = 900 + user.Id, UserId = user.Id, Test = "ielts", Score = 6, Section = "reading", Expires = DateTime.UtcNow.AddMonths(1) }));
             var phone = Dashboard(user);
             var screen = phone.Screen();
             Assert.Contains("GoalLabel: Score 6 points overall on Reading", screen);
@@ -89,7 +82,7 @@ namespace CyvaZa.Tests
             phone.Tap("ReadingButton");
             phone.Tap("FontAwesomeLabelRegular");
             Assert.True(phone.WaitFor("GoalLabel: Score 7 points overall on Reading"), phone.Screen());
-            var goal = WithStore(s => s.StudyGoals.Single(g => g.UserId == user.Id));
+            var goal = backend.InStore(s => s.StudyGoals.Single(g => g.UserId == user.Id));
             Assert.Equal((7, "reading"), (goal.Score, goal.Section));
         }
 
@@ -97,13 +90,13 @@ namespace CyvaZa.Tests
         public void P3_DeleteGoal_AfterConfirmItIsGone()
         {
             var user = backend.NewUser();
-            WithStore(s => { s.StudyGoals.Add(new StudyGoal { Id = 900 + user.Id, UserId = user.Id, Test = "ielts", Score = 5, Section = "writing", Expires = DateTime.UtcNow.AddMonths(1) }); return 0; });
+            backend.InStore(s => s.StudyGoals.Add(new StudyGoal { Id = 900 + user.Id, UserId = user.Id, Test = "ielts", Score = 5, Section = "writing", Expires = DateTime.UtcNow.AddMonths(1) }));
             var phone = Dashboard(user);
             phone.Tap("GoalDeleteButton");
             phone.Answer("OK");
             Assert.True(phone.WaitFor("NoGoalsLabel: Create goal"), phone.Screen());
             Assert.DoesNotContain("GoalLabel", phone.Screen());
-            Assert.False(WithStore(s => s.StudyGoals.Any(g => g.UserId == user.Id)));
+            Assert.False(backend.InStore(s => s.StudyGoals.Any(g => g.UserId == user.Id)));
         }
 
         [Fact]
@@ -199,7 +192,7 @@ namespace CyvaZa.Tests
             phone.Answer("Yes");
             Assert.True(phone.WaitFor("Upload Complete!"), phone.Screen());
             var record = Record(user, "writing");
-            Assert.Equal("Schools give students daily contact", WithStore(s => Encoding.UTF8.GetString(s.StudyUploads[record.Uploads.Single()].Data)));
+            Assert.Equal("Schools give students daily contact", backend.InStore(s => Encoding.UTF8.GetString(s.StudyUploads[record.Uploads.Single()].Data)));
             phone.Tap("Next Question");
             Assert.True(phone.WaitFor("building more roads"), phone.Screen());
         }
@@ -217,7 +210,7 @@ namespace CyvaZa.Tests
             phone.Tap("FontAwesomeLabelSolid");
             Assert.True(phone.WaitFor("Upload Complete!", 30000), phone.Screen());
             var record = Record(user, "speaking");
-            Assert.True(WithStore(s => s.StudyUploads[record.Uploads.Single()].Data.Length) > 44);
+            Assert.True(backend.InStore(s => s.StudyUploads[record.Uploads.Single()].Data.Length) > 44);
         }
 
         [Fact]
@@ -261,7 +254,7 @@ namespace CyvaZa.Tests
             phone.Tap("[Unlock]");
             Assert.Contains("[Unlock]", phone.Screen());
             Assert.DoesNotContain("Give one example per view.", phone.Screen());
-            WithStore(s => { s.MarkGradePaid(grade.Id); return 0; });
+            backend.InStore(s => s.MarkGradePaid(grade.Id));
             phone.Tap("[Unlock]");
             Assert.True(phone.WaitFor("Give one example per view."), phone.Screen());
             Assert.Contains("Task achievement", phone.Screen());
