@@ -11,6 +11,7 @@ using System.Threading;
 using Android.OS;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using CarouselViewControl = global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl;
 
 namespace CyvaZa.Device
 {
@@ -163,16 +164,14 @@ namespace CyvaZa.Device
             var line = Find(target);
             OnUi(() =>
             {
-                var element = line.Element;
-                while (element != null && !(element is global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl))
-                    element = element.Parent;
-                if (!(element is global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl carousel))
+                if (!(line.Element is CarouselViewControl carousel))
                     throw new InvalidOperationException("cannot swipe " + line.Text);
-                var last = (carousel.ItemsSource?.Cast<object>().Count() ?? 0) - 1;
                 if (carousel.IsSwipeEnabled)
-                    carousel.Position = Math.Max(0, Math.Min(last, carousel.Position + (back ? -1 : 1)));
+                    carousel.Position = Math.Max(0, Math.Min(ItemCount(carousel) - 1, carousel.Position + (back ? -1 : 1)));
             });
         }
+
+        static int ItemCount(CarouselViewControl carousel) => carousel.ItemsSource?.Cast<object>().Count() ?? 0;
 
         public void Back() => OnUi(() => ((Android.App.Activity)CurrentActivity).OnBackPressed());
 
@@ -434,7 +433,7 @@ namespace CyvaZa.Device
                 case ActivityIndicator a: return a.IsRunning ? head + ": running" : null;
                 case ProgressBar pb: return head + ": " + pb.Progress.ToString("0.##");
                 case WebView w: return head + ": " + (w.Source is UrlWebViewSource u ? u.Url : "html");
-                case global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl c: return head + ": item " + (c.Position + 1) + " of " + (c.ItemsSource?.Cast<object>().Count() ?? 0);
+                case CarouselViewControl c: return head + ": item " + (c.Position + 1) + " of " + ItemCount(c);
             }
             if (element is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
                 return head + ": (tappable)";
