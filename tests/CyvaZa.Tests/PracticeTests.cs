@@ -194,7 +194,9 @@ namespace CyvaZa.Tests
             var record = Record(user, "writing");
             Assert.Equal("Schools give students daily contact", backend.InStore(s => Encoding.UTF8.GetString(s.StudyUploads[record.Uploads.Single()].Data)));
             phone.Tap("Next Question");
-            Assert.True(phone.WaitFor("building more roads"), phone.Screen());
+            Assert.True(phone.WaitFor("building more roads & bridges"), phone.Screen());
+            Assert.Contains("chart-201.png", phone.Screen());
+            Assert.Contains("passage-101.png", phone.Screen());
         }
 
         [Fact]
@@ -227,6 +229,25 @@ namespace CyvaZa.Tests
             Assert.True(phone.WaitFor("Label: Processing"), phone.Screen());
             phone.Tap("Processing");
             Assert.Contains("ALERT Please Wait: These results will be available soon", phone.Screen());
+        }
+
+        [Fact]
+        public void P8_Speaking_TwoPromptsUploadTheOneRecording()
+        {
+            var user = backend.NewUser();
+            AddRecord(user, "speaking", "401", (s, r) => { });
+            var phone = Dashboard(user);
+            phone.Tap("[Speaking]");
+            Assert.True(phone.WaitFor("Listen to both questions"), phone.Screen());
+            phone.Tap("[Activity]");
+            phone.Tap("[Ready]");
+            Assert.True(phone.WaitFor("Get ready to Record your response!", 30000), phone.Screen());
+            phone.Tap("FontAwesomeLabelSolid");
+            Assert.True(phone.WaitFor("Upload Complete!", 30000), phone.Screen());
+            var record = Record(user, "speaking");
+            var upload = backend.InStore(s => s.StudyUploads[record.Uploads.Single()]);
+            Assert.Equal("S402-Q1", upload.Uuid);
+            Assert.True(upload.Data.Length > 44);
         }
 
         [Fact]

@@ -39,10 +39,10 @@ namespace CyvaZa.ViewModels
                 layout.Children.Add(ScoreLabel);
                 layout.Children.Add(StatusLabel);
                 layout.Children.Add(CreatedAtLabel);
+                View = layout;
             }
             /// <summary>
-            /// Like MessageThreadCell, this hides ViewCell's PropertyChanged, and its constructor
-            /// builds a layout it never assigns.
+            /// Like MessageThreadCell, this hides ViewCell's PropertyChanged.
             /// </summary>
             public new event PropertyChangedEventHandler PropertyChanged;
             public string score = " ";            
@@ -231,9 +231,9 @@ namespace CyvaZa.ViewModels
                     string score;
                     string status;
                     string question_category = "";
-                    // Only the first grade id is kept, and "0" stands in when there is none. A
-                    // null array throws on .Length before the ?. is reached.
-                    string qgrade = (data.grade[ctr].question_grade_id.Length > 0) ? data.grade[ctr].question_grade_id?.First() : "0";
+                    // Only the first grade id is kept, and "0" stands in when there is none or the
+                    // array is null.
+                    string qgrade = (data.grade[ctr].question_grade_id?.Length > 0) ? data.grade[ctr].question_grade_id?.First() : "0";
                     string question_id = " ";
                     string scoreid = "";
 

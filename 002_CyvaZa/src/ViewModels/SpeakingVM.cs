@@ -384,16 +384,17 @@ namespace CyvaZa.ViewModels
 
                         if (!File.Exists(folderPath + audioName[i] + ".mp3"))
                         {
-                            wc.OpenRead(new Uri(audioUrls[i])); //URL of source file to start the download
+                            wc.OpenRead(new Uri(audioUrls[i])).Close(); //URL of source file to start the download
                             // Content-Length must be present in the response headers, or
                             // float.Parse throws and the whole download loop ends in the catch
                             // below.
                             totalBytes = float.Parse(wc.ResponseHeaders["Content-Length"]); //size of source file
                             Console.WriteLine("Starting Download question " + i + "of " + numberOfQuestions);
 
-                            // These handlers are added once per downloaded file on the same
-                            // client, so after several files each event calls its handler several
-                            // times.
+                            // The shared client serves every file, so each handler is removed before
+                            // it is added, and each event calls its handler once.
+                            wc.DownloadProgressChanged -= ProgressChanged;
+                            wc.DownloadFileCompleted -= Completed;
                             wc.DownloadProgressChanged += new DownloadProgressChangedEventHandler(ProgressChanged); //download status
                             wc.DownloadFileCompleted += new AsyncCompletedEventHandler(Completed); //download status
 
@@ -887,8 +888,8 @@ namespace CyvaZa.ViewModels
         }
 
         /// <summary>
-        /// Requests one upload URL per recorded answer by sending each file's MD5. It then PUTs the
-        /// recording to every URL it gets back and reports the result through UploadQuestion.
+        /// Requests an upload URL for the recorded answer by sending its MD5. It then PUTs each
+        /// returned resource's recording to its URL and reports the result through UploadQuestion.
         /// </summary>
         public async Task GetUploadBuckets(string testId, string uuid, string ContentType, string questionSetId)
         {
@@ -909,19 +910,16 @@ namespace CyvaZa.ViewModels
                     resources = new List<object> { }
                 };
 
-                for (int i = 0; i < audioName.Count; i++)
+                // Only the recording just made is sent; the other prompts have no recording file.
+                audio.resources.Add(new
                 {
-                    audio.resources.Add(new
-                    {
-                        testId,
-                        uuid = audioName[i],
-                        questionSetId,
-                        contentType = ContentType,
-                        md5Checksum = FileUtil.CalculateMD5(fpath + audioName[i] + extension)
-                    }
-                    );
-
+                    testId,
+                    uuid,
+                    questionSetId,
+                    contentType = ContentType,
+                    md5Checksum = FileUtil.CalculateMD5(fpath + uuid + extension)
                 }
+                );
 
                 string JSONString = Newtonsoft.Json.JsonConvert.SerializeObject(audio);
                 Console.WriteLine("-----" + JSONString);
@@ -951,9 +949,8 @@ namespace CyvaZa.ViewModels
                     Console.WriteLine("response object");
                     Console.WriteLine(JsonConvert.SerializeObject(res));
                     Console.WriteLine("uuid: " + res.uuid);
-                    // Every returned URL receives the same file, the current recordingName,
-                    // whatever res.uuid says.
-                    var file = Path.Combine(fpath, recordingName + extension);
+                    // Each returned URL receives the recording named by its res.uuid.
+                    var file = Path.Combine(fpath, res.uuid + extension);
 
                     Console.WriteLine("check to see what the file path is " + file);
 
@@ -987,6 +984,8 @@ namespace CyvaZa.ViewModels
             {
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex, new Dictionary<string, string> { { "File: SpeakingVM", "Method: GetUploadBuckets" } });
+                uLabelText = "There was a server error. Please try again later.";
+                uNextButtonVis = true;
             }
         }
 
@@ -1029,6 +1028,8 @@ namespace CyvaZa.ViewModels
             {
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex, new Dictionary<string, string> { { "File: SpeakingVM", "Method: UploadQuestion" } });
+                uLabelText = "There was a server error. Please try again later.";
+                uNextButtonVis = true;
             }
         }
         #endregion

@@ -40,7 +40,7 @@ namespace CyvaZa.ViewModels
                     RWLS_Entity responseObject = await this.httpClientManager.DownloadFile(
                         string.Format(UrlConstant.STUDY_NEXT_URL, type.ToLower(), "writing")) ;
                     TempWritingResponse = responseObject;                
-                    wc.OpenRead(new Uri(TempWritingResponse.filepath));
+                    wc.OpenRead(new Uri(TempWritingResponse.filepath)).Close();
                     // The server's Content-Length header is kept as a float total for progress
                     // reporting. A missing header makes the parse throw, which the catch below
                     // reports.
@@ -62,7 +62,7 @@ namespace CyvaZa.ViewModels
             }
             // This runs even after a caught failure, so data can still hold the previous task or
             // be null here.
-            Console.Out.WriteLine("+++++++++++---++--++--++--++2" + data.QScontentItemName[0]?.ToString());
+            Console.Out.WriteLine("+++++++++++---++--++--++--++2" + data?.QScontentItemName[0]?.ToString());
             return data;
         }
         public async Task TimedDownload(string testtype)
@@ -115,6 +115,8 @@ namespace CyvaZa.ViewModels
                     ActIns =  actIns;
                     ActTxt = actTxt;
 
+                    // The stack is cleared once, before the images of this task are queued.
+                    Device.BeginInvokeOnMainThread(() => this.ImageStack.Children.Clear());
                     for (int i = 0; i < TempWritingResponse.questions.Count; i++)           
                     {
                         for (int j = 0; j < TempWritingResponse.questions[i].resources.Count; j++)   
@@ -126,12 +128,11 @@ namespace CyvaZa.ViewModels
                             {                
                                 return ImageSource.FromUri(new Uri(imageObject.url));
                             });
-                            // Views may only be changed on the main thread.
+                            // Views may only be changed on the main thread. The source is copied
+                            // first, since the field may hold the next resource's when this runs.
+                            var imageSrc = tempImageSrc;
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                // The stack is cleared for every resource, so once all queued
-                                // calls have run only the last image remains.
-                                this.ImageStack.Children.Clear();
                                 Image qImage = new Image();
                                 TapGestureRecognizer tgrImage = new TapGestureRecognizer();
                                 ActivityIndicator loader = new ActivityIndicator()
@@ -143,7 +144,7 @@ namespace CyvaZa.ViewModels
                                 loader.BindingContext = qImage;
                                 this.ImageStack.Children.Add(loader);
                                 this.ImageStack.Children.Add(qImage);
-                                qImage.Source = tempImageSrc;
+                                qImage.Source = imageSrc;
                                 tgrImage.Tapped += async (object _, EventArgs __) => {
                                     await App.NavigationPage.Navigation.PushModalAsync(new ImagePage(imageObject.url, imageObject.identifier));
                                 };
@@ -417,6 +418,8 @@ namespace CyvaZa.ViewModels
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(GetUploadBuckets);
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(GetUploadBuckets, new Dictionary<string, string> { { "File: WritingVM", "Method: GetUploadBuckets" } });
+                uLabelText = "There was a server error. Please try again later.";
+                uNextButtonVis = true;
             }
         }
         public async Task UploadQuestion(QuestionUploadEntity uploadurl)
@@ -444,6 +447,8 @@ namespace CyvaZa.ViewModels
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(UploadQuestion);
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(UploadQuestion, new Dictionary<string, string> { { "File: WritingVM", "Method: UploadQuestion" } });
+                uLabelText = "There was a server error. Please try again later.";
+                uNextButtonVis = true;
             }
         }
         private RWLS_Entity TempWritingResponse = new RWLS_Entity();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml;
 using Newtonsoft.Json;
@@ -40,6 +41,8 @@ namespace CyvaZa.net
     public SchedulingEntity TempSchedule;
 
     public SysProfileEntity TempSysProfileEntity;
+
+    private const string XmlEscapes = "&(amp|lt|gt|quot|apos|#[0-9]+|#x[0-9a-fA-F]+);";
 
 
     public async Task<RWLS_Entity> DownloadFile(string tempString)
@@ -211,8 +214,9 @@ namespace CyvaZa.net
         using (WebClient client = new WebClient())
         {
           // HTML entities are decoded before parsing so entity references that XML does not define
-          // do not stop the reader.
-          var xmlFile = HtmlEntity.DeEntitize(client.DownloadString(tempXMLString));
+          // do not stop the reader. XML's own escapes are escaped once more first, so the decoding
+          // hands them to the reader unchanged.
+          var xmlFile = HtmlEntity.DeEntitize(Regex.Replace(client.DownloadString(tempXMLString), XmlEscapes, "&amp;$1;"));
           var stringReader = new StringReader(xmlFile);
           using (var reader = XmlReader.Create(stringReader,
             new XmlReaderSettings {DtdProcessing = DtdProcessing.Parse, XmlResolver = null}))
@@ -232,7 +236,7 @@ namespace CyvaZa.net
         // The WebClient is never used here; the XML text is passed in directly.
         using (WebClient client = new WebClient())
         {
-          var xmlFile = HtmlEntity.DeEntitize(xmlString);
+          var xmlFile = HtmlEntity.DeEntitize(Regex.Replace(xmlString, XmlEscapes, "&amp;$1;"));
           var stringReader = new StringReader(xmlFile);
           using (var reader = XmlReader.Create(stringReader,
             new XmlReaderSettings {DtdProcessing = DtdProcessing.Parse, XmlResolver = null}))
@@ -288,10 +292,10 @@ namespace CyvaZa.net
             new HttpClient())
           {
             var content = new StreamContent(readstream);
-            // The S3 status is only logged; a failed PUT does not stop the loop or change the
-            // returned entity.
+            // A failed PUT throws, so the caller does not go on as if every file were uploaded.
             var s3Response = await s3client.PutAsync(res.url, content);
             Console.WriteLine("s3 status: " + s3Response.StatusCode.ToString());
+            s3Response.EnsureSuccessStatusCode();
           }
 
           Console.WriteLine("check to see what the url is " + res.url);
