@@ -48,6 +48,14 @@ namespace CyvaZa.Tests
             return (user, phone);
         }
 
+        /// <summary>A tutor who teaches no subject, so no list of free slots shows them.</summary>
+        Tutor NewTutor(string lastName, string photo) => backend.InStore(s =>
+        {
+            var tutor = new Tutor { Id = s.Tutors.Max(t => t.Id) + 1, FirstName = "Tom", LastName = lastName, Photo = photo };
+            s.Tutors.Add(tutor);
+            return tutor;
+        });
+
         Booking Booked(User user, DateTime start) => backend.InStore(s => s.Book(user.Id, 1, 1, 3, null, start.ToUniversalTime(), 60, ""));
 
         Driver MyClasses(User user)
@@ -163,6 +171,22 @@ namespace CyvaZa.Tests
         }
 
         [Fact]
+        public void K5_SlotTakenMeanwhile_AlertsAndStaysOnThePage()
+        {
+            var day = Day.AddDays(2);
+            var (user, phone) = Scheduling("IELTS", "Writing");
+            TapDay(phone, day);
+            Assert.True(phone.WaitFor("NameLabel: Ann Lee"), phone.Screen());
+            phone.Tap("Ann Lee");
+            Choose(phone, "StartTimePicker", "05:00AM-06:00AM");
+            backend.InStore(s => s.Book(2, 1, 1, 4, null, day.AddHours(5).ToUniversalTime(), 60, ""));
+            phone.Tap("SubmitButton");
+            Assert.Contains("ALERT Warning: The class could not be booked", phone.Screen());
+            Assert.Contains("ScheduleConfirmPage", phone.Screen());
+            Assert.Equal(0, backend.InStore(s => s.Bookings.Count(b => b.UserId == user.Id)));
+        }
+
+        [Fact]
         public void K6_BookGroupClass_StoredOnTheClass()
         {
             var group = backend.InStore(s =>
@@ -184,6 +208,36 @@ namespace CyvaZa.Tests
             Assert.Equal(1, group.Reserved);
         }
 
+        GroupClass NewGroupClass(int subjectId, DateTime start, int reserved) => backend.InStore(s =>
+        {
+            var g = new GroupClass { Id = s.GroupClasses.Max(x => x.Id) + 1, Title = "Test club", TutorId = 2, AssessmentId = 1, SubjectId = subjectId, StartAt = start.ToUniversalTime(), Duration = 60, Capacity = 2, Reserved = reserved };
+            s.GroupClasses.Add(g);
+            return g;
+        });
+
+        [Fact]
+        public void K6_FullGroupClasses_NoClassesShownOnceAndNotBooked()
+        {
+            NewGroupClass(4, Day.AddHours(11), 2);
+            NewGroupClass(4, Day.AddHours(12), 2);
+            var (_, phone) = Scheduling("IELTS", "Writing");
+            Choose(phone, "GroupDropdown", "Group");
+            TapDay(phone, Day);
+            Assert.True(phone.WaitFor("No classes at this date and time"), phone.Screen());
+            Assert.Single(phone.Screen().Split('\n'), l => l.Contains("No classes at this date and time"));
+
+            var group = NewGroupClass(4, Day.AddDays(1).AddHours(13), 1);
+            (_, phone) = Scheduling("IELTS", "Writing");
+            Choose(phone, "GroupDropdown", "Group");
+            TapDay(phone, Day.AddDays(1));
+            Assert.True(phone.WaitFor("NameLabel: David Park"), phone.Screen());
+            phone.Tap("David Park");
+            backend.InStore(s => group.Reserved = group.Capacity);
+            phone.Tap("SubmitButton");
+            Assert.Contains("ALERT Warning: The class could not be booked", phone.Screen());
+            Assert.Contains("ScheduleConfirmPage", phone.Screen());
+        }
+
         [Fact]
         public void K7_ClassesTab_ListsMyClassesOrTheHint()
         {
@@ -193,6 +247,18 @@ namespace CyvaZa.Tests
             var phone = MyClasses(user);
             Assert.True(phone.WaitFor("NameLabel: Ann L"), phone.Screen());
             Assert.Contains("DateLabel: " + Day.ToString("dd/MM") + "   09:00 am", phone.Screen());
+        }
+
+        [Fact]
+        public void K7_TutorWithoutLastName_AllClassesListed()
+        {
+            var user = backend.NewUser();
+            var tutor = NewTutor("", "tutor-1.png");
+            backend.InStore(s => s.Book(user.Id, tutor.Id, 1, 3, null, Day.AddHours(8).ToUniversalTime(), 60, ""));
+            Booked(user, Day.AddHours(9));
+            var phone = MyClasses(user);
+            Assert.True(phone.WaitFor("NameLabel: Ann L"), phone.Screen());
+            Assert.Contains("NameLabel: Tom ", phone.Screen());
         }
 
         [Fact]
@@ -242,12 +308,12 @@ namespace CyvaZa.Tests
             Assert.Contains("ALERT Alert: there was an error in canceling the class", phone.Screen());
         }
 
-        MessageThread Thread(User user) => backend.InStore(s =>
+        MessageThread Thread(User user, int tutorId = 1) => backend.InStore(s =>
         {
             var id = s.Threads.SelectMany(t => t.Messages).Max(m => m.Id);
             var thread = new MessageThread
             {
-                Id = s.Threads.Max(t => t.Id) + 1, UserId = user.Id, TutorId = 1, Title = "Test", CreatedAt = DateTime.UtcNow.AddDays(-1),
+                Id = s.Threads.Max(t => t.Id) + 1, UserId = user.Id, TutorId = tutorId, Title = "Test", CreatedAt = DateTime.UtcNow.AddDays(-1),
                 Messages = { new ThreadMessage { Id = id + 1, CreatedAt = DateTime.UtcNow.AddDays(-1), Message = "Hello from Ann", SenderType = "1" },
                              new ThreadMessage { Id = id + 2, CreatedAt = DateTime.UtcNow.AddHours(-1), Message = "Hello from me", SenderType = "0" } }
             };
@@ -281,6 +347,18 @@ namespace CyvaZa.Tests
         }
 
         [Fact]
+        public void M1_TutorWithoutPhoto_AllThreadsListed()
+        {
+            var user = backend.NewUser();
+            Thread(user, NewTutor("Nophoto", null).Id);
+            Thread(user);
+            var phone = backend.LoggedIn(user);
+            phone.Tap("Tab Messaging");
+            Assert.True(phone.WaitFor("DialogTitle: Ann Lee"), phone.Screen());
+            Assert.Contains("DialogTitle: Tom Nophoto", phone.Screen());
+        }
+
+        [Fact]
         public void M2_OpenThread_ShowsBothSides()
         {
             var phone = Chat(backend.NewUser(), out _);
@@ -299,6 +377,16 @@ namespace CyvaZa.Tests
             phone.Tap("SendButton");
             Assert.Contains("ALERT Alert: Nothing", phone.Screen());
             Assert.Equal(3, thread.Messages.Count);
+        }
+
+        [Fact]
+        public void M3_SendRefused_KeepsTheTypedText()
+        {
+            var phone = Chat(backend.NewUser(), out var thread);
+            phone.Type("SendMessage", "See you Friday");
+            backend.InStore(s => s.Threads.Remove(thread));
+            phone.Tap("SendButton");
+            Assert.Contains("SendMessage: See you Friday", phone.Screen());
         }
 
         [Fact]

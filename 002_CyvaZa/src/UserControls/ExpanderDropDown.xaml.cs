@@ -23,7 +23,7 @@ namespace CyvaZa.UserControls
 
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem),
             typeof(object), typeof(ExpanderDropDown), null, BindingMode.TwoWay,
-            null);
+            null, (bindable, oldValue, newValue) => ((ExpanderDropDown)bindable).SelectedItem = newValue);
 
         #endregion
 
@@ -69,7 +69,8 @@ namespace CyvaZa.UserControls
 
         public object SelectedItem
         {
-            // The getter reads the field. SetValue only keeps the bindable property in step.
+            // The getter reads the field. SetValue keeps the bindable property in step, and a
+            // change of the bindable property, such as through a binding, comes back here.
             get => _selectedItem;
             set
             {
@@ -260,7 +261,7 @@ namespace CyvaZa.UserControls
                     SelectedItemColor,
                     SelectedItemBackgroundColor,
                     DefaultItemColor,
-                    Color.White);
+                    DefaultItemBackgroundColor);
             }
 
             // Update SVG color

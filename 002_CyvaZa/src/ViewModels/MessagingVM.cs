@@ -279,9 +279,8 @@ namespace CyvaZa.ViewModels
                     var messagesTask = httpClientManager.GetMessages(String.Format(UrlConstant.MESSAGES, messageid));
                     Console.Out.WriteLine("Second Point!");
                     messages = await messagesTask;
-                    // An empty thread throws here, and the catch then leaves the previous thread's
-                    // messages on screen.
-                    Console.Out.WriteLine("==========" + messages[0].message);
+                    // An empty thread logs nothing here and still goes through ParseMessages.
+                    Console.Out.WriteLine("==========" + (messages.Count > 0 ? messages[0].message : ""));
                     ParseMessages();
                     Console.Out.WriteLine("Third Point!");
                     return;
@@ -413,10 +412,10 @@ namespace CyvaZa.ViewModels
 
         /// <summary>
         /// Posts the text captured by txtEntry_TextChanged, not TxtEntryTxt itself, to the thread
-        /// from GetMessages. The status code is only logged, so a rejected post looks the same as a
-        /// successful one.
+        /// from GetMessages. Returns true only when the server took the message, so a rejected or
+        /// failed post is not taken for a sent one.
         /// </summary>
-        public async Task SendMessage()
+        public async Task<bool> SendMessage()
         {
             try
             {
@@ -442,7 +441,7 @@ namespace CyvaZa.ViewModels
 
                         Console.WriteLine("Status Code:-----" + response.StatusCode.ToString());
 
-                        return;
+                        return response.IsSuccessStatusCode;
                     }
                     catch (Exception ex)
                     {
@@ -459,6 +458,7 @@ namespace CyvaZa.ViewModels
                 // Each failure is reported twice, once plain and once with these labels.
                 Crashes.TrackError(e, new Dictionary<String, String> { { "File: WritingVM", "Method: Submit" } });
             }
+            return false;
         }
 
 

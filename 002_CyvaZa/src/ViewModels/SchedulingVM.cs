@@ -276,18 +276,17 @@ namespace CyvaZa.ViewModels
 
                             _schedules.Add(scheduleCell);
                         }
-                        else
-                        {
-                            // A full class (order_status other than 0) adds the no-classes label
-                            // only while no open cell exists yet, so the label can be followed by
-                            // open cells and a frame later in the same loop.
-                            if(_schedules.Count == 0)
-                            {
-                                ClassesStack.Children.Add(GetNoAvailableSchedulingClassesLabel());
-                            }
-                        }
                     }
-                    AddScheduleCellsToLayout();
+                    // When every class is full (order_status other than 0), the no-classes label
+                    // is shown once in place of the frame.
+                    if(_schedules.Count == 0)
+                    {
+                        ClassesStack.Children.Add(GetNoAvailableSchedulingClassesLabel());
+                    }
+                    else
+                    {
+                        AddScheduleCellsToLayout();
+                    }
                 }
                 else
                 {
@@ -556,7 +555,7 @@ namespace CyvaZa.ViewModels
                             var lessons = new LessonCellClasses
                             {
                                 // Gets the each mentor name from the api
-                                MentorName = time.tutor.first_name + ' ' + time.tutor.last_name.Substring(0, 1),
+                                MentorName = time.tutor.first_name + ' ' + time.tutor.last_name.Substring(0, Math.Min(1, time.tutor.last_name.Length)),
                                 ImageUrl = time.tutor.head_img_url,
                                 Date = date,
                                 ClassTime = classstart,
@@ -714,7 +713,7 @@ namespace CyvaZa.ViewModels
         }
 
         // Posts a complete lesson object back to the backend server!
-        public async Task PostSchedule(int categoryNum, string classTime, string status, int assessmentTypeId,
+        public async Task<bool> PostSchedule(int categoryNum, string classTime, string status, int assessmentTypeId,
             string additionalNotes, int subjectId, int tutorId, int duration)
         {
             try
@@ -738,19 +737,20 @@ namespace CyvaZa.ViewModels
                 // Call the HttpClientManager
                 var postResponse = await _httpClientManager.PostMessages(_saveLessonUrl, payload);
 
-                // The response code is only logged; a non-success code is not raised to the
-                // caller.
+                // The response code is logged and returned to the caller as success or failure.
                 Console.WriteLine("Status Code:-----" + postResponse.StatusCode.ToString());
                 Console.WriteLine("-----posted");
+                return postResponse.IsSuccessStatusCode;
             }
             catch (Exception e)
             {
                 Crashes.TrackError(e);
+                return false;
             }
         }
 
         // Posts a complete lesson object back to the backend server!
-        public async Task PostGroupSchedule(int? classId)
+        public async Task<bool> PostGroupSchedule(int? classId)
         {
             try
             {
@@ -766,10 +766,12 @@ namespace CyvaZa.ViewModels
 
                 Console.WriteLine("Status Code:-----" + postResponse.StatusCode.ToString());
                 Console.WriteLine("-----posted");
+                return postResponse.IsSuccessStatusCode;
             }
             catch (Exception e)
             {
                 Crashes.TrackError(e);
+                return false;
             }
         }
 

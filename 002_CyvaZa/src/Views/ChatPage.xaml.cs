@@ -81,6 +81,16 @@ namespace CyvaZa.Views {
                     Color fontColor = Color.Black;
                     LayoutOptions opt = LayoutOptions.StartAndExpand;
                     Thickness marg = new Thickness(5, 0, 30, 0);
+                    // Only SenderType "0" is drawn as the student's own message: blue,
+                    // right-aligned, with the wide margin on the left. Any other value,
+                    // including null, keeps the grey left-aligned defaults.
+                    if (this.VM.Messages[i].SenderType == "0") {
+                        System.Console.WriteLine("From Student");
+                        color = Color.FromHex("097ABE");
+                        fontColor = Color.White;
+                        opt = LayoutOptions.EndAndExpand;
+                        marg = new Thickness(30, 0, 5, 0);
+                    }
                     // A message whose text is null, empty or whitespace gets no bubble, but its
                     // attachment and timestamp are still added.
                     if (this.VM.Messages[i].LastMessage != null && this.VM.Messages[i].LastMessage.Trim() != string.Empty && this.VM.Messages[i].LastMessage != string.Empty) {
@@ -95,16 +105,6 @@ namespace CyvaZa.Views {
                             Text = this.VM.Messages[i].LastMessage,
                             BackgroundColor = Color.Transparent,
                         };
-                        // Only SenderType "0" is drawn as the student's own message: blue,
-                        // right-aligned, with the wide margin on the left. Any other value,
-                        // including null, keeps the grey left-aligned defaults.
-                        if (this.VM.Messages[i].SenderType == "0") {
-                            System.Console.WriteLine("From Student");
-                            color = Color.FromHex("097ABE");
-                            fontColor = Color.White;
-                            opt = LayoutOptions.EndAndExpand;
-                            marg = new Thickness(30, 0, 5, 0);
-                        }
                         view2.BackgroundColor = color;
                         labl2.TextColor = fontColor;
                         view2.HorizontalOptions = opt;
@@ -204,8 +204,11 @@ namespace CyvaZa.Views {
         
         async private void SendButton_Clicked(object sender, System.EventArgs e) {
             // The message text comes from the VM's bound TxtEntryTxt. The editor is cleared only
-            // after the reload, so a failure before then leaves the typed text in place.
-            await this.VM.SendMessage();
+            // after the message is sent and the thread reloaded, so a failed send leaves the typed
+            // text in place.
+            if (!await this.VM.SendMessage()) {
+                return;
+            }
             await this.VM.GetMessages(this.MessageID);
             this.MessageStack.Children.Clear();
             this.SetupMessages();

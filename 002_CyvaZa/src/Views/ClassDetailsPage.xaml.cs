@@ -65,7 +65,8 @@ namespace CyvaZa.Views
                 + "/" + Year
                 + " " + Classtime.Split(" ")[1];
             // If parsing fails, classDate is left as DateTime.MinValue, and the join and cancel
-            // checks below then use that value.
+            // checks below then use that value: Join stays off and Cancel is blocked. The checks
+            // move the current time, not classDate, which cannot go below MinValue.
             DateTime.TryParse(dateString, out DateTime classDate);
             DateTime currentDateTime = DateTime.Now;
             // .Result blocks until the user is loaded, because the time zone is needed below.
@@ -82,7 +83,7 @@ namespace CyvaZa.Views
             }
             
             // open from 30 minutes before the class starts until 60 minutes after it starts
-            if (currentDateTime >= classDate.AddMinutes(-30) && currentDateTime <= classDate.AddMinutes(60))
+            if (currentDateTime.AddMinutes(30) >= classDate && currentDateTime.AddMinutes(-60) <= classDate)
             {
                 // Join is enabled only inside the window. Outside it, the button keeps the look
                 // and tap behaviour set in XAML.
@@ -91,7 +92,7 @@ namespace CyvaZa.Views
             }
 
             // less than 24 hours before the class starts
-            if (currentDateTime >= classDate.AddHours(-24))
+            if (currentDateTime.AddHours(24) >= classDate)
             {
                 // Cancel is blocked from 24 hours before the start onwards, which also covers
                 // classes already started or finished.

@@ -234,9 +234,10 @@ namespace CyvaZa.Views
             
             _loadingPageService.ShowLoadingPage();
 
+            bool booked;
             if (_tempClassId.HasValue)
             {
-                await _viewModel.PostGroupSchedule(_tempClassId);
+                booked = await _viewModel.PostGroupSchedule(_tempClassId);
             }
             else
             {
@@ -260,7 +261,14 @@ namespace CyvaZa.Views
                 var durationInt = Convert.ToInt32(_duration);
                 
                 //Send API call
-                await _viewModel.PostSchedule(_category, classTimeString, _status, _assessmentType, notes, _subjectId, _tutorId, durationInt);
+                booked = await _viewModel.PostSchedule(_category, classTimeString, _status, _assessmentType, notes, _subjectId, _tutorId, durationInt);
+            }
+            // A booking the server did not take keeps the page open, so the student can pick again.
+            if (!booked)
+            {
+                _loadingPageService.HideLoadingPage();
+                await DisplayAlert("Warning", "The class could not be booked", "OK");
+                return;
             }
             // The page closes before the loading overlay is hidden.
             await Close();

@@ -191,6 +191,7 @@ namespace CyvaZa.Views
             }
             catch (Exception)
             {
+                SetNotLoadingState();
                 await DisplayAlert(DewCore.Xamarin.Localization._.GetString("Error"), "Failed to request schedule", DewCore.Xamarin.Localization._.GetString("ok"));
                 return;
             }

@@ -12,9 +12,10 @@ namespace CyvaZa.Views.Messages {
 			// InitializeComponent must run first, since DialogImage, DialogTitle and DialogTime
 			// are null until the XAML is loaded.
 			this.InitializeComponent ();
-			// new Uri throws if TutorImage is null or not an absolute URI, so one bad image
-			// address stops this entry from being built.
-			DialogImage.Source = ImageSource.FromUri(new Uri(_messageCell.TutorImage));
+			// Only an absolute address is loaded; a tutor without one, or with a relative one,
+			// keeps the entry without a photo.
+			if (Uri.TryCreate(_messageCell.TutorImage, UriKind.Absolute, out var tutorImage))
+				DialogImage.Source = ImageSource.FromUri(tutorImage);
 			DialogTitle.Text = _messageCell.Tutor;
 			DialogTime.Text = _messageCell.TimeStamp;			
 		}
