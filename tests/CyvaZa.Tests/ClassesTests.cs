@@ -250,15 +250,18 @@ namespace CyvaZa.Tests
         }
 
         [Fact]
-        public void K7_TutorWithoutLastName_AllClassesListed()
+        public void K7_TutorWithoutLastNameOrPhoto_AllClassesListed()
         {
             var user = backend.NewUser();
             var tutor = NewTutor("", "tutor-1.png");
             backend.InStore(s => s.Book(user.Id, tutor.Id, 1, 3, null, Day.AddHours(8).ToUniversalTime(), 60, ""));
+            var unpictured = NewTutor("Reed", null);
+            backend.InStore(s => s.Book(user.Id, unpictured.Id, 1, 3, null, Day.AddHours(10).ToUniversalTime(), 60, ""));
             Booked(user, Day.AddHours(9));
             var phone = MyClasses(user);
             Assert.True(phone.WaitFor("NameLabel: Ann L"), phone.Screen());
-            Assert.Contains("NameLabel: Tom ", phone.Screen());
+            Assert.Contains(phone.Screen().Split('\n'), l => l.TrimEnd().EndsWith("NameLabel: Tom"));
+            Assert.Contains("NameLabel: Tom R", phone.Screen());
         }
 
         [Fact]

@@ -16,9 +16,9 @@ namespace CyvaZa.UserControls
             set
             {
                 _imageUrl = value;
-                // new Uri throws on a null, empty or relative value, so set this only with an
-                // absolute URL; the field is already updated when that happens.
-                Image.Source = ImageSource.FromUri(new Uri(value));
+                // Only an absolute address is loaded; a tutor without one, or with a relative one,
+                // shows no photo.
+                Image.Source = Uri.TryCreate(value, UriKind.Absolute, out var imageUri) ? ImageSource.FromUri(imageUri) : null;
                 // The source is reassigned on every set, so reload so a recycled cell does not
                 // keep showing the previous tutor's photo.
                 Image.ReloadImage();
