@@ -119,10 +119,11 @@ namespace CyvaZa
             }
 
 
+            AuthResult loginResult = null;
             try
             {
                 _loadingPageService.ShowLoadingPage();
-                AuthResult loginResult = await _authService.SignInAsync(Email.Text, Password.Text).ConfigureAwait(true);
+                loginResult = await _authService.SignInAsync(Email.Text, Password.Text).ConfigureAwait(true);
                 
                 if (loginResult.IsSuccessful)
                 {
@@ -164,7 +165,8 @@ namespace CyvaZa
             {
                 hideloading();
 #if __IOS__
-                await DisplayAlert(_.GetString("VerifyErrorTitle"), "By closing this message, you will proceed to your home page that has empty information. Simply pull down to refresh. Sorry for the inconvenience. ", _.GetString("ActionVerify")).ConfigureAwait(true);
+                if (loginResult?.IsSuccessful == true)
+                    await DisplayAlert(_.GetString("VerifyErrorTitle"), "By closing this message, you will proceed to your home page that has empty information. Simply pull down to refresh. Sorry for the inconvenience. ", _.GetString("ActionVerify")).ConfigureAwait(true);
 
 #endif
 

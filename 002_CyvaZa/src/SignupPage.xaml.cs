@@ -84,9 +84,7 @@ namespace CyvaZa
         private async void OnLanguagePicked(object b, object item)
         {
             if (!(item is LanguageObject lang)) return;
-            // ConfigureAwait(false) lets UpdateLocalizationsStrings resume on whatever thread
-            // finished the language switch, not necessarily the UI thread.
-            await _localizationService.SetLanguageAsync(lang).ConfigureAwait(false);
+            await _localizationService.SetLanguageAsync(lang).ConfigureAwait(true);
             UpdateLocalizationsStrings();
         }
 
@@ -202,8 +200,7 @@ namespace CyvaZa
             var temp = UrlConstant.HOST;
             var tempstring = argument.ToString();
 
-            // ConfigureAwait(false) is harmless here because nothing runs after the await.
-            await Navigation.PushModalAsync(new CustomWebView(temp + tempstring)).ConfigureAwait(false);
+            await Navigation.PushModalAsync(new CustomWebView(temp + tempstring)).ConfigureAwait(true);
             _lodingPageService.HideLoadingPage();
         }
 

@@ -257,14 +257,9 @@ namespace CyvaZa
                 return;
             }
 
-            // delete profile.jpg if it exists
+            // delete profile.jpg once an uploaded picture stored under another name replaces it
             string imagePath2 =
                 Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), @"ProfilePic/profile.jpg");
-
-            if (File.Exists(imagePath2))
-            {
-                File.Delete(imagePath2);
-            }
 
             MediaFile file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
             {
@@ -278,6 +273,11 @@ namespace CyvaZa
                 return;
 
             await SaveUserPictureAsync(file);
+
+            if (File.Exists(imagePath2) && ((FileImageSource)_application.GetProfilePic()).File != imagePath2)
+            {
+                File.Delete(imagePath2);
+            }
         }
 
         private async Task SaveUserPictureAsync(MediaFile file)

@@ -56,6 +56,8 @@ namespace Android.App
 
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 
+        public void StartActivityForResult(Intent intent, int requestCode) => StartActivity(intent);
+
         public virtual void OnBackPressed() => Finish();
 
         public void SetContentView(int layoutResID)
@@ -156,7 +158,7 @@ namespace Android.Content
     }
 
     [Flags]
-    public enum ActivityFlags { GrantReadUriPermission = 1, GrantWriteUriPermission = 2 }
+    public enum ActivityFlags { GrantReadUriPermission = 1, GrantWriteUriPermission = 2, NewTask = 0x10000000 }
 
     public class Intent : Java.Lang.Object
     {

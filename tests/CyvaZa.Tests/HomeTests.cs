@@ -169,6 +169,7 @@ namespace CyvaZa.Tests
             phone.Tap("ProfilePicture");
             Assert.True(phone.WaitFor("ProfilePic/profile.jpg"), phone.Screen());
             Assert.Equal(File.ReadAllBytes(photo), backend.Store.ProfilePictures[user.Id]);
+            phone.Tap("ProfilePicture"); // the camera again, cancelled: the picture stays
             phone.Back();
             phone.Tap("Tab Dashboard");
             phone.Tap("Tab Menu");
@@ -193,6 +194,30 @@ namespace CyvaZa.Tests
             phone.Tap(row);
             Assert.True(phone.WaitFor(title), phone.Screen());
             Assert.Contains("WebView: " + backend.Server.Url + path, phone.Screen());
+        }
+
+        [Fact]
+        public void H9_WebViewer_ShowsAPageWhoseTitleCannotBeFetched()
+        {
+            var welcome = backend.Store.Brochures["welcome"][0];
+            var document = welcome.Document;
+            backend.InStore(s => welcome.Document = "http://127.0.0.1:1/welcome");
+            var log = new StringWriter();
+            var error = Console.Error;
+            try
+            {
+                var phone = backend.LoggedIn(backend.NewUser());
+                Assert.True(phone.WaitFor("Full course catalogues"), phone.Screen());
+                Console.SetError(log);
+                OpenCard(phone, "Welcome to Brightfield Academy");
+                Assert.True(phone.WaitFor("WebView: http://127.0.0.1:1/welcome"), phone.Screen());
+            }
+            finally
+            {
+                Console.SetError(error);
+                backend.InStore(s => welcome.Document = document);
+            }
+            Assert.DoesNotContain("Unhandled exception", log.ToString());
         }
 
         [Fact]

@@ -113,6 +113,11 @@ namespace CyvaZa.Droid
                 Crashes.TrackError(ex);
                 System.Console.WriteLine(ex.Message);
             }
+            catch (IllegalStateException ex)
+            {
+                Crashes.TrackError(ex);
+                System.Console.WriteLine(ex.Message);
+            }
 
         }
 

@@ -6,6 +6,7 @@ using Android.OS;
 using Android.Provider;
 using Java.IO;
 using Microsoft.AppCenter.Crashes;
+using Plugin.CurrentActivity;
 using CyvaZa.Services;
 using Xamarin.Forms;
 
@@ -41,16 +42,14 @@ namespace CyvaZa.Droid
                 intent.AddFlags(ActivityFlags.GrantReadUriPermission);
                 intent.AddFlags(ActivityFlags.GrantWriteUriPermission);
 
-                // Starting an activity from the application context without the NewTask flag can
-                // throw; the catch below then leaves tcs unset.
-                Android.App.Application.Context.StartActivity(intent);
-
-                // The completion source is created after StartActivity, so an exception thrown
-                // there skips it.
+                // The completion source exists before the capture starts, so a failed start fails
+                // its task; otherwise the current activity's OnActivityResult calls OnResult.
                 tcs = new TaskCompletionSource<CameraResult>();
+                CrossCurrentActivity.Current.Activity.StartActivityForResult(intent, 0);
             }
             catch (System.Exception ex)
             {
+                tcs.TrySetException(ex);
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex, new System.Collections.Generic.Dictionary<string, string>
                     {

@@ -18,8 +18,8 @@ namespace CyvaZa.Droid
             {
                 Android.Net.Uri mUri = Android.Net.Uri.Parse(uri);
                 Intent mIntent = new Intent(Intent.ActionView, mUri);
-                // Starting an activity from the application context needs the NewTask flag, which
-                // is not set here.
+                // Starting an activity from the application context needs the NewTask flag.
+                mIntent.AddFlags(ActivityFlags.NewTask);
                 Android.App.Application.Context.StartActivity(mIntent);
                 success = true;
             }

@@ -35,6 +35,7 @@ namespace CyvaZa.Views
         private string _curriculum;
         private string _grade;
         private string _subject;
+        private int _loads;
 
         List<ListView> listViews;
 
@@ -62,11 +63,13 @@ namespace CyvaZa.Views
 
         private async Task InitializeData()
         {
-            // Each picker change calls this again, so several loads can overlap and the last one
-            // to finish decides what is shown and when the indicator stops.
+            // Each picker change calls this again, so several loads can overlap; only the last one
+            // started shows its result and stops the indicator.
+            var load = ++_loads;
             IsLoadingIndicator.IsRunning = true;
 
             var searchResult = await UpdateSearchResult();
+            if (load != _loads) return;
 
             GenerateView(searchResult);
 

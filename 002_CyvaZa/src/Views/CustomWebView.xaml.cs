@@ -1,5 +1,6 @@
 using HtmlAgilityPack;
 using System;
+using Microsoft.AppCenter.Crashes;
 using CyvaZa.Extensions;
 using CyvaZa.Views.Base;
 using Xamarin.Forms.Xaml;
@@ -44,7 +45,16 @@ namespace CyvaZa.Views
             var web = new HtmlWeb();
             // The page is fetched a second time here, apart from the WebView, only to read its
             // title.
-            var document = await web.LoadFromWebAsync(_url);
+            HtmlDocument document;
+            try
+            {
+                document = await web.LoadFromWebAsync(_url);
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+                return;
+            }
 
             var titleNode = document.DocumentNode.SelectSingleNode("//title");
 
