@@ -72,7 +72,7 @@ namespace CyvaZa.Tests
         }
 
         [Fact]
-        public void C4_CourseDetails_ShowsTheCourse()
+        public void C4_CourseDetails_ShowsTheCourseOrAlertsWhenItCannotLoad()
         {
             var phone = Catalogue(backend.Student());
             Open(phone, "Algebra I", "Duration: 120 Class Hours");
@@ -81,6 +81,17 @@ namespace CyvaZa.Tests
             Assert.Contains("files/courses/banner.png", screen);
             Assert.Contains("files/courses/logo.png", screen);
             Assert.Contains("Ann Lee", screen);
+
+            // A course taken off the server after the list was shown: the page says so.
+            phone = Catalogue(backend.Student());
+            var course = backend.Store.Courses[0];
+            backend.InStore(s => s.Courses.Remove(course));
+            try
+            {
+                phone.Tap("Algebra I");
+                Assert.True(phone.WaitFor("ALERT Alert: Something went wrong"), phone.Screen());
+            }
+            finally { backend.InStore(s => s.Courses.Insert(0, course)); }
         }
 
         [Theory]

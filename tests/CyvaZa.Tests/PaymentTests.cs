@@ -121,7 +121,7 @@ namespace CyvaZa.Tests
         }
 
         [Fact]
-        public void B6_AddCard_RefusesBadNumberThenSavesAndListsIt()
+        public void B6_AddCard_RefusesBadEntriesAndReportsUnsavedCardThenSavesAndListsIt()
         {
             var user = backend.NewUser();
             var phone = OpenPayments(user, "Study credits");
@@ -134,6 +134,19 @@ namespace CyvaZa.Tests
             Assert.True(phone.WaitFor("ALERT Alert: Your card number is incorrect."), phone.Screen());
             phone.Answer("OK");
             phone.Type("CC", "4242424242424242");
+            phone.Type("MonthYear", "0/" + (DateTime.UtcNow.Year + 3) % 100);
+            phone.Tap("Add");
+            Assert.DoesNotContain("ALERT", phone.Screen());
+            Assert.Contains("== CardAddingPage", phone.Screen());
+            phone.Type("MonthYear", "12/" + (DateTime.UtcNow.Year + 3) % 100);
+            // The server drops the sign-in for a moment, so it refuses to save the card.
+            var tokens = backend.InStore(s => s.Tokens.Where(t => t.Value == user.Id).Select(t => t.Key).ToList());
+            backend.InStore(s => tokens.ForEach(t => s.Tokens.Remove(t)));
+            phone.Tap("Add");
+            Assert.True(phone.WaitFor("ALERT Alert: Your card could not be saved."), phone.Screen());
+            phone.Answer("OK");
+            Assert.Contains("== CardAddingPage", phone.Screen());
+            backend.InStore(s => tokens.ForEach(t => s.Tokens[t] = user.Id));
             phone.Tap("Add");
             Assert.True(phone.WaitFor("== ConfirmCredits"), phone.Screen());
             Assert.Equal("4242", backend.InStore(s => s.CustomerOf(user.Id).Cards.Single().Last4));

@@ -118,7 +118,7 @@ namespace CyvaZa.ViewModels
         public CourseDetailVM(string id)
         {
             // The load is started without being awaited, so the constructor returns before any
-            // data arrives and exceptions from the load are not observed.
+            // data arrives; the load reports its own failures.
             GetCourseDetail(id);
         }
 
@@ -190,6 +190,11 @@ namespace CyvaZa.ViewModels
                 // Teachers Visibility
                 HasTeacher = courseDetail.Teachers.Count > 0;
             }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alert", "Something went wrong", "OK");
+            }
             finally
             {
                 // The client obtained from the app is disposed after each call, so every request
@@ -203,8 +208,8 @@ namespace CyvaZa.ViewModels
             // Send 'single_plan_id' to server,
             // receive 'CustomPlan' object
 
-            // block purchase if logged in as admin user
-            if (userInfo.school != null && userInfo.school.is_enterprise == true)
+            // block purchase until the details have loaded, or if logged in as admin user
+            if (courseDetail == null || userInfo?.school?.is_enterprise == true)
             {
                 return null;
             }

@@ -3,6 +3,8 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Net.Http;
 using System.Threading.Tasks;
 using static CyvaZa.entity.BalanceEntity;
 using CyvaZa.entity.Payment;
@@ -93,9 +95,9 @@ namespace CyvaZa.Views
         /// <summary> Generate a product cell from subscription </summary>
         private SubProductCell GenerateSubProductCell(Subscription sub)
         {
-            // amount is in cents and formatted with the device culture's currency symbol, so 1999
-            // shows as $19.99 under en-US even though Currency is always "USD".
-            var price = (sub.Plan.amount / 100.0).ToString("C");
+            // amount is in cents and formatted as US dollars, as Currency says, so 1999 shows as
+            // $19.99 whatever the device culture.
+            var price = (sub.Plan.amount / 100.0).ToString("C", CultureInfo.GetCultureInfo("en-US"));
             var productDescription = sub.Plan.description;
 
             var productFeatures = new List<string>();
@@ -194,9 +196,11 @@ namespace CyvaZa.Views
             };
 
             var uri = new Uri(UrlConstant.CURRENTSUBPLANS);
-            var response = await _apiClient.PostAsync(uri, data);
+            HttpResponseMessage response;
+            try { response = await _apiClient.PostAsync(uri, data); }
+            catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException) { response = null; }
 
-            if (!response.IsSuccessStatusCode)
+            if (response == null || !response.IsSuccessStatusCode)
             {
                 await DisplayAlert("Payment Failed", "Something went wrong processing your payment.", "OK");
                 return;

@@ -102,9 +102,8 @@ namespace CyvaZa.Views
 			Token token;
 			try { token = await tokenService.CreateAsync(tokenOptions); }
 			catch (StripeException e) { await DisplayAlert("Alert", e.Message, "OK"); return; }
-			// PostToken returns quietly on a non-success status, and the confirm screen still
-			// opens after that.
-			await PostToken(token.Id);
+			// A card the backend did not save is reported, and the confirm screen does not open.
+			if (!await PostToken(token.Id)) { await DisplayAlert("Alert", "Your card could not be saved.", "OK"); return; }
 
 			await PopupNavigation.Instance.RemovePageAsync(this);
 
@@ -136,8 +135,7 @@ namespace CyvaZa.Views
 			// The expiry is expected as MM/YY. Anything after a second slash is ignored.
 			if (split.Length < 2) return null;
 			if (!long.TryParse(split[0], out var month) || !long.TryParse(split[1], out var year)) return null;
-			// A month of 0 passes this check.
-			if ((month < 0 || month > 12) || year < 0)
+			if ((month < 1 || month > 12) || year < 0)
 				return null;
 
 
@@ -151,12 +149,13 @@ namespace CyvaZa.Views
 			};
 		}
 
-		private async Task PostToken(string token)
+		private async Task<bool> PostToken(string token)
 		{
 			var url = new Uri(string.Format(net.UrlConstant.CUSTOMER));
 			HttpResponseMessage result = await _apiClient.PostAsync(url,token);
-            if (!result.IsSuccessStatusCode) return;
+            if (!result.IsSuccessStatusCode) return false;
             _stripeAccount = JsonConvert.DeserializeObject<StripeAccount>(await result.Content.ReadAsStringAsync());
+            return true;
         }
 
 		protected override async void OnAppearing()

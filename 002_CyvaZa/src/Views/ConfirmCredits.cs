@@ -79,10 +79,12 @@ namespace CyvaZa.Views {
                 token = _token
             };
             string url = string.Format(UrlConstant.PRE_PAY_ORDER_URL, "ielts", prodId, 1);
-            HttpResponseMessage response = await _apiClient.PostAsync(new Uri(url), body);
-            // On a failed status the page stays open and no order is stored, so the user can press
-            // Confirm again.
-            if (!response.IsSuccessStatusCode) {
+            HttpResponseMessage response;
+            try { response = await _apiClient.PostAsync(new Uri(url), body); }
+            catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException) { response = null; }
+            // On a failed status or no answer the page stays open and no order is stored, so the
+            // user can press Confirm again.
+            if (response == null || !response.IsSuccessStatusCode) {
                 await DisplayAlert("Alert", "Payment Failed", "ok");
                 return;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -41,12 +42,13 @@ namespace CyvaZa.Views
         }
         
         /// <summary>
-        /// Runs every time the page appears, and GetSublist never clears subProductLists, so each
-        /// return to this page appends the plans again.
+        /// Runs every time the page appears; subProductLists is cleared first, so each return to
+        /// this page lists the plans once.
         /// </summary>
         protected async override void OnAppearing()
         {
             SubPListView.ItemsSource = subProductLists;
+            subProductLists.Clear();
             await GetSublist();
         }
 
@@ -72,22 +74,21 @@ namespace CyvaZa.Views
                 }
 
                 // Also true when the request failed but an earlier load succeeded, so the earlier
-                // plans are added again.
+                // plans are listed again.
                 if (subPlansList != null)
                 {
                     for (var i = 0; i < subPlansList.plans.Count; i++)
                     {
-                        // The "C0" format rounds to whole units and uses the device culture's
-                        // currency symbol, so an amount of 25 shows as "$25" on a US device.
-                        var temp = ((decimal)subPlansList.plans[i].amount).ToString("C0");
+                        // amount is in cents and the plans are sold in US dollars, so 2500 shows as
+                        // "$25.00" whatever the device culture.
+                        var temp = (subPlansList.plans[i].amount / 100.0).ToString("C", CultureInfo.GetCultureInfo("en-US"));
                         var name = subPlansList.plans[i].plan_name;
-                        // The "$" is appended after a string that may already hold a currency
-                        // symbol, so the example gives "$25$ for 60 Minutes of Tutoring."
-                        var price = temp + "$ for " + subPlansList.plans[i].minutes_of_tutoring + " Minutes of Tutoring.";
+                        // temp already holds the dollar sign, so the example gives
+                        // "$25.00 for 60 Minutes of Tutoring."
+                        var price = temp + " for " + subPlansList.plans[i].minutes_of_tutoring + " Minutes of Tutoring.";
                         var currency = "USD";
                         var prodId = subPlansList.plans[i].id;
-                        // Qty takes the plan amount, not the minutes, so Qty and the price show
-                        // the same number.
+                        // Qty takes the plan amount in cents, not the minutes.
                         var qty = subPlansList.plans[i].amount;
 
                         Console.Out.WriteLine(
@@ -147,13 +148,13 @@ namespace CyvaZa.Views
             // serialize the json and pack as object
             var s = Newtonsoft.Json.JsonConvert.SerializeObject(
                 new
-                { user_id = int.Parse(user.Id), provider = paytype, token = passedToken }
+                { user_id = int.Parse(user.Id), order_id = orderId, provider = paytype, token = passedToken }
             );
-            // Orders are posted to the same URL that the plan list is loaded from.
+            // Orders are posted to the same URL that the plan list is loaded from; order_id names
+            // the plan.
             var uri = string.Format(UrlConstant.SUBPLANS);
             var content = new StringContent(s, Encoding.UTF8, "application/json");
            
-            // A failed status code is silently ignored: nothing is parsed, shown or tracked.
             var response = await ((App)Application.Current).GetHttpClient().PostAsync(new Uri(uri), content);
 
             if (response.IsSuccessStatusCode)
@@ -164,13 +165,13 @@ namespace CyvaZa.Views
                 try
                 {
                     Analytics.TrackEvent("Subscription Ordered");
-                    // The loading page and PushAsync run on a worker thread, and PushAsync is not
-                    // awaited, so the await can end before the web view is pushed.
-                    await Task.Run(() =>
+                    // The loading page and PushAsync run on the main thread, and the web view is
+                    // pushed before the await ends.
+                    await Device.InvokeOnMainThreadAsync(async () =>
                     {
                         DependencyService.Get<Services.ILodingPageService>().ShowLoadingPage();
                         uriString = orderresponse.redirect_url;
-                        Navigation.PushAsync(new CustomWebView(uriString));
+                        await Navigation.PushAsync(new CustomWebView(uriString));
                     });
                     if (paytype == "stripe")
                         await DisplayAlert("Note", "Stripe payments may take a few moments to update your credit balance", "OK");
@@ -189,6 +190,8 @@ namespace CyvaZa.Views
                     });
                 }
             }
+            else
+                await DisplayAlert("Payment Failed", "Something went wrong processing your payment.", "OK");
         }
 
         public void PurchaseComplete()
@@ -224,6 +227,7 @@ namespace CyvaZa.Views
                 {
                     Children = { textLabel, creditLabel, currencyLabel}
                 };
+                View = stackLayout;
             }
             public string Name
             {

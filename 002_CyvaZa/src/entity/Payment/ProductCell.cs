@@ -34,11 +34,10 @@ namespace CyvaZa.entity.Payment
             label2.SetBinding(Label.TextProperty, new Binding("Credits"));
             label3.SetBinding(Label.TextProperty, new Binding("Currency"));
 
-            // The stack is never assigned to View, so these labels are not shown by this
-            // constructor.
             stackLayout.Children.Add(label1);
             stackLayout.Children.Add(label2);
             stackLayout.Children.Add(label3);
+            View = stackLayout;
         }
 
         public string Name

@@ -37,7 +37,7 @@ namespace CyvaZa.entity.Payment
             Label label1 = new Label();
             Label label2 = new Label();
             Label label3 = new Label();
-            // Only label1 and label3 are added, and the stack is never assigned to View.
+            // Only label1 and label3 are added.
             StackLayout stackLayout = new StackLayout {
                 Orientation = StackOrientation.Vertical };
 
@@ -53,6 +53,7 @@ namespace CyvaZa.entity.Payment
 
             stackLayout.Children.Add(label1);
             stackLayout.Children.Add(label3);
+            View = stackLayout;
         }
 
         public string Name
