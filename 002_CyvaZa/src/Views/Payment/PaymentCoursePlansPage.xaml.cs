@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using CyvaZa.Services;
 using CyvaZa.Services.Api;
@@ -79,10 +80,9 @@ namespace CyvaZa.Views.Payment
            
             foreach (var item in _subPlansList.plans)
             {
-                // Converts from the smallest currency unit to whole units before formatting; "C"
-                // uses the current culture's currency symbol, while Currency below is fixed to
-                // "USD".
-                var prodPrice = (item.amount / 100.0).ToString("C");
+                // Converts from the smallest currency unit to whole units before formatting as US
+                // dollars, as Currency below says, whatever the device culture.
+                var prodPrice = (item.amount / 100.0).ToString("C", CultureInfo.GetCultureInfo("en-US"));
                 var featureList = item.features
                     .Select(feature => "• " + feature)
                     .Select(formattedFeature => formattedFeature.Trim())
