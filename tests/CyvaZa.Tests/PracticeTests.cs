@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using CyvaZa.Device;
@@ -114,19 +115,7 @@ namespace CyvaZa.Tests
         public void P5_Reading_SubmitsScoresAndAnswersThenNextSet()
         {
             var user = backend.NewUser();
-            var phone = Dashboard(user);
-            phone.Tap("[Reading]");
-            Assert.True(phone.WaitFor("Honeybees live in colonies"), phone.Screen());
-            phone.Tap("[Activity]");
-            phone.Type("EntryQuestion", "one");
-            phone.Tap("CheckAnswerButton");
-            Assert.Contains("The passage says each colony has a single queen", phone.Screen());
-            phone.Tap("NextAnswerButton");
-            phone.Tap("How old the queen is");
-            phone.Tap("CheckAnswerButton");
-            phone.Tap("NextAnswerButton");
-            phone.Tap("[B] After the sentence about the colony.");
-            phone.Tap("CheckAnswerButton");
+            var phone = AnswerReadingSet(user);
             phone.Tap("NextAnswerButton");
             Assert.True(phone.WaitFor("Upload Complete!"), phone.Screen());
             var record = Record(user, "reading");
@@ -157,17 +146,7 @@ namespace CyvaZa.Tests
         public void P6_Listening_PlaysTheAudioAndSubmits()
         {
             var user = backend.NewUser();
-            var phone = Dashboard(user);
-            phone.Tap("[Listening]");
-            Assert.True(phone.WaitFor("Listen to a student asking"), phone.Screen());
-            phone.Tap("FontAwesomeLabelSolid");
-            Assert.Equal(2, phone.Screen().Split('\n').Count(l => l.Contains("FontAwesomeLabelSolid")));
-            phone.Tap("[Activity]");
-            phone.Tap("At noon");
-            phone.Tap("Check Answer");
-            phone.Tap("Next Question");
-            phone.Type("EntryQuestion", "card");
-            phone.Tap("Check Answer");
+            var phone = AnswerListeningSet(user);
             phone.Tap("Submit");
             Assert.True(phone.WaitFor("Upload Complete!"), phone.Screen());
             var record = Record(user, "listening");
@@ -298,11 +277,7 @@ namespace CyvaZa.Tests
         {
             var user = backend.NewUser();
             AddRecord(user, "reading", "101", (s, r) => { r.Scores.Add(new ItemScore { Uuid = "R101-Q2", Score = 0, Possible = 1 }); r.Answers["R101-Q2"] = new List<string> { "How old the queen is" }; r.GradedAt = r.CreatedAt; });
-            var phone = Dashboard(user);
-            phone.Tap("[Results]");
-            phone.Tap("ReadingButton");
-            phone.Tap("GRADED");
-            Assert.True(phone.WaitFor("Honeybees live in colonies"), phone.Screen());
+            var phone = OpenGraded(user, "ReadingButton", "Honeybees live in colonies");
             Assert.Single(phone.Screen().Split('\n'), l => l.Contains("Honeybees live in colonies"));
             phone.Tap("[Activity]");
             Assert.True(phone.WaitFor("What does the waggle dance tell other workers?"), phone.Screen());
@@ -334,6 +309,112 @@ namespace CyvaZa.Tests
             phone.Tap("CheckAnswerButton");
             phone.Tap("NextAnswerButton");
             Assert.True(phone.WaitFor("Question 3:"), phone.Screen());
+        }
+
+        /// <summary>Reading: the first set answered up to its last check (a write-in, a wrong choice, an insertion).</summary>
+        Driver AnswerReadingSet(User user)
+        {
+            var phone = Dashboard(user);
+            phone.Tap("[Reading]");
+            Assert.True(phone.WaitFor("Honeybees live in colonies"), phone.Screen());
+            phone.Tap("[Activity]");
+            phone.Type("EntryQuestion", "one");
+            phone.Tap("CheckAnswerButton");
+            Assert.Contains("The passage says each colony has a single queen", phone.Screen());
+            phone.Tap("NextAnswerButton");
+            phone.Tap("How old the queen is");
+            phone.Tap("CheckAnswerButton");
+            phone.Tap("NextAnswerButton");
+            phone.Tap("[B] After the sentence about the colony.");
+            phone.Tap("CheckAnswerButton");
+            return phone;
+        }
+
+        /// <summary>Listening: the audio played and the set answered up to its last check (a wrong choice, a write-in).</summary>
+        Driver AnswerListeningSet(User user)
+        {
+            var phone = Dashboard(user);
+            phone.Tap("[Listening]");
+            Assert.True(phone.WaitFor("Listen to a student asking"), phone.Screen());
+            phone.Tap("FontAwesomeLabelSolid");
+            Assert.Equal(2, phone.Screen().Split('\n').Count(l => l.Contains("FontAwesomeLabelSolid")));
+            phone.Tap("[Activity]");
+            phone.Tap("At noon");
+            phone.Tap("Check Answer");
+            phone.Tap("Next Question");
+            phone.Type("EntryQuestion", "card");
+            phone.Tap("Check Answer");
+            return phone;
+        }
+
+        /// <summary>Results → the skill's list → its graded row, until the review shows the given text.</summary>
+        Driver OpenGraded(User user, string skillButton, string shown)
+        {
+            var phone = Dashboard(user);
+            phone.Tap("[Results]");
+            phone.Tap(skillButton);
+            Assert.True(phone.WaitFor("Label: GRADED"), phone.Screen());
+            phone.Tap("GRADED");
+            Assert.True(phone.WaitFor(shown), phone.Screen());
+            return phone;
+        }
+
+        /// <summary>The sign-in ends on the server before the set is submitted: the upload fails, and so does the next set's download.</summary>
+        void SubmitAfterSignInEnds(Driver phone, User user, string submit)
+        {
+            backend.InStore(s =>
+            {
+                foreach (var token in s.Tokens.Where(t => t.Value == user.Id).Select(t => t.Key).ToList())
+                    s.Tokens.Remove(token);
+            });
+            phone.Tap(submit);
+            Assert.True(phone.WaitFor("There was a server error. Please try again later."), phone.Screen());
+            Assert.DoesNotContain("Upload Complete!", phone.Screen());
+            phone.Tap("Next Question");
+            Assert.True(phone.WaitFor("There was an error downloading the file.  Please try again later."), phone.Screen());
+        }
+
+        [Fact]
+        public void P5_Reading_AFailedUploadOrDownloadIsShown()
+        {
+            var user = backend.NewUser();
+            SubmitAfterSignInEnds(AnswerReadingSet(user), user, "NextAnswerButton");
+        }
+
+        [Fact]
+        public void P6_Listening_AFailedUploadOrDownloadIsShown()
+        {
+            var user = backend.NewUser();
+            SubmitAfterSignInEnds(AnswerListeningSet(user), user, "Submit");
+        }
+
+        [Fact]
+        public void P10_SpeakingGradeDetail_DownloadsTheRecording()
+        {
+            var user = backend.NewUser();
+            backend.InStore(s =>
+            {
+                var key = "speech-" + user.Id;
+                s.StudyUploads[key] = new StudyUpload { UserId = user.Id, Uuid = "S401-Q1", QuestionSetId = "401", ContentType = "audio/mp4", Data = new byte[] { 1, 2, 3, 4 } };
+                var record = new StudyRecord { Id = s.StudyRecords.Max(r => r.Id) + 1, UserId = user.Id, Test = "ielts", QuestionSetId = "401", Category = "speaking", CreatedAt = DateTime.UtcNow, Uploads = { key } };
+                s.StudyRecords.Add(record);
+                s.GradeSubmission(record.Id, "6", new Dictionary<string, string> { ["Fluency and Coherence"] = "0.6" }, "Speak a little slower.", 1);
+            });
+            OpenGraded(user, "SpeakingButton", "Describe a place in your town");
+            var recording = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "S401-Q1.webm");
+            for (var end = DateTime.UtcNow.AddSeconds(10); !File.Exists(recording) && DateTime.UtcNow < end; System.Threading.Thread.Sleep(100)) { }
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(recording));
+        }
+
+        [Fact]
+        public void P13_ReadingReview_ShowsAQuestionLeftUnanswered()
+        {
+            var user = backend.NewUser();
+            AddRecord(user, "reading", "102", (s, r) => { r.Scores.Add(new ItemScore { Uuid = "R102-Q1", Score = 0, Possible = 2 }); r.GradedAt = r.CreatedAt; });
+            var phone = OpenGraded(user, "ReadingButton", "The first public libraries");
+            phone.Tap("[Activity]");
+            Assert.True(phone.WaitFor("Choose TWO things that modern libraries offer"), phone.Screen());
+            Assert.Contains("Book shops", phone.Screen());
         }
     }
 }

@@ -350,6 +350,8 @@ namespace CyvaZa.ViewModels
             }
             catch (Exception e)
             {
+                uLabelText = "There was a server error. Please try again later.";
+                uNextButtonVis = true;
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
             }
         }
@@ -407,7 +409,7 @@ namespace CyvaZa.ViewModels
                     {
                         client.DownloadProgressChanged += ProgressChanged;
                         client.DownloadFileCompleted += Completed;
-                        client.OpenRead(new Uri(url));
+                        client.OpenRead(new Uri(url)).Close();
                         // Content-Length is read first so that the progress handler has a total
                         // byte count to measure against.
                         totalBytes = float.Parse(client.ResponseHeaders["Content-Length"]);
@@ -428,6 +430,8 @@ namespace CyvaZa.ViewModels
             }
             catch (Exception e)
             {
+                RedownloadVis = true;
+                RedownloadTxt = "There was an error downloading the file.  Please try again later.";
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
             }
         }

@@ -983,9 +983,9 @@ namespace CyvaZa.ViewModels
                         scoreList.Clear();
 
                         // OpenRead is used only to read the Content-Length header for the progress
-                        // ratio. If that header is missing, float.Parse throws and the outer catch
-                        // ends the load.
-                        wc.OpenRead(new Uri(filePath));
+                        // ratio, so its stream is closed at once. If that header is missing,
+                        // float.Parse throws and the outer catch ends the load.
+                        wc.OpenRead(new Uri(filePath)).Close();
                         var Total_Bytes = float.Parse(wc.ResponseHeaders["Content-Length"]);
                         totalBytes = Total_Bytes;
                         wc.DownloadProgressChanged += ProgressChanged;
@@ -1039,7 +1039,7 @@ namespace CyvaZa.ViewModels
                             using (var wcAudio = new WebClient())
                             {
                                 wcAudio.DownloadProgressChanged += ProgressChanged;
-                                wcAudio.OpenRead(new Uri(url));
+                                wcAudio.OpenRead(new Uri(url)).Close();
                                 var total_Bytes = float.Parse(wcAudio.ResponseHeaders["Content-Length"]);
                                 totalBytes = total_Bytes;
                                 wcAudio.DownloadFileTaskAsync(new Uri(url), destination[destination.Count - 1])
@@ -1252,18 +1252,16 @@ namespace CyvaZa.ViewModels
                     resCheck.Add(false);
 
 
-                // For each choice this appends one flag per submitted answer, so get[i] indexes
-                // that growing list by choice number. It lines up with the choices only when there
-                // is exactly one submitted answer per question.
+                // One flag per choice: get[i] is set when any submitted answer names choice i, so
+                // it holds for no answer or for several.
+                get.Add(false);
                 for (var p = 0; p < rlData.answers[q].answers.Count; p++)
                 {
                     var attempts = (string) rlData.answers[q].answers[p];
                     // The comparison is exact on the trimmed choice text, so any difference in
                     // whitespace or markup from the stored answer counts as not chosen.
                     if (attempts == tempAnswer.ToString())
-                        get.Add(true);
-                    else
-                        get.Add(false);
+                        get[i] = true;
                 }
 
                 var answerLabel = new Label {Text = tempAnswer.ToString()};
@@ -1294,9 +1292,10 @@ namespace CyvaZa.ViewModels
 
             questionFrame.Content = thisStack;
             questionsStack.Children.Add(questionFrame);
-            // The same questionsStack instance is added to QuestionGrid on every call, so each
-            // question frame goes into one shared stack.
-            QuestionGrid.Children.Add(questionsStack);
+            // Every question frame goes into the one shared questionsStack, which is added to
+            // QuestionGrid with the first frame only.
+            if (questionsStack.Parent == null)
+                QuestionGrid.Children.Add(questionsStack);
             get.Clear();
             resCheck.Clear();
         }
@@ -1331,25 +1330,22 @@ namespace CyvaZa.ViewModels
         }
 
         /// <summary>
-        /// SetupRLUi is called once for every stem paragraph while acsSet exists, so a stem with
-        /// several paragraphs builds several cards for the same question. tempActivity starts
-        /// empty for each question and is reset after each card.
+        /// Gathers every stem paragraph, then SetupRLUi builds one card for the question while
+        /// acsSet exists. tempActivity starts empty for each question and is reset after the card.
         /// </summary>
         public void SetupRLQuestions(int q, int questionNum, int qNum)
         {
             tempActivity = string.Empty;
             for (var j = 0; j < qNum; j++)
-            {
                 tempActivity = TextBuilder.XTB_TextOrElement(QuestionData.QScontentItemName[0].QSMember[q]
                     .questionStem[0].para[j], tempActivity);
-                if (QuestionData.QScontentItemName[0].QSMember[q].acsSet != null)
-                {
-                    answerNum = QuestionData.QScontentItemName[0].QSMember[q].acsSet[0].aChoice.Length;
+            if (QuestionData.QScontentItemName[0].QSMember[q].acsSet != null)
+            {
+                answerNum = QuestionData.QScontentItemName[0].QSMember[q].acsSet[0].aChoice.Length;
 
-                    SetupRLUi(q, questionNum);
-                    tempActivity = string.Empty;
-                    tempAnswer = string.Empty;
-                }
+                SetupRLUi(q, questionNum);
+                tempActivity = string.Empty;
+                tempAnswer = string.Empty;
             }
         }
 
@@ -1417,10 +1413,10 @@ namespace CyvaZa.ViewModels
                 {
                     using (var wc = new WebClient())
                     {
-                        scoreList.Clear();
+                        Device.BeginInvokeOnMainThread(() => scoreList.Clear());
                         gradeinfo g = await httpClientManager.DownloadGradeInfo(string.Format(UrlConstant.GRADES_QUESTIONS_SEEN_URL, assessment.ToLower(), qsid, gradeid));
                         moredata = g;
-                        wc.OpenRead(new Uri(moredata.original_url));
+                        wc.OpenRead(new Uri(moredata.original_url)).Close();
                         var Total_Bytes = float.Parse(wc.ResponseHeaders["Content-Length"]);
                         totalBytes = Total_Bytes;
                         wc.DownloadProgressChanged += ProgressChanged;
@@ -1432,10 +1428,13 @@ namespace CyvaZa.ViewModels
                         RWLS_QA t = await httpClientManager.ReadXMLFromFile(xmlContents);
                         QuestionData = t;
 
-                        // SetupQaUI and SetupQAQuestion run inside Task.Run, so every property
-                        // change they raise is raised from a background thread.
-                        await SetupQaUI(assessment);
-                        await SetupQAQuestion();
+                        // SetupQaUI and SetupQAQuestion change bound properties and the score
+                        // list, so they run on the main thread.
+                        await Device.InvokeOnMainThreadAsync(async () =>
+                        {
+                            await SetupQaUI(assessment);
+                            await SetupQAQuestion();
+                        });
                     }
                 });
             }
@@ -1453,16 +1452,18 @@ namespace CyvaZa.ViewModels
         public void SortAudio()
         {
             audioUrl.Clear();
+            audioName.Clear();
             try
             {
                 // The student's recording always comes first in the queue. The evaluator's audio
-                // is added only when present.
+                // is added only when present. Each URL gets a file name at the same index.
                 audioUrl.Add(moredata.url);
+                audioName.Add(moredata.uuid);
 
                 if (moredata.eva_audio != string.Empty && moredata.eva_audio != null)
                 {
                     audioUrl.Add(moredata.eva_audio);
-                    audioName.Add(moredata.uuid);
+                    audioName.Add(moredata.uuid + "_evaluator");
                 }
             }
             catch (Exception saex)
@@ -1509,17 +1510,14 @@ namespace CyvaZa.ViewModels
 
                 for (var i = 0; i < audioUrl.Count; i++)
                 {
-                    // audioName gets an entry only when eva_audio is set in SortAudio, while
-                    // audioUrl always holds moredata.url first. Indexing audioName with the
-                    // audioUrl index throws when the lists differ in length, and the catch below
-                    // then ends the whole loop.
+                    // SortAudio gives audioName one entry for each audioUrl entry, at the same index.
                     destination.Add(Path.Combine(folderPath, audioName[i] + ".webm"));
 
                     // The existence check joins the folder and name with no separator, while the
                     // download target above uses Path.Combine, so the two paths can differ.
                     if (!File.Exists(folderPath + audioName[i] + ".webm"))
                     {
-                        wc.OpenRead(new Uri(audioUrl[i]));
+                        wc.OpenRead(new Uri(audioUrl[i])).Close();
                         var Total_Bytes = float.Parse(wc.ResponseHeaders["Content-Length"]);
                         totalBytes = Total_Bytes;
 

@@ -194,7 +194,7 @@ namespace CyvaZa.ViewModels
                         var fileDestination = Path.Combine(folderPath, "reading.xml");
 
                         TempReadingResponse = await httpClientManager.DownloadFile(string.Format(UrlConstant.STUDY_NEXT_URL, test.ToLower(), "reading"));
-                        wc.OpenRead(new Uri(TempReadingResponse.filepath));
+                        wc.OpenRead(new Uri(TempReadingResponse.filepath)).Close();
                         // The total size is read from the Content-Length header before downloading
                         // and is used by the progress handler; a missing header makes float.Parse
                         // throw, which the catch block records.
@@ -219,6 +219,8 @@ namespace CyvaZa.ViewModels
             }
             catch (Exception e)
             {
+                RedownloadVis = true;
+                RedownloadTxt = "There was an error downloading the file.  Please try again later.";
                 Crashes.TrackError(e);
                 Crashes.TrackError(e,
                     new Dictionary<string, string>
@@ -1049,6 +1051,8 @@ namespace CyvaZa.ViewModels
             }
             catch (Exception e)
             {
+                uLabelText = "There was a server error. Please try again later.";
+                uNextButtonVis = true;
                 Crashes.TrackError(e);
                 Crashes.TrackError(e,
                     new Dictionary<string, string>

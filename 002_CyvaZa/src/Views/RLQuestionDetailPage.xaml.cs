@@ -80,7 +80,9 @@ namespace CyvaZa.Views
         protected override async void OnAppearing()
 		{
 			base.OnAppearing();
-			await LoadPage();
+			// Only the first appearance loads, so returning to the page keeps its grids and tab.
+			if (_viewModel.QuestionData == null)
+				await LoadPage();
 		}
 
 		protected override void OnSizeAllocated

@@ -42,7 +42,8 @@ namespace CyvaZa.Views
             AnswerButtonList.Children.Add(buttonList);
             ImageStack.Children.Add(_viewModel.ImageStack);
             ImageStack.BindingContextChanged += (s, e) => {
-                _viewModel.ImageStack.Children.Add(_viewModel.ImageStack);
+                if (_viewModel.ImageStack.Parent != ImageStack)
+                    ImageStack.Children.Add(_viewModel.ImageStack);
             };
         }
 
