@@ -99,7 +99,7 @@ namespace CyvaZa.Tests
             phone.Type("PhoneNumberEntry", "+15550777");
             phone.Tap("AgreeTermsCheckBox");
             phone.Tap("SignupButton");
-            Assert.Contains("User already exists", phone.Screen());
+            Assert.True(phone.WaitFor("User already exists"), phone.Screen());
             phone.Answer("OK");
             phone.Type("EmailEntry", "zoe@example.com");
             phone.Tap("SignupButton");
