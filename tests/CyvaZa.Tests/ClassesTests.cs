@@ -161,7 +161,7 @@ namespace CyvaZa.Tests
             Choose(phone, "StartTimePicker", "03:00AM-04:00AM");
             phone.Type("AdditionalNotesEntry", "Part 2");
             phone.Tap("SubmitButton");
-            Assert.Contains("== NavigationPage", phone.Screen());
+            Assert.True(phone.WaitFor("== NavigationPage"), phone.Screen());
             var booking = backend.InStore(s => s.Bookings.Single(b => b.UserId == user.Id));
             Assert.Equal((1, Day.AddHours(3).ToUniversalTime(), 60, "Part 2"), (booking.TutorId, booking.ClassTime, booking.Duration, booking.Notes));
             phone.Tap("Tab Dashboard");
@@ -181,7 +181,7 @@ namespace CyvaZa.Tests
             Choose(phone, "StartTimePicker", "05:00AM-06:00AM");
             backend.InStore(s => s.Book(2, 1, 1, 4, null, day.AddHours(5).ToUniversalTime(), 60, ""));
             phone.Tap("SubmitButton");
-            Assert.Contains("ALERT Warning: The class could not be booked", phone.Screen());
+            Assert.True(phone.WaitFor("ALERT Warning: The class could not be booked"), phone.Screen());
             Assert.Contains("ScheduleConfirmPage", phone.Screen());
             Assert.Equal(0, backend.InStore(s => s.Bookings.Count(b => b.UserId == user.Id)));
         }
@@ -203,7 +203,7 @@ namespace CyvaZa.Tests
             phone.Tap("David Park");
             Assert.Contains("DurationValueLabel: 1 hours 0 minutes", phone.Screen());
             phone.Tap("SubmitButton");
-            Assert.Contains("== NavigationPage", phone.Screen());
+            Assert.True(phone.WaitFor("== NavigationPage"), phone.Screen());
             Assert.Equal(1, backend.InStore(s => s.Bookings.Count(b => b.UserId == user.Id && b.GroupClassId == group.Id)));
             Assert.Equal(1, group.Reserved);
         }
@@ -234,7 +234,7 @@ namespace CyvaZa.Tests
             phone.Tap("David Park");
             backend.InStore(s => group.Reserved = group.Capacity);
             phone.Tap("SubmitButton");
-            Assert.Contains("ALERT Warning: The class could not be booked", phone.Screen());
+            Assert.True(phone.WaitFor("ALERT Warning: The class could not be booked"), phone.Screen());
             Assert.Contains("ScheduleConfirmPage", phone.Screen());
         }
 
@@ -290,7 +290,7 @@ namespace CyvaZa.Tests
         {
             var phone = Details(backend.NewUser(), Day.AddHours(9), out var booking);
             phone.Tap("CancelClass");
-            Assert.Contains("ALERT Alert: Class was canceled successfully", phone.Screen());
+            Assert.True(phone.WaitFor("ALERT Alert: Class was canceled successfully"), phone.Screen());
             Assert.Equal(Store.Cancelled, booking.Status);
         }
 
@@ -308,7 +308,7 @@ namespace CyvaZa.Tests
             var phone = Details(backend.NewUser(), Day.AddHours(9), out var booking);
             backend.InStore(s => booking.Status = Store.Cancelled);
             phone.Tap("CancelClass");
-            Assert.Contains("ALERT Alert: there was an error in canceling the class", phone.Screen());
+            Assert.True(phone.WaitFor("ALERT Alert: there was an error in canceling the class"), phone.Screen());
         }
 
         MessageThread Thread(User user, int tutorId = 1) => backend.InStore(s =>

@@ -148,7 +148,7 @@ namespace CyvaZa.Tests
                 phone.Type(field, text);
             }
             phone.Tap("EditButton");
-            Assert.Contains("ALERT Info Update Failed", phone.Screen());
+            Assert.True(phone.WaitFor("ALERT Info Update Failed"), phone.Screen());
             phone.Answer("OK");
             Assert.Contains("FirstNameLabel: " + user.FirstName, phone.Screen());
             Assert.Null(user.Sex);
