@@ -140,8 +140,7 @@ namespace CyvaZa.Tests
             Assert.Contains("== CardAddingPage", phone.Screen());
             phone.Type("MonthYear", "12/" + (DateTime.UtcNow.Year + 3) % 100);
             // The server drops the sign-in for a moment, so it refuses to save the card.
-            var tokens = backend.InStore(s => s.Tokens.Where(t => t.Value == user.Id).Select(t => t.Key).ToList());
-            backend.InStore(s => tokens.ForEach(t => s.Tokens.Remove(t)));
+            var tokens = backend.EndSignIns(user);
             phone.Tap("Add");
             Assert.True(phone.WaitFor("ALERT Alert: Your card could not be saved."), phone.Screen());
             phone.Answer("OK");

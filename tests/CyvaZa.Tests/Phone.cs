@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -59,6 +60,14 @@ namespace CyvaZa.Tests
             InStore(s => { foreach (var id in courses) s.Enrol(user.Id, id); });
             return user;
         }
+
+        /// <summary>Ends the user's sign-ins on the server, so it refuses the app's requests; the tokens it ended.</summary>
+        public List<string> EndSignIns(User user) => InStore(s =>
+        {
+            var tokens = s.Tokens.Where(t => t.Value == user.Id).Select(t => t.Key).ToList();
+            tokens.ForEach(t => s.Tokens.Remove(t));
+            return tokens;
+        });
 
         string phoneFolder;
 

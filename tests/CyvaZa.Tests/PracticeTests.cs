@@ -362,11 +362,7 @@ namespace CyvaZa.Tests
         /// <summary>The sign-in ends on the server before the set is submitted: the upload fails, and so does the next set's download.</summary>
         void SubmitAfterSignInEnds(Driver phone, User user, string submit)
         {
-            backend.InStore(s =>
-            {
-                foreach (var token in s.Tokens.Where(t => t.Value == user.Id).Select(t => t.Key).ToList())
-                    s.Tokens.Remove(token);
-            });
+            backend.EndSignIns(user);
             phone.Tap(submit);
             Assert.True(phone.WaitFor("There was a server error. Please try again later."), phone.Screen());
             Assert.DoesNotContain("Upload Complete!", phone.Screen());
