@@ -10,63 +10,63 @@ namespace Baidu.Android.PushService {
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='ACTION_MESSAGE']"
 		[Register ("ACTION_MESSAGE")]
-		public const string ActionMessage = (string) "com.baidu.android.pushservice.action.MESSAGE";
+		public const string ActionMessage = "com.baidu.android.pushservice.action.MESSAGE";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='ACTION_METHOD']"
 		[Register ("ACTION_METHOD")]
-		public const string ActionMethod = (string) "com.baidu.android.pushservice.action.METHOD";
+		public const string ActionMethod = "com.baidu.android.pushservice.action.METHOD";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='ACTION_RECEIVE']"
 		[Register ("ACTION_RECEIVE")]
-		public const string ActionReceive = (string) "com.baidu.android.pushservice.action.RECEIVE";
+		public const string ActionReceive = "com.baidu.android.pushservice.action.RECEIVE";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='ERROR_SUCCESS']"
 		[Register ("ERROR_SUCCESS")]
-		public const int ErrorSuccess = (int) 0;
+		public const int ErrorSuccess = 0;
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='EXTRA_APP']"
 		[Register ("EXTRA_APP")]
-		public const string ExtraApp = (string) "app";
+		public const string ExtraApp = "app";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='EXTRA_CONTENT']"
 		[Register ("EXTRA_CONTENT")]
-		public const string ExtraContent = (string) "content";
+		public const string ExtraContent = "content";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='EXTRA_ERROR_CODE']"
 		[Register ("EXTRA_ERROR_CODE")]
-		public const string ExtraErrorCode = (string) "error_msg";
+		public const string ExtraErrorCode = "error_msg";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='EXTRA_METHOD']"
 		[Register ("EXTRA_METHOD")]
-		public const string ExtraMethod = (string) "method";
+		public const string ExtraMethod = "method";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='EXTRA_PUSH_MESSAGE']"
 		[Register ("EXTRA_PUSH_MESSAGE")]
-		public const string ExtraPushMessage = (string) "message";
+		public const string ExtraPushMessage = "message";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='LOGIN_TYPE_API_KEY']"
 		[Register ("LOGIN_TYPE_API_KEY")]
-		public const int LoginTypeApiKey = (int) 0;
+		public const int LoginTypeApiKey = 0;
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='METHOD_BIND']"
 		[Register ("METHOD_BIND")]
-		public const string MethodBind = (string) "method_bind";
+		public const string MethodBind = "method_bind";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='PACKAGE_NAME']"
 		[Register ("PACKAGE_NAME")]
-		public const string PackageName = (string) "pkg_name";
+		public const string PackageName = "pkg_name";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='SWITCH_SYNC_TYPE_BY_USER']"
 		[Register ("SWITCH_SYNC_TYPE_BY_USER")]
-		public const int SwitchSyncTypeByUser = (int) 0;
+		public const int SwitchSyncTypeByUser = 0;
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='SWITCH_SYNC_TYPE_INSTALL']"
 		[Register ("SWITCH_SYNC_TYPE_INSTALL")]
-		public const int SwitchSyncTypeInstall = (int) 1;
+		public const int SwitchSyncTypeInstall = 1;
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.baidu.android.pushservice']/class[@name='PushConstants']/field[@name='SWITCH_SYNC_TYPE_UPDATE']"
 		[Register ("SWITCH_SYNC_TYPE_UPDATE")]
-		public const int SwitchSyncTypeUpdate = (int) 2;
+		public const int SwitchSyncTypeUpdate = 2;
 		/// <summary>
 		/// Handle of the Java class behind this binding, taken from the shared peer members and not
 		/// cached here.

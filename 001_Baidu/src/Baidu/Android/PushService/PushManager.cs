@@ -37,7 +37,7 @@ namespace Baidu.Android.PushService {
 			IntPtr native_p2 = JNIEnv.NewString (p2);
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [3];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				__args [1] = new JniArgumentValue (p1);
 				__args [2] = new JniArgumentValue (native_p2);
 				_members.StaticMethods.InvokeVoidMethod ("startWork.(Landroid/content/Context;ILjava/lang/String;)V", __args);

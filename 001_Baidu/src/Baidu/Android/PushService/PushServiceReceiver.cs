@@ -77,8 +77,8 @@ namespace Baidu.Android.PushService {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
 				// A null context reaches Java as a null reference; nothing is checked on this
 				// side.
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				__args [1] = new JniArgumentValue (p1 == null ? IntPtr.Zero : ((global::Java.Lang.Object) p1).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				__args [1] = new JniArgumentValue (p1 == null ? IntPtr.Zero : p1.Handle);
 				_members.StaticMethods.InvokeVoidMethod ("a.(Landroid/content/Context;Lcom/baidu/android/pushservice/message/PublicMsg;)V", __args);
 			} finally {
 			}
@@ -92,10 +92,10 @@ namespace Baidu.Android.PushService {
 			IntPtr native_p2 = JNIEnv.NewString (p2);
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [4];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				__args [1] = new JniArgumentValue (native_p1);
 				__args [2] = new JniArgumentValue (native_p2);
-				__args [3] = new JniArgumentValue (p3 == null ? IntPtr.Zero : ((global::Java.Lang.Object) p3).Handle);
+				__args [3] = new JniArgumentValue (p3 == null ? IntPtr.Zero : p3.Handle);
 				_members.StaticMethods.InvokeVoidMethod ("a.(Landroid/content/Context;Ljava/lang/String;Ljava/lang/String;Lcom/baidu/android/pushservice/message/PublicMsg;)V", __args);
 			} finally {
 				JNIEnv.DeleteLocalRef (native_p1);
@@ -132,8 +132,8 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				__args [1] = new JniArgumentValue (p1 == null ? IntPtr.Zero : ((global::Java.Lang.Object) p1).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				__args [1] = new JniArgumentValue (p1 == null ? IntPtr.Zero : p1.Handle);
 				// For a managed subclass this calls the Java method non-virtually. A virtual call
 				// would re-enter the managed override and recurse without end.
 				_members.InstanceMethods.InvokeVirtualVoidMethod ("onReceive.(Landroid/content/Context;Landroid/content/Intent;)V", this, __args);

@@ -70,7 +70,7 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				// The signature string, not the C# name, selects among the Java overloads that
 				// share the name.
 				JniObjectReference __result = _members.StaticMethods.InvokeObjectMethod ("a.(Landroid/content/Context;)Ljava/lang/String;", __args);
@@ -85,7 +85,7 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				__args [1] = new JniArgumentValue (p1);
 				_members.StaticMethods.InvokeVoidMethod ("a.(Landroid/content/Context;I)V", __args);
 			} finally {
@@ -102,7 +102,7 @@ namespace Baidu.Android.PushService {
 			IntPtr native_p1 = JNIEnv.NewString (p1);
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				__args [1] = new JniArgumentValue (native_p1);
 				_members.StaticMethods.InvokeVoidMethod ("a.(Landroid/content/Context;Ljava/lang/String;)V", __args);
 			} finally {
@@ -119,7 +119,7 @@ namespace Baidu.Android.PushService {
 			try {
 				// The buffer length must equal the parameter count in the signature: three here.
 				JniArgumentValue* __args = stackalloc JniArgumentValue [3];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				__args [1] = new JniArgumentValue (native_p1);
 				__args [2] = new JniArgumentValue (native_p2);
 				_members.StaticMethods.InvokeVoidMethod ("a.(Landroid/content/Context;Ljava/lang/String;Ljava/lang/String;)V", __args);
@@ -137,7 +137,7 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				// Passed as a 64-bit Java long.
 				__args [1] = new JniArgumentValue (p1);
 				_members.StaticMethods.InvokeVoidMethod ("a.(Landroid/content/Context;J)V", __args);
@@ -149,7 +149,7 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				JniObjectReference __result = _members.StaticMethods.InvokeObjectMethod ("b.(Landroid/content/Context;)Ljava/lang/String;", __args);
 				return JNIEnv.GetString (__result.Handle, JniHandleOwnership.TransferLocalRef);
 			} finally {
@@ -160,7 +160,7 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				__args [1] = new JniArgumentValue (p1);
 				_members.StaticMethods.InvokeVoidMethod ("b.(Landroid/content/Context;J)V", __args);
 			} finally {
@@ -171,7 +171,7 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				JniObjectReference __result = _members.StaticMethods.InvokeObjectMethod ("c.(Landroid/content/Context;)Ljava/lang/String;", __args);
 				return JNIEnv.GetString (__result.Handle, JniHandleOwnership.TransferLocalRef);
 			} finally {
@@ -182,11 +182,10 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				// The Java boolean result is returned unchanged; no null case exists for a
 				// primitive return.
-				bool __result = _members.StaticMethods.InvokeBooleanMethod ("d.(Landroid/content/Context;)Z", __args);
-				return __result;
+				return _members.StaticMethods.InvokeBooleanMethod ("d.(Landroid/content/Context;)Z", __args);
 			} finally {
 			}
 		}
@@ -195,10 +194,9 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				// J in the signature maps to a 64-bit long, so the full Java value is kept.
-				long __result = _members.StaticMethods.InvokeInt64Method ("e.(Landroid/content/Context;)J", __args);
-				return __result;
+				return _members.StaticMethods.InvokeInt64Method ("e.(Landroid/content/Context;)J", __args);
 			} finally {
 			}
 		}
@@ -211,7 +209,7 @@ namespace Baidu.Android.PushService {
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
 				// A null context is passed to Java as a null reference.
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
 				// Marshalled as a Java boolean, matching the Z in the signature.
 				__args [1] = new JniArgumentValue (p1);
 				_members.StaticMethods.InvokeVoidMethod ("enableDebugMode.(Landroid/content/Context;Z)V", __args);
@@ -224,9 +222,8 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				long __result = _members.StaticMethods.InvokeInt64Method ("f.(Landroid/content/Context;)J", __args);
-				return __result;
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				return _members.StaticMethods.InvokeInt64Method ("f.(Landroid/content/Context;)J", __args);
 			} finally {
 			}
 		}
@@ -235,9 +232,8 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				bool __result = _members.StaticMethods.InvokeBooleanMethod ("g.(Landroid/content/Context;)Z", __args);
-				return __result;
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				return _members.StaticMethods.InvokeBooleanMethod ("g.(Landroid/content/Context;)Z", __args);
 			} finally {
 			}
 		}
@@ -246,9 +242,8 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				bool __result = _members.StaticMethods.InvokeBooleanMethod ("h.(Landroid/content/Context;)Z", __args);
-				return __result;
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				return _members.StaticMethods.InvokeBooleanMethod ("h.(Landroid/content/Context;)Z", __args);
 			} finally {
 			}
 		}
@@ -257,9 +252,8 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				bool __result = _members.StaticMethods.InvokeBooleanMethod ("i.(Landroid/content/Context;)Z", __args);
-				return __result;
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				return _members.StaticMethods.InvokeBooleanMethod ("i.(Landroid/content/Context;)Z", __args);
 			} finally {
 			}
 		}
@@ -268,9 +262,8 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				bool __result = _members.StaticMethods.InvokeBooleanMethod ("j.(Landroid/content/Context;)Z", __args);
-				return __result;
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				return _members.StaticMethods.InvokeBooleanMethod ("j.(Landroid/content/Context;)Z", __args);
 			} finally {
 			}
 		}
@@ -279,9 +272,8 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				bool __result = _members.StaticMethods.InvokeBooleanMethod ("k.(Landroid/content/Context;)Z", __args);
-				return __result;
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				return _members.StaticMethods.InvokeBooleanMethod ("k.(Landroid/content/Context;)Z", __args);
 			} finally {
 			}
 		}
@@ -290,9 +282,8 @@ namespace Baidu.Android.PushService {
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				bool __result = _members.StaticMethods.InvokeBooleanMethod ("l.(Landroid/content/Context;)Z", __args);
-				return __result;
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				return _members.StaticMethods.InvokeBooleanMethod ("l.(Landroid/content/Context;)Z", __args);
 			} finally {
 			}
 		}

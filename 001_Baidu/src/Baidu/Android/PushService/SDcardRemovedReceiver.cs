@@ -93,8 +93,8 @@ namespace Baidu.Android.PushService {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
 				// A null context or intent reaches Java as a null reference; nothing is checked
 				// here.
-				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : ((global::Java.Lang.Object) context).Handle);
-				__args [1] = new JniArgumentValue (p1 == null ? IntPtr.Zero : ((global::Java.Lang.Object) p1).Handle);
+				__args [0] = new JniArgumentValue (context == null ? IntPtr.Zero : context.Handle);
+				__args [1] = new JniArgumentValue (p1 == null ? IntPtr.Zero : p1.Handle);
 				// For a managed subclass this calls Java non-virtually; a virtual call would loop
 				// back into the override.
 				_members.InstanceMethods.InvokeVirtualVoidMethod ("onReceive.(Landroid/content/Context;Landroid/content/Intent;)V", this, __args);
