@@ -38,7 +38,7 @@ namespace CyvaZa
 
             InitializeComponent();
             HideToolbar();
-            BindableLayout.SetItemTemplate(GoalListView, new DataTemplate(() => new bt { root = this }.LoadDataTemplate()));
+            BindableLayout.SetItemTemplate(GoalListView, new DataTemplate(() => new GoalRowTemplate { page = this }.LoadDataTemplate()));
 
             BackButton.Text = testType;
         }
@@ -196,7 +196,7 @@ namespace CyvaZa
             if (_userDashBoardEntity == null) { return; }
             string newGradedQuestions = _userDashBoardEntity.NewGradedQuestionCount.ToString();
             // Shows the new graded count, e.g. 3 becomes "3" followed by the localized suffix.
-            Goals.Text = newGradedQuestions + _.GetString("New_Questions_graded");
+            GradedQuestionsLabel.Text = newGradedQuestions + _.GetString("New_Questions_graded");
             QuestionsGrid.IsVisible = true;
             IsQuestionsLoadingIndicator.IsRunning = false;
         }
@@ -244,7 +244,7 @@ namespace CyvaZa
 
             // If the entity is null, the count part is null and concatenation treats it as empty,
             // so only the localized suffix shows.
-            Goals.Text = _userDashBoardEntity?.NewGradedQuestionCount + @_.GetString("New_Questions_graded");
+            GradedQuestionsLabel.Text = _userDashBoardEntity?.NewGradedQuestionCount + _.GetString("New_Questions_graded");
 
 
             FocusText.Text = _userDashBoardEntity?.SuggestedFocus.Message;
@@ -255,9 +255,9 @@ namespace CyvaZa
             IsQuestionsLoadingIndicator.IsRunning = false;
         }
 
-        private sealed partial class bt
+        private sealed class GoalRowTemplate
         {
-            internal dashboard root;
+            internal dashboard page;
 
             /// <summary>
             /// Builds one goal row: edit button, goal text, delete button in columns 0, 1 and 2.
@@ -274,24 +274,24 @@ namespace CyvaZa
 			// The two Auto columns take the buttons' 44-unit width, and the middle column gets all
 			// remaining space for the text.
 			goalGrid.ColumnDefinitions.Add (new ColumnDefinition {
-			Width=(GridLength)new GridLengthTypeConverter().ConvertFromInvariantString ("Auto")});
+			Width=GridLength.Auto});
 			// With the buttons hidden, the Auto columns collapse to zero and the label takes the
 			// full row width.
 			goalGrid.ColumnDefinitions.Add (new ColumnDefinition ());
 			goalGrid.ColumnDefinitions.Add (new ColumnDefinition {
-			Width=(GridLength)new GridLengthTypeConverter().ConvertFromInvariantString ("Auto")});
+			Width=GridLength.Auto});
 			Button editButton = new Button { };
 			editButton.SetValue (Grid.ColumnProperty, 0);
 			editButton.SetValue (Element.AutomationIdProperty, "GoalEditButton");
 			editButton.SetValue (VisualElement.BackgroundColorProperty, Color.Transparent);
 			editButton.SetValue (VisualElement.WidthRequestProperty, 44d);
-			editButton.Clicked+= new EventHandler(root.OnEditGoalButtonClicked);
+			editButton.Clicked+= page.OnEditGoalButtonClicked;
 			// The page handler receives the goal id through CommandParameter, so both buttons bind
 			// the same Goal_ID.
 			editButton.SetBinding (Button.CommandParameterProperty, new Binding ("Goal_ID"));
 			// The icon glyph only renders if this font resolves; the pencil text is a glyph in it.
 			editButton.FontFamily = FindFontResource ("FAL");
-			editButton.FontSize = (double)new FontSizeConverter ().ConvertFromInvariantString ("18");
+			editButton.FontSize = 18;
 			editButton.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsEditVisible"));
 			editButton.SetValue (Button.TextProperty, UserControls.Icon.Pencil);
 			editButton.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
@@ -308,10 +308,10 @@ namespace CyvaZa
 			deleteButton.SetValue (Element.AutomationIdProperty, "GoalDeleteButton");
 			deleteButton.SetValue (VisualElement.BackgroundColorProperty, Color.Transparent);
 			deleteButton.SetValue (VisualElement.WidthRequestProperty, 44d);
-			deleteButton.Clicked+= new EventHandler(root.OnDeleteGoalButtonClicked);
+			deleteButton.Clicked+= page.OnDeleteGoalButtonClicked;
 			deleteButton.SetBinding (Button.CommandParameterProperty, new Binding ("Goal_ID"));
 			deleteButton.FontFamily = FindFontResource ("FAL");
-			deleteButton.FontSize = (double)new FontSizeConverter ().ConvertFromInvariantString ("18");
+			deleteButton.FontSize = 18;
 			deleteButton.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsEditVisible"));
 			deleteButton.SetValue (Button.TextProperty, UserControls.Icon.Trash);
 			deleteButton.SetValue (View.VerticalOptionsProperty, LayoutOptions.Center);
@@ -325,7 +325,7 @@ namespace CyvaZa
             /// </summary>
             private string FindFontResource (string key)
             {
-			if (root.Resources.TryGetValue (key, out object value))
+			if (page.Resources.TryGetValue (key, out object value))
 				return (string)value;
 			return (string)Application.Current.Resources[key];
             }

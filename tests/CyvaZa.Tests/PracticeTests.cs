@@ -65,7 +65,7 @@ namespace CyvaZa.Tests
             var phone = Dashboard(user);
             var screen = phone.Screen();
             Assert.Contains("GoalLabel: Score 6 points overall on Reading", screen);
-            Assert.Contains("Goals: 0 new questions graded", screen);
+            Assert.Contains("GradedQuestionsLabel: 0 new questions graded", screen);
             Assert.Contains("FocusText: You have no graded reading practice yet.", screen);
         }
 
@@ -105,10 +105,10 @@ namespace CyvaZa.Tests
         {
             var user = backend.NewUser();
             var phone = Dashboard(user);
-            Assert.Contains("Goals: 0 new questions graded", phone.Screen());
+            Assert.Contains("GradedQuestionsLabel: 0 new questions graded", phone.Screen());
             GradedEssay(user);
             phone.Tap("RefreshGradesButton");
-            Assert.True(phone.WaitFor("Goals: 1 new questions graded"), phone.Screen());
+            Assert.True(phone.WaitFor("GradedQuestionsLabel: 1 new questions graded"), phone.Screen());
         }
 
         [Fact]
