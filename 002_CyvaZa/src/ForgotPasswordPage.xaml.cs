@@ -35,7 +35,7 @@ namespace CyvaZa
             EmailEntry.ReturnCommand = new Command(() => Forgot_Password_HandlerAsync(this, EventArgs.Empty));
         }
 
-        async void Forgot_Password_HandlerAsync(object b, EventArgs e)
+        async void Forgot_Password_HandlerAsync(object sender, EventArgs e)
         {
             // The success panel is hidden again on each attempt, so it only shows after the latest
             // request succeeds.

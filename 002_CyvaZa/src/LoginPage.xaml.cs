@@ -72,35 +72,35 @@ namespace CyvaZa
 
         #region Methods
 
-        void ClearEmail(object b, EventArgs __)
+        void ClearEmail(object sender, EventArgs e)
         {
             Email.Text = string.Empty;
         }
 
-        void ClearPassword(object b, EventArgs __)
+        void ClearPassword(object sender, EventArgs e)
         {
             Password.Text = string.Empty;
         }
 
-        void OnRememberMeChecked(object b, EventArgs __)
+        void OnRememberMeChecked(object sender, EventArgs e)
         {
             _application.SetRememberMe(RememberMeCheckBox.IsChecked);
         }
 
-        async void OnSignUpClicked(object b, EventArgs __)
+        async void OnSignUpClicked(object sender, EventArgs e)
         {
             SignUpButton.IsEnabled = false;
             await Navigation.PushModalAsync(new SignupPage()).ConfigureAwait(true);
             SignUpButton.IsEnabled = true;
         }
-        async void OnForgotPasswordClicked(object b, EventArgs __)
+        async void OnForgotPasswordClicked(object sender, EventArgs e)
         {
             ForgotButton.IsEnabled = false;
             await Navigation.PushModalAsync(new ForgotPasswordPage()).ConfigureAwait(true);
             ForgotButton.IsEnabled = true;
         }
 
-        async void SignInClicked(object b, EventArgs __)
+        async void SignInClicked(object sender, EventArgs e)
         {
             await LoginAsync().ConfigureAwait(false);
         }

@@ -56,7 +56,7 @@ namespace CyvaZa
             _selectedButton.TextColor = Color.White;
         }
 
-        private async void OnReadingButtonClicked(object b, EventArgs __)
+        private async void OnReadingButtonClicked(object sender, EventArgs e)
         {
             SetSelectedButton(ReadingButton);
             TableTitleLabel.Text = _.GetString("Reading_Grades");
@@ -64,7 +64,7 @@ namespace CyvaZa
             await LoadGradesData(Reading);
         }
 
-        private async void OnWritingButtonClicked(object b, EventArgs __)
+        private async void OnWritingButtonClicked(object sender, EventArgs e)
         {
             SetSelectedButton(WritingButton);
             TableTitleLabel.Text = _.GetString("Writing_Grades");
@@ -73,7 +73,7 @@ namespace CyvaZa
             await LoadGradesData(Writing);
         }
 
-        private async void OnSpeakingButtonClicked(object b, EventArgs __)
+        private async void OnSpeakingButtonClicked(object sender, EventArgs e)
         {
             SetSelectedButton(SpeakingButton);
             TableTitleLabel.Text = _.GetString("Speaking_Grades");
@@ -82,7 +82,7 @@ namespace CyvaZa
             await LoadGradesData(Speaking);
         }
 
-        private async void OnListeningButtonClicked(object b, EventArgs __)
+        private async void OnListeningButtonClicked(object sender, EventArgs e)
         {
             SetSelectedButton(ListeningButton);
             TableTitleLabel.Text = _.GetString("Listening_Grades");
@@ -99,7 +99,7 @@ namespace CyvaZa
             IsLoadingIndicator.IsRunning = false;
         }
 
-        private async void OnListItemTapped(object b, ItemTappedEventArgs e)
+        private async void OnListItemTapped(object sender, ItemTappedEventArgs e)
         {
             var cell = e.Item as QuestionArchiveVM.GradeCell;
             if (cell == null)

@@ -81,7 +81,7 @@ namespace CyvaZa
             iconEntry.TrailingIconClicked += (_, __) => { iconEntry.Text = string.Empty; };
         }
 
-        private async void OnLanguagePicked(object b, object item)
+        private async void OnLanguagePicked(object sender, object item)
         {
             if (!(item is LanguageObject lang)) return;
             await _localizationService.SetLanguageAsync(lang).ConfigureAwait(true);
@@ -92,7 +92,7 @@ namespace CyvaZa
         /// All checks run before any alert, so every failed rule is listed at once, one per line,
         /// in a single alert.
         /// </summary>
-        private async void OnSave(object b, EventArgs __)
+        private async void OnSave(object sender, EventArgs e)
         {
             var str = new StringBuilder();
 
@@ -192,15 +192,12 @@ namespace CyvaZa
         /// Expects TappedEventArgs whose Parameter holds the path appended to UrlConstant.HOST;
         /// other args types throw on the cast, and a null Parameter throws on ToString.
         /// </summary>
-        private async void ClickCommand(object b, EventArgs args)
+        private async void ClickCommand(object sender, EventArgs args)
         {
             _lodingPageService.ShowLoadingPage();
             var argument = ((TappedEventArgs) args).Parameter;
 
-            var temp = UrlConstant.HOST;
-            var tempstring = argument.ToString();
-
-            await Navigation.PushModalAsync(new CustomWebView(temp + tempstring)).ConfigureAwait(true);
+            await Navigation.PushModalAsync(new CustomWebView(UrlConstant.HOST + argument.ToString())).ConfigureAwait(true);
             _lodingPageService.HideLoadingPage();
         }
 

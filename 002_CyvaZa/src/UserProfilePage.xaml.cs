@@ -103,7 +103,7 @@ namespace CyvaZa
             EmailLabel.Text = _userInfo.Email.Trim();
         }
 
-        private async void OnEditButtonClicked(object b, EventArgs __)
+        private async void OnEditButtonClicked(object sender, EventArgs e)
         {
             if (_isEditMode)
             {
@@ -258,7 +258,7 @@ namespace CyvaZa
             }
 
             // delete profile.jpg once an uploaded picture stored under another name replaces it
-            string imagePath2 =
+            string cameraPhotoPath =
                 Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), @"ProfilePic/profile.jpg");
 
             MediaFile file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
@@ -274,9 +274,9 @@ namespace CyvaZa
 
             await SaveUserPictureAsync(file);
 
-            if (File.Exists(imagePath2) && ((FileImageSource)_application.GetProfilePic()).File != imagePath2)
+            if (File.Exists(cameraPhotoPath) && ((FileImageSource)_application.GetProfilePic()).File != cameraPhotoPath)
             {
-                File.Delete(imagePath2);
+                File.Delete(cameraPhotoPath);
             }
         }
 
@@ -315,7 +315,7 @@ namespace CyvaZa
             MessagingCenter.Send<object, string>(this, "GetProfilePic", file.Path);
         }
 
-        private async void OnBackButtonClicked(object b, EventArgs __)
+        private async void OnBackButtonClicked(object sender, EventArgs e)
         {
             await Close();
         }

@@ -231,7 +231,7 @@ namespace CyvaZa.UserControls {
         /// <summary>
         /// This maps dates to grid columns: Monday 0, Tuesday 1, and so on up to Sunday 6.
         /// </summary>
-        private static int GetDayNumberOfMonth(DateTime item) {
+        private static int GetDayNumberOfWeek(DateTime item) {
             if (item.DayOfWeek == DayOfWeek.Sunday) {
                 return 6;
             }
@@ -307,7 +307,7 @@ namespace CyvaZa.UserControls {
 
         private void ResetDays() {
             foreach (DateTime date in GetDates()) {
-                int column = GetDayNumberOfMonth(date);
+                int column = GetDayNumberOfWeek(date);
                 int week = GetWeekNumberOfMonth(date);
                 Button button = _dayButtons[column, week];
                 button.Text = "";

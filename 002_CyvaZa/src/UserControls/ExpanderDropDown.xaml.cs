@@ -317,7 +317,7 @@ namespace CyvaZa.UserControls
             ChevronImage.Source = SvgImageSource.FromFile(imageSourceString);
         }
 
-        private void OnHeaderTapped(object b, EventArgs __)
+        private void OnHeaderTapped(object sender, EventArgs e)
         {
             // With no items there is nothing to show, and Animate would count a null ItemsSource.
             if (ItemsSource == null || !ItemsSource.Any()) return;

@@ -127,12 +127,12 @@ namespace CyvaZa.UserControls
             Padding = 0;
             TrailingIcon.IsVisible = false;
         }
-        void OnLeadingIconTapped(object b, EventArgs __) => Entry.Focus();
+        void OnLeadingIconTapped(object sender, EventArgs e) => Entry.Focus();
         /// <summary>
         /// Handlers receive the trailing ImageButton as sender, not this control. Focus returns to
         /// the entry afterwards.
         /// </summary>
-        void OnTrailingIconTapped(object b, EventArgs args)
+        void OnTrailingIconTapped(object sender, EventArgs args)
         {
             TrailingIconClicked?.Invoke(TrailingIcon, args);
             Entry.Focus();
@@ -141,7 +141,7 @@ namespace CyvaZa.UserControls
         /// <summary>
         /// Null or empty text hides the trailing button, so it shows only while text is entered.
         /// </summary>
-        void OnTextChanged(object b, Xamarin.Forms.TextChangedEventArgs __) =>
+        void OnTextChanged(object sender, Xamarin.Forms.TextChangedEventArgs e) =>
             TrailingIcon.IsVisible = !String.IsNullOrEmpty(Entry.Text);
     }
 }

@@ -60,7 +60,7 @@ namespace CyvaZa.UserControls
             InitializeComponent();
         }
 
-        private void ImageGestureRecognizerOnTapped(object b, EventArgs __)
+        private void ImageGestureRecognizerOnTapped(object sender, EventArgs e)
         {
             // The profile receives the values current at tap time; set the Tutor* properties
             // before the cell can be tapped.
@@ -68,7 +68,7 @@ namespace CyvaZa.UserControls
             App.NavigationPage.Navigation.PushModalAsync(teacherProfile);
         }
 
-        protected virtual void OnTapped(object b, EventArgs __)
+        protected virtual void OnTapped(object sender, EventArgs e)
         {
             // Passes the untouched original start/end strings, not the formatted Date, to the
             // booking page.

@@ -14,7 +14,7 @@ namespace CyvaZa.UserControls
         public int Category { get; set; }
         public string Year { get; set; }
 
-        protected override void OnTapped(object b, EventArgs __)
+        protected override void OnTapped(object sender, EventArgs e)
         {
             DependencyService.Get<ILodingPageService>().ShowLoadingPage();
             Navigation.PushAsync(new ClassDetailsPage(AssessmentName, ClassTime, SubjectName, MentorName, Token, Year));

@@ -145,22 +145,22 @@ namespace CyvaZa.UserControls
 		/// Reassigning the property with the value it already holds does not raise propertyChanged
 		/// again, so this does not recurse.
 		/// </summary>
-		private static void CommandValueChanged(BindableObject bindable, object b, object newValue)
+		private static void CommandValueChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			((MultilineButton)bindable).Command = (ICommand)newValue;
 		}
 
-		private static void FontAttributesValueChanged(BindableObject bindable, object b, object newValue)
+		private static void FontAttributesValueChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			((MultilineButton)bindable).FontAttributes = (FontAttributes)newValue;
 		}
 
-		private static void TextColorValueChanged(BindableObject bindable, object b, object newValue)
+		private static void TextColorValueChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			((MultilineButton)bindable).TextColor = (Color)newValue;
 		}
 
-		private static void TextSizeValueChanged(BindableObject bindable, object b, object newValue)
+		private static void TextSizeValueChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			((MultilineButton)bindable).TextSize = (double)newValue;
 		}

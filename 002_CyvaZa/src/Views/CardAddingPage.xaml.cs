@@ -49,7 +49,7 @@ namespace CyvaZa.Views
 
 		}
 
-		private async void OnAlipayClicked(object b, EventArgs _)
+		private async void OnAlipayClicked(object sender, EventArgs e)
 		{
             _paymentChoice = "alipay";
 			await PopupNavigation.Instance.RemovePageAsync(this);
@@ -68,7 +68,7 @@ namespace CyvaZa.Views
 		/// <summary>
 		/// The ListView only holds Source items, so the cast matches what OnAppearing binds.
 		/// </summary>
-		private async void OnCardItemClicked(object b, ItemTappedEventArgs e)
+		private async void OnCardItemClicked(object sender, ItemTappedEventArgs e)
 		{
 			var sourceSelected = (entity.Source)e.Item;
 			_paymentChoice = "stripe";
@@ -85,7 +85,7 @@ namespace CyvaZa.Views
 			}
 		}
 
-		private async void OnAddCardClicked(object b, EventArgs _)
+		private async void OnAddCardClicked(object sender, EventArgs args)
 		{
 			_paymentChoice = "stripe";
 			TokenCardOptions cardOptions = GetCardOptions();

@@ -26,7 +26,7 @@ namespace CyvaZa.Views
             BackButton.Text = _course.Title;
         }
 
-        private async void OnBackButtonClicked(object b, EventArgs _)
+        private async void OnBackButtonClicked(object sender, EventArgs e)
         {
             await Close();
         }

@@ -79,7 +79,7 @@ namespace CyvaZa.Views
             LessonsFrame.IsVisible = true;
         }
 
-        private async void OnLessonSelected(object b, EventArgs e)
+        private async void OnLessonSelected(object sender, EventArgs e)
         {
             // Only taps carrying a ContentMenuItem as their parameter are handled; other events
             // are ignored.
@@ -126,7 +126,7 @@ namespace CyvaZa.Views
             }
         }
 
-        private async void OnBackButtonClicked(object b, EventArgs __)
+        private async void OnBackButtonClicked(object sender, EventArgs e)
         {
             await Close();
         }

@@ -93,7 +93,7 @@ namespace CyvaZa.Views
         {
         }
 
-        private async void OnBackButtonClicked(object b, EventArgs _)
+        private async void OnBackButtonClicked(object sender, EventArgs e)
         {
             await Close();
         }

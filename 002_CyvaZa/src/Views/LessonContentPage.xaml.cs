@@ -101,7 +101,7 @@ namespace CyvaZa.Views
             LessonContentFrame.IsVisible = true;
         }
 
-        private async void OnLessonContentSelected(Object b, EventArgs e)
+        private async void OnLessonContentSelected(Object sender, EventArgs e)
         {
             var tappedEvent = e as TappedEventArgs;
             if(tappedEvent == null) return;
@@ -181,7 +181,7 @@ namespace CyvaZa.Views
             }
         }
 
-        private async void OnBackButtonClicked(Object b, EventArgs __) => await Close();
+        private async void OnBackButtonClicked(Object sender, EventArgs e) => await Close();
 
         /// <summary>
         /// Runs on every appearance, so returning from a pushed homework page or viewer reloads the

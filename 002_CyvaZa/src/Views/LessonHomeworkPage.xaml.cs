@@ -68,7 +68,7 @@ namespace CyvaZa.Views
       UploadButton.IsVisible = true;
     }
 
-    private async void OnHomeworkContentSelected(object b, EventArgs e)
+    private async void OnHomeworkContentSelected(object sender, EventArgs e)
     {
       if (!(e is TappedEventArgs tappedEvent)) return;
       if (!(tappedEvent.Parameter is ContentMenuItem selectedItem)) return;
@@ -146,7 +146,7 @@ namespace CyvaZa.Views
       LoadLessonData();
     }
 
-    private async void OnBackButtonClicked(object b, EventArgs _)
+    private async void OnBackButtonClicked(object sender, EventArgs e)
     {
       await Close();
     }

@@ -125,7 +125,7 @@ namespace CyvaZa.Views
             }
         }
 
-        private void OnMenuItemTapped(object sender, EventArgs _)
+        private void OnMenuItemTapped(object sender, EventArgs e)
         {
             // The tap comes from the row Grid in the item template, whose BindingContext is the
             // bound HomePageMenuItem; any other sender or context is ignored.

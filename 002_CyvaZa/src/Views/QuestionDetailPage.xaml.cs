@@ -68,7 +68,7 @@ namespace CyvaZa.Views
             this.FixTabBarPaddingsOnIOsForModal();
         }
 
-        void TeacherClicked(object b,EventArgs __)
+        void TeacherClicked(object sender, EventArgs e)
         {if(_viewModel.moredata != null) {
                 // The profile opens as a modal and is not awaited, so the handler returns before
                 // the push completes.

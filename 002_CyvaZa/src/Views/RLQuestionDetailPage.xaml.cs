@@ -47,27 +47,27 @@ namespace CyvaZa.Views
             QuestionGrid.IsVisible = false;
         }
 
-        private void OnPlayAudioButtonClicked(object b, EventArgs __)
+        private void OnPlayAudioButtonClicked(object sender, EventArgs e)
         {
             _viewModel.PlayAudio_OnClicked();
         }
 
-        private void OnStopAudioButtonClicked(object b, EventArgs __)
+        private void OnStopAudioButtonClicked(object sender, EventArgs e)
         {
             _viewModel.StopButton_OnClicked();
         }
 
-        private void OnResumeAudioButtonClicked(object b, EventArgs __)
+        private void OnResumeAudioButtonClicked(object sender, EventArgs e)
         {
             _viewModel.ResumeButton_OnClicked();
         }
 
-        private void OnPauseAudioButtonClicked(object b, EventArgs __)
+        private void OnPauseAudioButtonClicked(object sender, EventArgs e)
         {
             _viewModel.PawsButton_OnClicked();
         }
 
-        private void OnInstructionTabClicked(object b, EventArgs __)
+        private void OnInstructionTabClicked(object sender, EventArgs e)
         {
             // Switches only when Activity is the selected tab, so tapping the already-selected
             // Instruction tab does nothing.
@@ -96,7 +96,7 @@ namespace CyvaZa.Views
 			this.FixTabBarPaddingsOnIOsForModal();
 		}
 
-        private void OnActivityTabClicked(object b, EventArgs __)
+        private void OnActivityTabClicked(object sender, EventArgs e)
         {
             // Switches only when Instruction is the selected tab.
             if(viewPrompt.TextColor == Color.Black)

@@ -176,7 +176,7 @@ namespace CyvaZa.Views
             InitializeComponent();
         }
 
-        async void OnPrivacyPolicyButtonClicked(object b, EventArgs __)
+        async void OnPrivacyPolicyButtonClicked(object sender, EventArgs e)
         {
             var uri = UrlConstant.HOST;
             // Any culture starting with "zh" gets the Chinese policy, e.g. "zh-CN" and "zh-TW";
@@ -189,13 +189,13 @@ namespace CyvaZa.Views
             await Navigation.PushModalAsync(customWebView); 
         }
 
-        async void OnAboutPolicyButtonClicked(object b, EventArgs __)
+        async void OnAboutPolicyButtonClicked(object sender, EventArgs e)
         {
             var customWebView = new CustomWebView(UrlConstant.ABOUT_URL, _.GetString("About") + " Brightfield Academy");
             await Navigation.PushModalAsync(customWebView);
         }
 
-        async void OnUserGuideButtonClicked(object b, EventArgs __)
+        async void OnUserGuideButtonClicked(object sender, EventArgs e)
         {
             var uri = UrlConstant.HOST;
             var userGuide = "/student/user_guide_app";
@@ -203,7 +203,7 @@ namespace CyvaZa.Views
             await Navigation.PushModalAsync(customWebView);
         }
 
-        async void OnLanguageButtonClicked(object b, EventArgs __)
+        async void OnLanguageButtonClicked(object sender, EventArgs e)
         {
             var languageUrl = new Uri(UrlConstant.LANGUAGE_URL);
             var languages = await _apiClient.GetAsync<Language>(languageUrl);
@@ -217,7 +217,7 @@ namespace CyvaZa.Views
             await Navigation.PushModalAsync(languagePage);
         }
 
-        async void OnLogoutButtonClicked(object b, EventArgs __)
+        async void OnLogoutButtonClicked(object sender, EventArgs e)
         {
             await _application.ClearCurrentUser();
             

@@ -61,32 +61,32 @@ namespace CyvaZa.Views
             this.FixTabBarPaddingsOnIOsForModal();
         }
 
-        private void PlayAudio_OnClicked(object b, EventArgs __)
+        private void PlayAudio_OnClicked(object sender, EventArgs e)
         {
             _viewModel.PlayAudio_OnClicked();
         }
 
-        private void TapGestureRecognizer_RecordButton(object b, EventArgs __)
+        private void TapGestureRecognizer_RecordButton(object sender, EventArgs e)
         {
             _viewModel.TapGestureRecognizer_RecordButton();
         }
 
-        private void OnStopRecordingButtonClicked(object b, EventArgs __)
+        private void OnStopRecordingButtonClicked(object sender, EventArgs e)
         {
             _viewModel.StopRecording();
         }
 
-        private void OnInstructionTabClicked(object b, EventArgs __)
+        private void OnInstructionTabClicked(object sender, EventArgs e)
         {
             _viewModel.viewPromptButton();
         }
 
-        private void OnActivityTabClicked(object b, EventArgs __)
+        private void OnActivityTabClicked(object sender, EventArgs e)
         {
             _viewModel.writingResponseButton();         
         }
 
-        private void OnNextQuestionButtonClick(object b, EventArgs __)
+        private void OnNextQuestionButtonClick(object sender, EventArgs e)
         {
             // Resets the instruction view to the top so the next question does not open
             // mid-scroll; not awaited.

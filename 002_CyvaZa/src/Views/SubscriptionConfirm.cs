@@ -125,7 +125,7 @@ namespace CyvaZa.Views
 
         }
 
-        async void OnConfirmPurchaseButtonClicked(object b,EventArgs _)
+        async void OnConfirmPurchaseButtonClicked(object sender, EventArgs e)
         {
             // WeChat Pay is blocked before any order is posted when the weixin scheme cannot be
             // opened.

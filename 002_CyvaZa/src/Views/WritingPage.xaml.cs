@@ -51,14 +51,14 @@ namespace CyvaZa.Views
 
         SizeRequest tempSizeRequest;
         
-        private async void OnCheckAnswerButtonClicked(object b,
-            EventArgs __)
+        private async void OnCheckAnswerButtonClicked(object sender,
+            EventArgs e)
         {
             await _viewModel.Submit();
         }
 
-        private void OnNextQuestionButtonClicked(object b,
-            EventArgs __)
+        private void OnNextQuestionButtonClicked(object sender,
+            EventArgs e)
         {
             // Scrolling the instruction view back to the top keeps the next question from opening
             // partway down the previous text.
@@ -66,14 +66,14 @@ namespace CyvaZa.Views
            _viewModel.nextQuestion();
         }
 
-        private void OnInstructionTabClicked(object b,
-            EventArgs __)
+        private void OnInstructionTabClicked(object sender,
+            EventArgs e)
         {
             _viewModel.viewPromptButton();
         }
 
-        private void OnActivityTabClicked(object b,
-            EventArgs __)
+        private void OnActivityTabClicked(object sender,
+            EventArgs e)
         {
             _viewModel.writingResponseButton();
         }

@@ -23,7 +23,7 @@ namespace CyvaZa.Views.Messages {
 		/// The Grid's TapGestureRecognizer calls this, so a tap anywhere on the entry opens that
 		/// thread's chat.
 		/// </summary>
-		void OnViewClicked(object b, EventArgs _) {
+		void OnViewClicked(object sender, EventArgs e) {
 			var chatPage = new ChatPage(_messageCell.MessageThreadID, _messageCell.Tutor);
 			Navigation.PushAsync(chatPage);
 		}

@@ -104,7 +104,7 @@ namespace CyvaZa.Views.Payment
             IsLoadingIndicator.IsRunning = false;
         }
 
-        private async void OnPurchaseButtonClicked(Object b, EventArgs _)
+        private async void OnPurchaseButtonClicked(Object sender, EventArgs e)
 
         {
             // Position is the visible card's index in the carousel, so it matches an index in
@@ -117,7 +117,7 @@ namespace CyvaZa.Views.Payment
             await PopupNavigation.Instance.PushAsync(new CardAddingPage(subP.ProdId, subP.Qty, subP.Price, subP.Currency, subP, code, _courseId),true);
         }
 
-        private async void OnBackButtonClicked(object b, EventArgs _)
+        private async void OnBackButtonClicked(object sender, EventArgs e)
         {
             var navPage = Parent as NavigationPage;
             if (navPage == null)
