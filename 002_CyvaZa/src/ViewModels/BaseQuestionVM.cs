@@ -306,8 +306,7 @@ namespace CyvaZa.ViewModels
             {
                 Crashes.TrackError(er);
 
-                string message = er.Message;
-                System.Console.WriteLine(safeMsg + message);
+                System.Console.WriteLine(safeMsg + er.Message);
             }
 
         }

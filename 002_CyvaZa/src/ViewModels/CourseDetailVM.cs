@@ -199,7 +199,7 @@ namespace CyvaZa.ViewModels
             {
                 // The client obtained from the app is disposed after each call, so every request
                 // needs a new client.
-                if (client != null) ((IDisposable)client).Dispose();
+                if (client != null) client.Dispose();
             }
         }
 
@@ -232,8 +232,7 @@ namespace CyvaZa.ViewModels
                 if (resp.IsSuccessStatusCode)
                 {
                     string jsonString = await resp.Content.ReadAsStringAsync();
-                    CustomPlan item = JsonConvert.DeserializeObject<CustomPlan>(jsonString);
-                    return item;
+                    return JsonConvert.DeserializeObject<CustomPlan>(jsonString);
                 }
                 else
                 {
@@ -244,7 +243,7 @@ namespace CyvaZa.ViewModels
             }
             finally
             {
-                if (client != null) ((IDisposable)client).Dispose();
+                if (client != null) client.Dispose();
             }
         }
     }

@@ -295,7 +295,7 @@ namespace CyvaZa.ViewModels
                 UploadVis = true;
 
                 // Sent as a fixed "0" in every score row.
-                string someID = "0";
+                string gradeId = "0";
                 string tempActivityID = TempListeningResponse.id;
 
 
@@ -304,7 +304,7 @@ namespace CyvaZa.ViewModels
                 var data =
                     new { scores = new System.Collections.Generic.List<object>() };
                 for (int i = 0; i < numberOfQuestions; i++)
-                    data.scores.Add(new { grade_id = someID,
+                    data.scores.Add(new { grade_id = gradeId,
                         item_id = qsObject[i].uuid, qsr_id = tempActivityID,
                         score = qsObject[i].score, possible = qsObject[i].possible });
 
@@ -327,12 +327,12 @@ namespace CyvaZa.ViewModels
                                 })).Content.ReadAsStringAsync());
 
 
-                var answerJason = Newtonsoft.Json.JsonConvert.SerializeObject(new { answers = _answers });
+                var answerJson = Newtonsoft.Json.JsonConvert.SerializeObject(new { answers = _answers });
                 // The answers upload needs the id of the score record the server returns for the
                 // first upload, so both uploads must stay in this order.
                 var answerUrl = string.Format(CyvaZa.net.UrlConstant.GRADES_ANSWERS, actOrigin.ToLower(), responseDetail.question_set_scores[0].id);
 
-                var answerData = new System.Net.Http.StringContent(answerJason,
+                var answerData = new System.Net.Http.StringContent(answerJson,
                     System.Text.Encoding.UTF8, "application/json");
                 Console.WriteLine(await System.Threading.Tasks.Task.Run(
                     async () =>
@@ -387,14 +387,12 @@ namespace CyvaZa.ViewModels
             {
                 await System.Threading.Tasks.Task.Run(async () =>
                 {
-                    CyvaZa.entity.RWLS_Entity tempResponse =
+                    TempListeningResponse =
                         await httpClientManager.DownloadFile(
                             string.Format(CyvaZa.net.UrlConstant.STUDY_NEXT_URL, testtype.ToLower(), "listening"));
-                    TempListeningResponse = tempResponse;
 
                     //Read XML for Question Info
-                    CyvaZa.entity.RWLS_QA tempVar = await httpClientManager.ReadXML(TempListeningResponse.filepath);
-                    data = tempVar;
+                    data = await httpClientManager.ReadXML(TempListeningResponse.filepath);
                     //Download File
                     string url = TempListeningResponse.resources[0].url;
 
@@ -557,9 +555,9 @@ namespace CyvaZa.ViewModels
                 // texts and the correct texts match exactly, with no extra and no missing choice.
                 // Order is ignored and duplicates collapse, so choosing A,B against correct B,A
                 // counts as correct.
-                var answerList = tempStr.Except(tempAnswerB).ToList();
-                var actualAnswerList = tempAnswerB.Except(tempStr).ToList();
-                if (!answerList.Any() && !actualAnswerList.Any()) correctAnswerBool = true;
+                var extraChoices = tempStr.Except(tempAnswerB).ToList();
+                var missedChoices = tempAnswerB.Except(tempStr).ToList();
+                if (!extraChoices.Any() && !missedChoices.Any()) correctAnswerBool = true;
             }
             // One entry per confirmed question; the answers are copied so the later tempStr.Clear
             // in the setup methods does not empty what is uploaded.

@@ -202,9 +202,7 @@ namespace CyvaZa.ViewModels
                 // check below throws and the failure is reported.
                 await Task.Run(async () =>
                 {
-                    var gdata = await httpClientManager.DownloadGrades(url);
-
-                    data = gdata;
+                    data = await httpClientManager.DownloadGrades(url);
                 });
 
                 if (data.grade != null)
@@ -234,7 +232,7 @@ namespace CyvaZa.ViewModels
                     // Only the first grade id is kept, and "0" stands in when there is none or the
                     // array is null.
                     string qgrade = (data.grade[ctr].question_grade_id?.Length > 0) ? data.grade[ctr].question_grade_id?.First() : "0";
-                    string question_id = " ";
+                    string questionSetId = " ";
                     string scoreid = "";
 
                     // Example: a created_at of 7 March 2021 is shown as "03/07/2021". The format
@@ -251,13 +249,13 @@ namespace CyvaZa.ViewModels
                     scoreid = data.grade[ctr].id;
 
                     if (data.grade[ctr].question_set_id != null)
-                        question_id = data.grade[ctr].question_set_id;
+                        questionSetId = data.grade[ctr].question_set_id;
 
                     if (data.grade[ctr].category_name != null)
                         question_category = data.grade[ctr].category_name;
 
                     // Add to grades cell
-                    Grades.Add(new GradeCell { Score = score, CreatedAt = dateString, Status = status, GradeID = qgrade, QuestionSetId = question_id, Category = question_category, ScoreID = scoreid });
+                    Grades.Add(new GradeCell { Score = score, CreatedAt = dateString, Status = status, GradeID = qgrade, QuestionSetId = questionSetId, Category = question_category, ScoreID = scoreid });
                 }
             }
         }

@@ -127,15 +127,15 @@ namespace CyvaZa.ViewModels
         {
             try
             {
-                var softNum = 9;
-                var mClatNum = 4;
+                var ieltsMaxScore = 9;
+                var defaultMaxScore = 4;
                 // moredata.scores is a JSON object that maps each skill name to a score in string
                 // form. float.Parse uses the current culture, so a decimal point may fail to parse
                 // in some locales.
                 Dictionary<string, string> scoreList = JsonConvert.DeserializeObject<Dictionary<string, string>>(moredata.scores);
                 var newList = new ObservableCollection<Scores>();
                 // Bars are scaled to 9 for ielts and to 4 for everything else.
-                var maxScore = assessment == "ielts" ? softNum : mClatNum;
+                var maxScore = assessment == "ielts" ? ieltsMaxScore : defaultMaxScore;
                 for (var i = 0; i < scoreList.Count; i++)
                 {
                     var kvp = scoreList.ElementAt(i);
@@ -161,8 +161,7 @@ namespace CyvaZa.ViewModels
                 this.scoreList = newList;
                 // This downloads the student's text response from moredata.url. For speaking the
                 // same URL is also queued as audio, and StudentResponseVis hides the text.
-                string data = await new WebClient().DownloadStringTaskAsync(new Uri(moredata.url));
-                StudentResponse = data;
+                StudentResponse = await new WebClient().DownloadStringTaskAsync(new Uri(moredata.url));
                 // Unpaid grades still show the evaluator, but the notes are replaced with an
                 // unlock prompt and the chart is hidden.
                 if (moredata.paid)
@@ -386,8 +385,7 @@ namespace CyvaZa.ViewModels
         public async Task Payment_For_Grade_Clicked(string gradeID)
         {
             HttpClient hc = ((App)Xamarin.Forms.Application.Current).GetHttpClient();
-            var gradeIDString = gradeID;
-            Uri u = new Uri(string.Format(UrlConstant.PAYMENT_FOR_GRADE, gradeIDString));
+            Uri u = new Uri(string.Format(UrlConstant.PAYMENT_FOR_GRADE, gradeID));
             var t = await hc.GetAsync(u);
             // Only 200 and 402 change visibility. Any other status leaves the screen as it was.
             switch ((int)t.StatusCode)
@@ -930,9 +928,8 @@ namespace CyvaZa.ViewModels
                 user = ((App) Xamarin.Forms.Application.Current).GetUser().Result;
                 await Task.Run(async () =>
                 {
-                    GradeDetail t = await httpClientManager.DownloadGradeDetail(
+                    data = await httpClientManager.DownloadGradeDetail(
                         string.Format(UrlConstant.GRADES_QUESTIONS_DETAIL_URL, assessment.ToLower(), qsid));
-                    data = t;
 
                     Console.WriteLine("grades question detail worked!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!" + data.id);
                 });
@@ -959,9 +956,8 @@ namespace CyvaZa.ViewModels
                 user = ((App) Xamarin.Forms.Application.Current).GetUser().Result;
                 await Task.Run(async () =>
                 {
-                    ReadingListeningGrades t = await httpClientManager.DownloadReadingListeningGrade(
+                    rlData = await httpClientManager.DownloadReadingListeningGrade(
                         string.Format(UrlConstant.GRADES_ANSWERS, assessment.ToLower(), qsid));
-                    rlData = t;
 
                     Console.WriteLine("reading/listening grades question detail worked!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!" +
                           data.id);
@@ -986,8 +982,7 @@ namespace CyvaZa.ViewModels
                         // ratio, so its stream is closed at once. If that header is missing,
                         // float.Parse throws and the outer catch ends the load.
                         wc.OpenRead(new Uri(filePath)).Close();
-                        var Total_Bytes = float.Parse(wc.ResponseHeaders["Content-Length"]);
-                        totalBytes = Total_Bytes;
+                        totalBytes = float.Parse(wc.ResponseHeaders["Content-Length"]);
                         wc.DownloadProgressChanged += ProgressChanged;
                         // .Wait() blocks the pool thread until the file is written, so ReadAllText
                         // below always sees the finished file.
@@ -997,8 +992,7 @@ namespace CyvaZa.ViewModels
 
                         Console.WriteLine("seen api worked!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!" + data.id + moredata.scores +
                               moredata.notes + moredata.url);
-                        RWLS_QA t = await httpClientManager.ReadXMLFromFile(xmlContents);
-                        QuestionData = t;
+                        QuestionData = await httpClientManager.ReadXMLFromFile(xmlContents);
                     }
                 });
 
@@ -1015,11 +1009,10 @@ namespace CyvaZa.ViewModels
             }
         }
 
-        public async Task DownloadRLData(RWLS_QA qData)
+        public async Task DownloadRLData(RWLS_QA questionData)
         {
             try
             {
-                var questionData = qData;
                 var folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
                 var category = rlData.question_set.category;
@@ -1040,8 +1033,7 @@ namespace CyvaZa.ViewModels
                             {
                                 wcAudio.DownloadProgressChanged += ProgressChanged;
                                 wcAudio.OpenRead(new Uri(url)).Close();
-                                var total_Bytes = float.Parse(wcAudio.ResponseHeaders["Content-Length"]);
-                                totalBytes = total_Bytes;
+                                totalBytes = float.Parse(wcAudio.ResponseHeaders["Content-Length"]);
                                 wcAudio.DownloadFileTaskAsync(new Uri(url), destination[destination.Count - 1])
                                     .Wait();
                             }
@@ -1149,8 +1141,7 @@ namespace CyvaZa.ViewModels
                     catch (Exception ex)
                     {
                         Crashes.TrackError(ex);
-                        var s = ex.Message;
-                        Console.WriteLine("Error: " + s);
+                        Console.WriteLine("Error: " + ex.Message);
                     }
 
                     break;
@@ -1170,8 +1161,7 @@ namespace CyvaZa.ViewModels
                     catch (Exception ex)
                     {
                         Crashes.TrackError(ex);
-                        var s = ex.Message;
-                        Console.WriteLine("Error: " + s);
+                        Console.WriteLine("Error: " + ex.Message);
                     }
 
                     break;
@@ -1237,7 +1227,7 @@ namespace CyvaZa.ViewModels
             thisStack.Children.Add(questionLabel);
 
             var resCheck = new List<bool>();
-            var get = new List<bool>();
+            var isChosen = new List<bool>();
 
             // answerNum is set by SetupRLQuestions just before this call. Choices are matched by
             // position in acsSet[0].aChoice and in rlData.answers[q].
@@ -1252,16 +1242,16 @@ namespace CyvaZa.ViewModels
                     resCheck.Add(false);
 
 
-                // One flag per choice: get[i] is set when any submitted answer names choice i, so
+                // One flag per choice: isChosen[i] is set when any submitted answer names choice i, so
                 // it holds for no answer or for several.
-                get.Add(false);
+                isChosen.Add(false);
                 for (var p = 0; p < rlData.answers[q].answers.Count; p++)
                 {
-                    var attempts = (string) rlData.answers[q].answers[p];
+                    var attempts = rlData.answers[q].answers[p];
                     // The comparison is exact on the trimmed choice text, so any difference in
                     // whitespace or markup from the stored answer counts as not chosen.
                     if (attempts == tempAnswer.ToString())
-                        get[i] = true;
+                        isChosen[i] = true;
                 }
 
                 var answerLabel = new Label {Text = tempAnswer.ToString()};
@@ -1277,9 +1267,9 @@ namespace CyvaZa.ViewModels
                 if (resCheck[i])
                     answerFrame.BackgroundColor = Color.Green;
 
-                // resCheck and get are filled in the same pass as i, so their entries for index i
+                // resCheck and isChosen are filled in the same pass as i, so their entries for index i
                 // exist by the time they are read here.
-                if (get[i] && !resCheck[i])
+                if (isChosen[i] && !resCheck[i])
                     answerFrame.BackgroundColor = Color.Red;
 
                 answerFrame.Content = answerLabel;
@@ -1296,7 +1286,7 @@ namespace CyvaZa.ViewModels
             // QuestionGrid with the first frame only.
             if (questionsStack.Parent == null)
                 QuestionGrid.Children.Add(questionsStack);
-            get.Clear();
+            isChosen.Clear();
             resCheck.Clear();
         }
 
@@ -1414,19 +1404,16 @@ namespace CyvaZa.ViewModels
                     using (var wc = new WebClient())
                     {
                         Device.BeginInvokeOnMainThread(() => scoreList.Clear());
-                        gradeinfo g = await httpClientManager.DownloadGradeInfo(string.Format(UrlConstant.GRADES_QUESTIONS_SEEN_URL, assessment.ToLower(), qsid, gradeid));
-                        moredata = g;
+                        moredata = await httpClientManager.DownloadGradeInfo(string.Format(UrlConstant.GRADES_QUESTIONS_SEEN_URL, assessment.ToLower(), qsid, gradeid));
                         wc.OpenRead(new Uri(moredata.original_url)).Close();
-                        var Total_Bytes = float.Parse(wc.ResponseHeaders["Content-Length"]);
-                        totalBytes = Total_Bytes;
+                        totalBytes = float.Parse(wc.ResponseHeaders["Content-Length"]);
                         wc.DownloadProgressChanged += ProgressChanged;
                         wc.DownloadFileTaskAsync(new Uri(moredata.original_url), fileDestination).Wait();
                         var xmlContents = File.ReadAllText(fileDestination);
 
                         Console.WriteLine("seen api worked!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!" + data.id + moredata.scores +
                               moredata.notes + moredata.url);
-                        RWLS_QA t = await httpClientManager.ReadXMLFromFile(xmlContents);
-                        QuestionData = t;
+                        QuestionData = await httpClientManager.ReadXMLFromFile(xmlContents);
 
                         // SetupQaUI and SetupQAQuestion change bound properties and the score
                         // list, so they run on the main thread.
@@ -1502,7 +1489,6 @@ namespace CyvaZa.ViewModels
 
         public async Task DownloadAudioAsync(WebClient client)
         {
-            var wc = client;
             Console.WriteLine("Beginning Audio Download");
             try
             {
@@ -1517,17 +1503,16 @@ namespace CyvaZa.ViewModels
                     // download target above uses Path.Combine, so the two paths can differ.
                     if (!File.Exists(folderPath + audioName[i] + ".webm"))
                     {
-                        wc.OpenRead(new Uri(audioUrl[i])).Close();
-                        var Total_Bytes = float.Parse(wc.ResponseHeaders["Content-Length"]);
-                        totalBytes = Total_Bytes;
+                        client.OpenRead(new Uri(audioUrl[i])).Close();
+                        totalBytes = float.Parse(client.ResponseHeaders["Content-Length"]);
 
                         Console.WriteLine("Starting Download question " + i + "of " + numberOfQuestions);
 
-                        wc.DownloadProgressChanged += ProgressChanged;
+                        client.DownloadProgressChanged += ProgressChanged;
 
                         Console.WriteLine("Audio Url " + i + ": " + audioUrl[i]);
                         Console.WriteLine("Destination " + i + ": " + destination[i]);
-                        await wc.DownloadFileTaskAsync(new Uri(audioUrl[i]), destination[i]);
+                        await client.DownloadFileTaskAsync(new Uri(audioUrl[i]), destination[i]);
                     }
                     else
                     {

@@ -207,8 +207,7 @@ namespace CyvaZa.ViewModels
                         // into data, which every later question method reads.
                         await wc.DownloadFileTaskAsync(new Uri(TempReadingResponse.filepath), fileDestination);
                         var xmlData = File.ReadAllText(fileDestination);
-                        var temp = await httpClientManager.ReadXMLFromFile(xmlData);
-                        data = temp;
+                        data = await httpClientManager.ReadXMLFromFile(xmlData);
                     }
                 });
                 // The question count comes from the download response, not from the parsed XML,
@@ -618,14 +617,13 @@ namespace CyvaZa.ViewModels
                     Padding = 0,
                     HeightRequest = 45
                 };
-                // This local hides the tempStr field, which keeps the user's selected answers.
-                var tempStr = string.Empty;
+                var answerString = string.Empty;
                 var TempBuilder = new FormattedString();
                 //Setup by test type
                 if (testType == "multI")
                 {
                     //Populates the question label
-                    tempStr = TextBuilder
+                    answerString = TextBuilder
                         .XTB_TextOrElement(
                             data.QScontentItemName[0].QSMember[questionStart].acsSet[0].aChoice[i], TempBuilder)
                         .ToString().Trim();
@@ -633,7 +631,7 @@ namespace CyvaZa.ViewModels
                     //Populates the tempAnswer string for checkAnswer function
                     if (data.QScontentItemName[0].QSMember[questionStart].acsSet[0].aChoice[i].cChoice != null)
                     {
-                        tempAnswer = tempStr;
+                        tempAnswer = answerString;
                         tempAnswerB.Add(tempAnswer.Trim());
                         tempPossible = data.QScontentItemName[0].QSMember[questionStart].acsSet[0].aScore;
                     }
@@ -641,7 +639,7 @@ namespace CyvaZa.ViewModels
                 else if (testType == "fillIn")
                 {
                     //iPoint answer
-                    tempStr = TextBuilder
+                    answerString = TextBuilder
                         .XTB_Sentence(
                             data.QScontentItemName[0].QSMember[questionStart].insertSen[0].iPoints[0].paraText[i],
                             TempBuilder).ToString()
@@ -651,7 +649,7 @@ namespace CyvaZa.ViewModels
                     if (data.QScontentItemName[0].QSMember[questionStart].insertSen[0].iPoints[0].paraText[i]
                         is System.Xml.XmlElement e && e.Attributes.Count > 1)
                     {
-                        tempAnswer = tempStr;
+                        tempAnswer = answerString;
                         tempAnswerB.Add(tempAnswer.Trim());
                         tempPossible = data.QScontentItemName[0].QSMember[questionStart].insertSen[0].iScore;
                     }
@@ -660,7 +658,7 @@ namespace CyvaZa.ViewModels
                 //Answer frame label
                 var answerLabel = new Label
                 {
-                    Text = tempStr,
+                    Text = answerString,
                     FontSize = 16,
                     VerticalOptions = LayoutOptions.Center,
                     TextColor = Color.FromHex("#097ABE"),
@@ -826,9 +824,9 @@ namespace CyvaZa.ViewModels
                     // Set difference in both directions means the answer is correct only when the
                     // selected texts and the correct texts match as sets; order and duplicates are
                     // ignored.
-                    var test1 = tempStr.Except(tempAnswerB).ToList();
-                    var test2 = tempAnswerB.Except(tempStr).ToList();
-                    if (!test1.Any() && !test2.Any()) correctAnswerBool = true;
+                    var extraChoices = tempStr.Except(tempAnswerB).ToList();
+                    var missedChoices = tempAnswerB.Except(tempStr).ToList();
+                    if (!extraChoices.Any() && !missedChoices.Any()) correctAnswerBool = true;
                 }
 
                 // One answer record is added per check, in question order, and is later uploaded
@@ -1009,14 +1007,14 @@ namespace CyvaZa.ViewModels
                 UnderVis = false;
                 UploadVis = true;
                 var id = "0";
-                var sety = TempReadingResponse.id;
+                var questionSetResponseId = TempReadingResponse.id;
                 var question_set_response = new { scores = new List<object>() };
                 // Sends one score entry per question, so qsObject must hold at least
                 // numberOfQuestions entries, meaning every question was checked, or the indexing
                 // throws.
                 for (var i = 0; i < numberOfQuestions; i++)
                     question_set_response.scores.Add(new
-                        {grade_id = id, item_id = qsObject[i].uuid, qsr_id = sety, score = qsObject[i].score, possible = qsObject[i].possible});
+                        {grade_id = id, item_id = qsObject[i].uuid, qsr_id = questionSetResponseId, score = qsObject[i].score, possible = qsObject[i].possible});
 
                 var json = JsonConvert.SerializeObject(question_set_response);
                 var userData = new StringContent(json, Encoding.UTF8, "application/json");
@@ -1044,9 +1042,9 @@ namespace CyvaZa.ViewModels
                     }
                 ));
                 Console.WriteLine("upload done");
-                var TempBui = new FormattedString();
-                TempBui.Spans.Add(new Span {Text = "Upload Complete!"});
-                uLabelText = TempBui;
+                var completeText = new FormattedString();
+                completeText.Spans.Add(new Span {Text = "Upload Complete!"});
+                uLabelText = completeText;
                 uNextButtonVis = true;
             }
             catch (Exception e)

@@ -236,15 +236,15 @@ namespace CyvaZa.ViewModels
 
                         // start_at is parsed with the current culture; the end is the start plus
                         // duration minutes, e.g. 10:00 with duration 45 gives 10:45.
-                        var time0 = DateTime.Parse(time.start_at);
+                        var startAt = DateTime.Parse(time.start_at);
 
                         // simple date format M/d/yyyy hh:mm:ss aka SimpleDateFormat("M/d/yyyy hh:mm:ss",Locale.getDefault())
-                        var origStart = time0.ToLocalTime().ToString(CultureInfo.CurrentCulture);
-                        var origEnd = time0.AddMinutes(time.duration).ToLocalTime().ToString(CultureInfo.CurrentCulture);
+                        var origStart = startAt.ToLocalTime().ToString(CultureInfo.CurrentCulture);
+                        var origEnd = startAt.AddMinutes(time.duration).ToLocalTime().ToString(CultureInfo.CurrentCulture);
 
                         // simpledateformat MM/dd hh:mmtt
-                        var classstart = time0.ToLocalTime().ToString(@"MM/dd hh:mmtt");
-                        var classend = time0.AddMinutes(time.duration).ToLocalTime().ToString(@"MM/dd hh:mmtt");
+                        var classstart = startAt.ToLocalTime().ToString(@"MM/dd hh:mmtt");
+                        var classend = startAt.AddMinutes(time.duration).ToLocalTime().ToString(@"MM/dd hh:mmtt");
 
                         // don't include full classes
                         if (time.order_status == 0)
@@ -617,15 +617,15 @@ namespace CyvaZa.ViewModels
             }
         }
         // Formats and Sets our subject list accordingly
-        public void ParseSubjects(int selectedSubjectId)
+        public void ParseSubjects(int assessmentIndex)
         {
             SubjectList.Clear();
             // The argument is used as an index into the assessment list, not as an id; it throws
             // if assessments were never loaded or the index is out of range.
-            var number = _tempAssessmentEntity.Data[selectedSubjectId].Subjects.Count;
+            var number = _tempAssessmentEntity.Data[assessmentIndex].Subjects.Count;
             for (var i = 0; i < number; i++)
             {
-                SubjectList.Add(_tempAssessmentEntity.Data[selectedSubjectId].Subjects[i]);
+                SubjectList.Add(_tempAssessmentEntity.Data[assessmentIndex].Subjects[i]);
             }
         }
 

@@ -319,8 +319,7 @@ namespace CyvaZa.ViewModels
                     // at once.
                     task.Wait();
                     Console.WriteLine("awaiting xml");
-                    var Response = await task;
-                    data = Response;
+                    data = await task;
                     Console.WriteLine("xml returned");
                 });
             }
@@ -581,14 +580,14 @@ namespace CyvaZa.ViewModels
             DurationInstTxt = "Test";
             StopRecordVis = true;
 
-            var count = new DateTime();
+            var clock = new DateTime();
             var timeCount = recordTime;
             DurationInstVis = true;
 
             // "new DateTime()" is midnight of year 1, so adding the seconds and formatting as
             // mm:ss turns a count into a clock. For example, 90 seconds becomes 01:30. Only
             // durations under an hour show correctly.
-            TimerTxt = count.AddSeconds(timeCount--).ToString("mm:ss");
+            TimerTxt = clock.AddSeconds(timeCount--).ToString("mm:ss");
             DependencyService.Get<IAudioRecorder>().StartRecording(recordingName + extension, fpath);
             _isRecording = true;
 
@@ -610,7 +609,7 @@ namespace CyvaZa.ViewModels
                     }
                     else
                     {
-                        TimerTxt = count.AddSeconds(timeCount--).ToString("mm:ss");
+                        TimerTxt = clock.AddSeconds(timeCount--).ToString("mm:ss");
                         return true;
                     }
                 }
@@ -780,7 +779,7 @@ namespace CyvaZa.ViewModels
                             DurationInstVis = true;
                             DurationVis = true;
 
-                            var count = new DateTime();
+                            var clock = new DateTime();
                             // The countdown starts at 3 and ends when Time reaches -1. That gives
                             // four ticks showing 00:03 down to 00:00, and the next prompt plays on
                             // the tick after that.
@@ -795,7 +794,7 @@ namespace CyvaZa.ViewModels
                                     {
                                         Device.BeginInvokeOnMainThread(() =>
                                         {
-                                            DurationTxt = count.AddSeconds(Time--).ToString("mm:ss");
+                                            DurationTxt = clock.AddSeconds(Time--).ToString("mm:ss");
                                         });
 
                                         return true;
@@ -810,8 +809,7 @@ namespace CyvaZa.ViewModels
                             catch (Exception ex)
                             {
                                 Crashes.TrackError(ex);
-                                var error = ex.Message;
-                                Console.WriteLine("Error: " + error);
+                                Console.WriteLine("Error: " + ex.Message);
                             }
                         }
                         else
@@ -1006,7 +1004,7 @@ namespace CyvaZa.ViewModels
 
                 string tempUrl = string.Format(UrlConstant.QUESTION_SETS_URL, actOrigin.ToLower());
 
-                serverResponse = await Task<HttpResponseMessage>.Run(async () => await httpClientManager.uploadResponse(userData, tempUrl));
+                serverResponse = await Task.Run(async () => await httpClientManager.uploadResponse(userData, tempUrl));
 
                 Console.WriteLine("upload done");
                 // Only the downloaded prompt files are deleted here. The recordings in fpath stay.

@@ -37,9 +37,8 @@ namespace CyvaZa.ViewModels
                     string fileDestination = Path.Combine(this.folderPath, "writing.xml");
                     // Saved so nextQuestion and the upload URLs reuse the same test type.
                     actOrigin = type;
-                    RWLS_Entity responseObject = await this.httpClientManager.DownloadFile(
+                    TempWritingResponse = await this.httpClientManager.DownloadFile(
                         string.Format(UrlConstant.STUDY_NEXT_URL, type.ToLower(), "writing")) ;
-                    TempWritingResponse = responseObject;                
                     wc.OpenRead(new Uri(TempWritingResponse.filepath)).Close();
                     // The server's Content-Length header is kept as a float total for progress
                     // reporting. A missing header makes the parse throw, which the catch below
@@ -48,8 +47,7 @@ namespace CyvaZa.ViewModels
                     wc.DownloadProgressChanged += ProgressChanged;
                     await wc.DownloadFileTaskAsync(new Uri(TempWritingResponse.filepath), fileDestination);
                     string dataString = File.ReadAllText(fileDestination);
-                    RWLS_QA responsedata = await this.httpClientManager.ReadXMLFromFile(dataString);
-                    this.data = responsedata;
+                    this.data = await this.httpClientManager.ReadXMLFromFile(dataString);
                     await WritingActivity();
                 });
             }
@@ -204,8 +202,8 @@ namespace CyvaZa.ViewModels
                     {
                         // Trim comes first so leading or trailing whitespace does not produce
                         // empty tokens; "  a  b\n c " splits into a, b and c, a count of 3.
-                        this.editorCount = Regex.Split(e.NewTextValue.Trim(), @"\s+");
-                        WordCountLblTxt = "Word Count: " + editorCount.Length.ToString();
+                        this.editorWords = Regex.Split(e.NewTextValue.Trim(), @"\s+");
+                        WordCountLblTxt = "Word Count: " + editorWords.Length.ToString();
                     }
                     else
                     {
@@ -233,7 +231,7 @@ namespace CyvaZa.ViewModels
                 this.Progress = 0;
                 this.ProgressPercent = "0%";
                 // The same test type as the previous task is requested.
-                RWLS_QA r = await this.DownloadFile(actOrigin);
+                await this.DownloadFile(actOrigin);
             }catch (Exception nextQuestionError)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(nextQuestionError);
@@ -245,7 +243,7 @@ namespace CyvaZa.ViewModels
         private FormattedString _actTxt = new FormattedString();
         private string _submitActTxt = "Loading Activity...";
         private FormattedString _actIns= new FormattedString();
-        private string[] editorCount;
+        private string[] editorWords;
         private Boolean _promtvis = true;
         private Boolean enderlayvis = false;
         private Boolean txtentryvis = false;
@@ -362,7 +360,7 @@ namespace CyvaZa.ViewModels
             }
         }
         private string filePath;
-        private async Task brr()
+        private async Task WriteCurrentText()
         {
             await WriteText(this.text);
         }
@@ -387,10 +385,10 @@ namespace CyvaZa.ViewModels
                         }                        
                     }
                     Console.WriteLine(file);
-                }catch(Exception WriteText)
+                }catch(Exception ex)
                 {
-                    Microsoft.AppCenter.Crashes.Crashes.TrackError(WriteText);
-                    Microsoft.AppCenter.Crashes.Crashes.TrackError(WriteText, new Dictionary<string, string> { { "File: WritingVM", "Method: WriteText" } });
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "File: WritingVM", "Method: WriteText" } });
                 }
             }
         }
@@ -414,10 +412,10 @@ namespace CyvaZa.ViewModels
                 // The scores post is sent only after the S3 upload call has returned.
                 await Task.Run(() => UploadQuestion(uploadurl));
             }
-            catch (Exception GetUploadBuckets)
+            catch (Exception ex)
             {
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(GetUploadBuckets);
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(GetUploadBuckets, new Dictionary<string, string> { { "File: WritingVM", "Method: GetUploadBuckets" } });
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "File: WritingVM", "Method: GetUploadBuckets" } });
                 uLabelText = "There was a server error. Please try again later.";
                 uNextButtonVis = true;
             }
@@ -443,10 +441,10 @@ namespace CyvaZa.ViewModels
                 tempfs.Spans.Add(new Span() { Text = "Upload Complete!" });
                 uLabelText = tempfs;
                 uNextButtonVis = true;
-            }catch (Exception UploadQuestion)
+            }catch (Exception ex)
             {
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(UploadQuestion);
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(UploadQuestion, new Dictionary<string, string> { { "File: WritingVM", "Method: UploadQuestion" } });
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "File: WritingVM", "Method: UploadQuestion" } });
                 uLabelText = "There was a server error. Please try again later.";
                 uNextButtonVis = true;
             }

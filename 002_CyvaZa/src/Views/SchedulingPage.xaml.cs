@@ -198,11 +198,11 @@ namespace CyvaZa.Views
 
         }
 
-        public void AssessmentSelected(int id)
+        public void AssessmentSelected(int assessmentIndex)
         {
             try
             {
-                VM.ParseSubjects(id);
+                VM.ParseSubjects(assessmentIndex);
                 SubjectDropdown.SelectedItem = null;
                 SubjectDropdown.SetBinding(Picker.ItemsSourceProperty, "Subjects");
                 SubjectDropdown.OnItemPicked += (sender, item) =>
