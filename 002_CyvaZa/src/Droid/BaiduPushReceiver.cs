@@ -83,12 +83,12 @@ namespace CyvaZa.Droid
                                                AppConstants.ListenConnectionString, Application.Context);
                     var tags = AppConstants.SubscriptionTags.ToList();
                     tags.Add("user_" + email);
-                    var regID = hub.RegisterBaidu(userId, channelId, tags.ToArray());
+                    var registration = hub.RegisterBaidu(userId, channelId, tags.ToArray());
 
                     // The hub registration id is sent out before the template registration, so
                     // listeners get it even if the template call fails.
-                    MessagingCenter.Send<object, string>(this, "Azure_Id", regID.RegistrationId);
-                    string pnshandle = regID.PNSHandle;
+                    MessagingCenter.Send<object, string>(this, "Azure_Id", registration.RegistrationId);
+                    string pnshandle = registration.PNSHandle;
                     hub.RegisterTemplate(pnshandle, "defaultTemplate", AppConstants.FCMTemplateBody, tags.ToArray());
 
                 }

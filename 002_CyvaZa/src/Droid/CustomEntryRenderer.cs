@@ -34,15 +34,14 @@ namespace CyvaZa.Droid
 
             // Left alignment is added to the default vertical centering.
             Control.Gravity = GravityFlags.Left | GravityFlags.CenterVertical;
-            var entryEx = Control;
 
-            CustomEntry entryEx2 = (CustomEntry)Element;
-            UpdateBackground(entryEx2);
+            CustomEntry entryEx = (CustomEntry)Element;
+            UpdateBackground(entryEx);
             // TextPadding is in dp; for example, 8dp at density 2 adds 16 pixels to the existing
             // left padding.
-            int num = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, (float)entryEx2.TextPadding, base.Context.Resources.DisplayMetrics);
+            int paddingInPx = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, (float)entryEx.TextPadding, base.Context.Resources.DisplayMetrics);
             // Top, right and bottom padding are set to 0, replacing the native padding.
-            entryEx.SetPadding(entryEx.PaddingLeft + num, 0, 0, 0);
+            Control.SetPadding(Control.PaddingLeft + paddingInPx, 0, 0, 0);
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -24,17 +24,17 @@ namespace CyvaZa.net
   /// </summary>
   public class HttpClientManager
   {
-    public ADEntity aD;
+    public ADEntity TempAd;
     public RWLS_QA data = null;
     public AllScheduleEntity TempAllSchedule;
     public AssessmentEntity TempAssessmentEntity;
     public ClassDetailData TempClassDetails;
     public RWLS_Entity TempEntityResponse;
 
-    public QuestionArchiveEntity TempEntityResponse2;
-    public QuestionArchiveEntity.GradeDetail TempEntityResponse3;
-    public QuestionArchiveEntity.gradeinfo TempEntityResponse4;
-    public QuestionArchiveEntity.ReadingListeningGrades TempEntityResponse5;
+    public QuestionArchiveEntity TempGrades;
+    public QuestionArchiveEntity.GradeDetail TempGradeDetail;
+    public QuestionArchiveEntity.gradeinfo TempGradeInfo;
+    public QuestionArchiveEntity.ReadingListeningGrades TempReadingListeningGrades;
     public MessageingEntity.LastMessage TempLastMessagingEntity;
     public List<MessageingEntity.LastMessage> TempMessage;
     public List<MessageingEntity.MessageThread> TempMessageThread;
@@ -67,9 +67,9 @@ namespace CyvaZa.net
       {
         var responseMessage = await client.GetAsync(tempString);
         string testResult = await responseMessage.Content.ReadAsStringAsync();
-        TempEntityResponse2 = JsonConvert.DeserializeObject<QuestionArchiveEntity>(testResult);
+        TempGrades = JsonConvert.DeserializeObject<QuestionArchiveEntity>(testResult);
 
-        return TempEntityResponse2;
+        return TempGrades;
       }
     }
 
@@ -79,9 +79,9 @@ namespace CyvaZa.net
       {
         var responseMessage = await client.GetAsync(tempString);
         string testResult = await responseMessage.Content.ReadAsStringAsync();
-        aD = JsonConvert.DeserializeObject<ADEntity>(testResult);
+        TempAd = JsonConvert.DeserializeObject<ADEntity>(testResult);
 
-        return aD;
+        return TempAd;
       }
     }
 
@@ -91,9 +91,9 @@ namespace CyvaZa.net
       {
         var responseMessage = await client.GetAsync(tempString);
         string testResult = await responseMessage.Content.ReadAsStringAsync();
-        TempEntityResponse3 = JsonConvert.DeserializeObject<QuestionArchiveEntity.GradeDetail>(testResult);
+        TempGradeDetail = JsonConvert.DeserializeObject<QuestionArchiveEntity.GradeDetail>(testResult);
 
-        return TempEntityResponse3;
+        return TempGradeDetail;
       }
     }
 
@@ -103,9 +103,9 @@ namespace CyvaZa.net
       {
         var responseMessage = await client.GetAsync(tempString);
         string testResult = await responseMessage.Content.ReadAsStringAsync();
-        TempEntityResponse4 = JsonConvert.DeserializeObject<QuestionArchiveEntity.gradeinfo>(testResult);
+        TempGradeInfo = JsonConvert.DeserializeObject<QuestionArchiveEntity.gradeinfo>(testResult);
 
-        return TempEntityResponse4;
+        return TempGradeInfo;
       }
     }
 
@@ -115,9 +115,9 @@ namespace CyvaZa.net
       {
         var responseMessage = await client.GetAsync(tempString);
         string testResult = await responseMessage.Content.ReadAsStringAsync();
-        TempEntityResponse5 = JsonConvert.DeserializeObject<QuestionArchiveEntity.ReadingListeningGrades>(testResult);
+        TempReadingListeningGrades = JsonConvert.DeserializeObject<QuestionArchiveEntity.ReadingListeningGrades>(testResult);
 
-        return TempEntityResponse5;
+        return TempReadingListeningGrades;
       }
     }
 
@@ -191,8 +191,7 @@ namespace CyvaZa.net
     {
       using (var client = ((App) Xamarin.Forms.Application.Current).GetHttpClient())
       {
-        var responseMessage = await client.PostAsync(tempString, message);
-        return responseMessage;
+        return await client.PostAsync(tempString, message);
       }
     }
 
@@ -253,8 +252,7 @@ namespace CyvaZa.net
     {
       using (var client = ((App) Xamarin.Forms.Application.Current).GetHttpClient())
       {
-        var responseMessage = await client.PostAsync(tempUrl, userData);
-        return responseMessage;
+        return await client.PostAsync(tempUrl, userData);
       }
     }
 
@@ -262,11 +260,9 @@ namespace CyvaZa.net
       string tempFolder,
       HttpResponseMessage serverResponse)
     {
-      var folder = tempFolder;
-
-      var Hresponse = await serverResponse.Content.ReadAsStringAsync();
+      var responseBody = await serverResponse.Content.ReadAsStringAsync();
       // The snake case strategy maps the reply's snake_case keys onto the entity's properties.
-      var uploadurl = JsonConvert.DeserializeObject<QuestionUploadEntity>(Hresponse,
+      var uploadEntity = JsonConvert.DeserializeObject<QuestionUploadEntity>(responseBody,
         new JsonSerializerSettings
         {
           // Add Snake Case Contract Resolver
@@ -278,7 +274,7 @@ namespace CyvaZa.net
           Formatting = Newtonsoft.Json.Formatting.Indented
         });
 
-      foreach (var res in uploadurl.resources)
+      foreach (var res in uploadEntity.resources)
       {
         Console.WriteLine("response object");
         Console.WriteLine(JsonConvert.SerializeObject(res));
@@ -286,7 +282,7 @@ namespace CyvaZa.net
         // Each resource is read from a local file named folder plus uuid plus ".txt", so
         // tempFolder must end with a path separator; a missing file throws and stops the remaining
         // uploads.
-        using (Stream readstream = File.Open(folder + res.uuid + ".txt", FileMode.Open))
+        using (Stream readstream = File.Open(tempFolder + res.uuid + ".txt", FileMode.Open))
         {
           using (var s3client =
             new HttpClient())
@@ -303,7 +299,7 @@ namespace CyvaZa.net
         }
       }
 
-      return uploadurl;
+      return uploadEntity;
     }
 
     public async Task<SysProfileEntity> GetSysProfile(string tempUrl)

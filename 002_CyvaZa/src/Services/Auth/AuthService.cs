@@ -43,8 +43,8 @@ namespace CyvaZa.Services.Auth
             {
                 // A success body is expected to wrap the user under a "user" key; a reply without
                 // that key throws KeyNotFoundException rather than returning a failure.
-                var respStr = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, UserInfo>>(responseStr);
-                return AuthResult.Success(respStr["user"]);
+                var responseData = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, UserInfo>>(responseStr);
+                return AuthResult.Success(responseData["user"]);
             }
 
             // Any non-success status lands here; only a body that is not valid AuthError JSON
@@ -97,8 +97,8 @@ namespace CyvaZa.Services.Auth
             switch (response.StatusCode)
             {
                 case HttpStatusCode.OK:
-                    var respStr = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, UserInfo>>(responseStr);
-                    return SignUpResult.SignUpped(respStr["user"]);
+                    var responseData = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, UserInfo>>(responseStr);
+                    return SignUpResult.SignUpped(responseData["user"]);
                 case HttpStatusCode.BadRequest:
                 case HttpStatusCode.InternalServerError:
                     // Both 400 and 500 are read as the sign-up page's error object; a 500 with a
@@ -156,8 +156,8 @@ namespace CyvaZa.Services.Auth
             }
             else
             {
-                var respStr = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, UserInfo>>(responseStr);
-                return Result<UserInfo>.Success(respStr["user"]);
+                var responseData = JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, UserInfo>>(responseStr);
+                return Result<UserInfo>.Success(responseData["user"]);
             }
         }
 

@@ -164,9 +164,8 @@ namespace CyvaZa.Droid
             {
                 // CornerRadius is in dp; the pixel value is used for both x and y radii, giving
                 // circular corners.
-                float radiusDp = Context.ToPixels(cornerRadius);
-                float radiusDp2 = Context.ToPixels(cornerRadius);
-                path.AddRoundRect(rectangle, radiusDp, radiusDp2, direction);
+                float radiusPx = Context.ToPixels(cornerRadius);
+                path.AddRoundRect(rectangle, radiusPx, radiusPx, direction);
                 // Pixels with no dp conversion: BorderWidth 1 gives a 3 px line, half of which
                 // falls outside the canvas edge.
                 paint.StrokeWidth = entryEx.BorderWidth*3;

@@ -78,7 +78,7 @@ namespace CyvaZa.Droid
             }
         }
 
-        private void UpdateBackground(RoundedPicker entryEx)
+        private void UpdateBackground(RoundedPicker pickerEx)
         {
             // Dispose the previous BorderRenderer first so each update holds only one.
             if (_renderer != null)
@@ -88,7 +88,7 @@ namespace CyvaZa.Droid
             }
 
             _renderer = new BorderRenderer();
-            Control.Background = _renderer.GetBorderBackground(entryEx.BorderColor, entryEx.BackgroundColor, entryEx.BorderWidth, (float)entryEx.CornerRadius);
+            Control.Background = _renderer.GetBorderBackground(pickerEx.BorderColor, pickerEx.BackgroundColor, pickerEx.BorderWidth, (float)pickerEx.CornerRadius);
 
         }
     }
