@@ -28,12 +28,12 @@ namespace CyvaZa.Views
 		private readonly string _price;
 		private readonly int _prodId;
 		private readonly int _qty;
-		private readonly SubProductCell _subItemList;
+		private readonly SubProductCell _subProduct;
 
 		private readonly string _code;
 		private readonly int? _courseId;
 		
-		public CardAddingPage(int prodId, int qty, string price, string currency, SubProductCell subItemList, string customCode, int? courseId)
+		public CardAddingPage(int prodId, int qty, string price, string currency, SubProductCell subProduct, string customCode, int? courseId)
 		{
 			_apiClient = DependencyService.Get<Services.Api.IApiClient>();
 
@@ -45,7 +45,7 @@ namespace CyvaZa.Views
 			_currency = currency;
 			_code = customCode;
 			_courseId = courseId;
-			_subItemList = subItemList;
+			_subProduct = subProduct;
 
 		}
 
@@ -53,9 +53,9 @@ namespace CyvaZa.Views
 		{
             _paymentChoice = "alipay";
 			await PopupNavigation.Instance.RemovePageAsync(this);
-			if (_subItemList != null)
+			if (_subProduct != null)
 			{
-				await App.NavigationPage.Navigation.PushModalAsync(new SubscriptionConfirm(_subItemList.Features, _subItemList.FeatureExplanations, _subItemList.FeatureHeight, _subItemList.DescriptionHeight, _subItemList.Name, _subItemList.Description, _subItemList.Price, _subItemList.ProdId, _paymentChoice, null, _code, _courseId));
+				await App.NavigationPage.Navigation.PushModalAsync(new SubscriptionConfirm(_subProduct.Features, _subProduct.FeatureExplanations, _subProduct.FeatureHeight, _subProduct.DescriptionHeight, _subProduct.Name, _subProduct.Description, _subProduct.Price, _subProduct.ProdId, _paymentChoice, null, _code, _courseId));
 			
 			}
 			else
@@ -74,9 +74,9 @@ namespace CyvaZa.Views
 			_paymentChoice = "stripe";
 			await PopupNavigation.Instance.RemovePageAsync(this);
 
-			if (_subItemList != null)
+			if (_subProduct != null)
 			{
-				await App.NavigationPage.Navigation.PushModalAsync(new SubscriptionConfirm(_subItemList.Features, _subItemList.FeatureExplanations, _subItemList.FeatureHeight, _subItemList.DescriptionHeight, _subItemList.Name, _subItemList.Description, _subItemList.Price, _subItemList.ProdId, "stripe", sourceSelected.Id, _code, _courseId));
+				await App.NavigationPage.Navigation.PushModalAsync(new SubscriptionConfirm(_subProduct.Features, _subProduct.FeatureExplanations, _subProduct.FeatureHeight, _subProduct.DescriptionHeight, _subProduct.Name, _subProduct.Description, _subProduct.Price, _subProduct.ProdId, "stripe", sourceSelected.Id, _code, _courseId));
 			}
 			else
 			{
@@ -107,11 +107,11 @@ namespace CyvaZa.Views
 
 			await PopupNavigation.Instance.RemovePageAsync(this);
 
-			if (_subItemList != null)
+			if (_subProduct != null)
 			{
 				// No source id is passed for a newly added card, unlike a tapped saved card, which
 				// passes its own Id.
-				await App.NavigationPage.Navigation.PushModalAsync(new SubscriptionConfirm(_subItemList.Features, _subItemList.FeatureExplanations, _subItemList.FeatureHeight, _subItemList.DescriptionHeight, _subItemList.Name, _subItemList.Description, _subItemList.Price, _subItemList.ProdId, "stripe", null, _code, _courseId));
+				await App.NavigationPage.Navigation.PushModalAsync(new SubscriptionConfirm(_subProduct.Features, _subProduct.FeatureExplanations, _subProduct.FeatureHeight, _subProduct.DescriptionHeight, _subProduct.Name, _subProduct.Description, _subProduct.Price, _subProduct.ProdId, "stripe", null, _code, _courseId));
 			}
 			else
 			{

@@ -94,26 +94,26 @@ namespace CyvaZa.Views {
                     // A message whose text is null, empty or whitespace gets no bubble, but its
                     // attachment and timestamp are still added.
                     if (this.VM.Messages[i].LastMessage != null && this.VM.Messages[i].LastMessage.Trim() != string.Empty && this.VM.Messages[i].LastMessage != string.Empty) {
-                        Frame view2 = new Frame {
+                        Frame textBubble = new Frame {
                             BorderColor = Color.Transparent,
                             CornerRadius = 10f,
                             HasShadow = false,
                             MinimumHeightRequest = 15,
                             Padding = new Thickness(10, 5)
                         };
-                        Label labl2 = new Label {
+                        Label messageLabel = new Label {
                             Text = this.VM.Messages[i].LastMessage,
                             BackgroundColor = Color.Transparent,
                         };
-                        view2.BackgroundColor = color;
-                        labl2.TextColor = fontColor;
-                        view2.HorizontalOptions = opt;
-                        view2.Margin = marg;
-                        view2.Content = labl2;
-                        this.MessageStack.Children.Add(view2);
+                        textBubble.BackgroundColor = color;
+                        messageLabel.TextColor = fontColor;
+                        textBubble.HorizontalOptions = opt;
+                        textBubble.Margin = marg;
+                        textBubble.Content = messageLabel;
+                        this.MessageStack.Children.Add(textBubble);
                     }
                     if (this.VM.Messages[i].Attachment != null && this.VM.Messages[i].Attachment != string.Empty) {
-                        Frame view1 = new Frame {
+                        Frame attachmentBubble = new Frame {
                             BorderColor = Color.Transparent,
                             CornerRadius = 10f,
                             HasShadow = false,
@@ -136,37 +136,35 @@ namespace CyvaZa.Views {
                         fileGrid.ColumnDefinitions.Add(new ColumnDefinition {
                             Width = new GridLength(1, GridUnitType.Star)
                         });
-                        TapGestureRecognizer menuListSelected = new TapGestureRecognizer();
+                        TapGestureRecognizer attachmentTap = new TapGestureRecognizer();
                         // The link is copied into a local per iteration so each tap handler opens
                         // its own message's attachment.
                         string attachmentLink = this.VM.Messages[i].Attachment;
-                        menuListSelected.Tapped += (sender, e) => {
+                        attachmentTap.Tapped += (sender, e) => {
                             System.Console.WriteLine("Attachment Clicked");
                             // TryOpenAsync is not awaited, so a failed open is not caught or
                             // logged here.
                             Xamarin.Essentials.Launcher.TryOpenAsync(attachmentLink);
                         };
-                        view1.GestureRecognizers.Add(menuListSelected);
+                        attachmentBubble.GestureRecognizers.Add(attachmentTap);
                         // The attachment bubble reuses the colour, alignment and margin chosen for
                         // the text bubble, so both sides match even when the message has no text.
-                        view1.BackgroundColor = color;
+                        attachmentBubble.BackgroundColor = color;
                         file.TextColor = fontColor;
                         filename.TextColor = fontColor;
-                        view1.HorizontalOptions = opt;
-                        view1.Margin = marg;
+                        attachmentBubble.HorizontalOptions = opt;
+                        attachmentBubble.Margin = marg;
                         fileGrid.Children.Add(file, 0, 0);
                         fileGrid.Children.Add(filename, 1, 0);
-                        view1.Content = fileGrid;
-                        this.MessageStack.Children.Add(view1);
+                        attachmentBubble.Content = fileGrid;
+                        this.MessageStack.Children.Add(attachmentBubble);
                     }
-                    Label timestamp;
-                    Label update1 = new Label {
+                    Label timestamp = new Label {
                         Text = this.VM.Messages[i].TimeStamp,
                         TextColor = Color.LightGray,
                         BackgroundColor = Color.Transparent,
                     };
-                    update1.FontSize = 10;
-                    timestamp = update1;
+                    timestamp.FontSize = 10;
                     // The timestamp takes the same alignment as its message, so it sits under the
                     // bubble on the sender's side.
                     timestamp.HorizontalOptions = opt;

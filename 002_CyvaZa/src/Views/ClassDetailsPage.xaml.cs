@@ -75,10 +75,10 @@ namespace CyvaZa.Views
             // zone id known to the device.
             if(user.time_zone != "UTC")
             {
-                TimeZoneInfo usa_Timezone = TimeZoneInfo.FindSystemTimeZoneById(user.time_zone);
+                TimeZoneInfo userTimeZone = TimeZoneInfo.FindSystemTimeZoneById(user.time_zone);
                 // classDate comes from parsing with no zone, so ConvertTime treats it as
                 // device-local time.
-                DateTime timezoneTime = TimeZoneInfo.ConvertTime(classDate, usa_Timezone);
+                DateTime timezoneTime = TimeZoneInfo.ConvertTime(classDate, userTimeZone);
                 ClassTimeLabel.Text = timezoneTime.ToString("MM/dd hh:mmtt");
             }
             
@@ -147,16 +147,16 @@ namespace CyvaZa.Views
             {
                 // This sends status 2 with the session token, serialized as {"token": ...,
                 // "status": 2}.
-                var ab1 = new ab<int, string>(2, _tempToken);
+                var cancelRequest = new ClassStatusRequest<int, string>(2, _tempToken);
 
-                var cont1 = new StringContent(JsonConvert.SerializeObject(ab1), Encoding.UTF8, "application/json");
-                var httpclient1 = ((App) Application.Current).GetHttpClient();
+                var content = new StringContent(JsonConvert.SerializeObject(cancelRequest), Encoding.UTF8, "application/json");
+                var httpClient = ((App) Application.Current).GetHttpClient();
 
-                var httpreq1 = await httpclient1.PostAsync(new Uri(UrlConstant.CANCELCLASS), cont1);
+                var response = await httpClient.PostAsync(new Uri(UrlConstant.CANCELCLASS), content);
 
                 
-                Console.WriteLine("Status Code =======    " + httpreq1.StatusCode);
-                if (httpreq1.IsSuccessStatusCode)
+                Console.WriteLine("Status Code =======    " + response.StatusCode);
+                if (response.IsSuccessStatusCode)
                 {
                     await DisplayAlert("Alert", "Class was canceled successfully", "OK");
                     // After a successful cancel, the app returns to the root page so this page's
@@ -261,17 +261,17 @@ namespace CyvaZa.Views
             }
         }
     }
-    public partial class ab<T, TResult>
+    public partial class ClassStatusRequest<TStatus, TToken>
     {
         [JsonProperty("token")]
-        public TResult Token;
+        public TToken Token;
 
-        [JsonProperty("status")] public T Value;
+        [JsonProperty("status")] public TStatus Status;
 
-        public ab(T value, TResult Xtoken)
+        public ClassStatusRequest(TStatus status, TToken token)
         {
-            Value = value;
-            Token = Xtoken;
+            Status = status;
+            Token = token;
         }
     }
 

@@ -67,8 +67,8 @@ namespace CyvaZa.Views {
             // same value.
             string timestamp = DateTimeOffset.Now.ToUnixTimeSeconds().ToString();
             // Field order and the absence of separators must match what the server rebuilds to
-            // check the sign. The literal 1 is the same value passed as the last URL argument at
-            // line 77.
+            // check the sign. The literal 1 is the same value passed as the last URL argument
+            // below.
             _signature = prodId.ToString() + timestamp + 1.ToString() + user.Id + "YOUR_SIGNING_SALT" + user.Token;
             string sign = FileUtil.CreateMD5(_signature);
             var body = new {

@@ -56,9 +56,7 @@ namespace CyvaZa.Views
             var url = new Uri(string.Format(UrlConstant.COURSE_SEARCH_URL, _curriculum, _grade, _subject));
             // A null response becomes an empty result so GenerateView can run; with every group
             // null, all five level frames are hidden.
-            var searchResult = await _apiClient.GetAsync<CourseDetailSearch>(url) ?? new CourseDetailSearch();
-
-            return searchResult;
+            return await _apiClient.GetAsync<CourseDetailSearch>(url) ?? new CourseDetailSearch();
         }
 
         private async Task InitializeData()

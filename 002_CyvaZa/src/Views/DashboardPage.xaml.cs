@@ -64,7 +64,7 @@ namespace CyvaZa.Views
 
             var brochuresEntity = await _apiClient.GetAsync<BrochuresEntity>(new Uri(UrlConstant.BROCHURES));
 
-            var welcomeCatalogueTab = InitializeWelcomeTab(brochuresEntity.Welcome);
+            var welcomeTab = InitializeWelcomeTab(brochuresEntity.Welcome);
             var courseCatalogueTab = InitializeCourseCatalogueTab();
             // The brochures are fetched first and the user's courses second, one after the other.
             // The list order below is the order of the tabs shown.
@@ -75,7 +75,7 @@ namespace CyvaZa.Views
 
             var viewModel = new DashboardViewModel(new List<DashboardTabViewModel>
             {
-                welcomeCatalogueTab,
+                welcomeTab,
                 courseCatalogueTab,
                 yourCourseContentTab,
                 recommendedCoursesTab,

@@ -41,7 +41,7 @@ namespace CyvaZa.Views
             string classEndTime, 
             int assessmentTypeId,
             int subjectId,
-            string category, 
+            string assessmentName, 
             string subjectName,
             string tutorName,
             int tutorId,
@@ -57,10 +57,9 @@ namespace CyvaZa.Views
             _viewModel = new SchedulingVM();
             BindingContext = _viewModel;
 
-            // _category and _assessmentType both hold the type id. The string parameter named
-            // category is the course name that is displayed.
+            // _category and _assessmentType both hold the type id.
             _category = assessmentTypeId;
-            _assessmentName = category;
+            _assessmentName = assessmentName;
             _classTime = classTime;
             _classEndTime = classEndTime;
             _status = "Pending";
@@ -146,13 +145,13 @@ namespace CyvaZa.Views
         {
             var availableStartTimes = new List<string>();
             var workingStart = DateTime.Parse(_classTime);
-            var classStartTime = workingStart;
+            var slotEndTime = workingStart;
             var classEndTime = DateTime.Parse(_classEndTime);
             // Starts from the current picked duration, which is 60 until the student picks one,
             // matching the first option shown.
             var duration = _duration;
 
-            while (classStartTime < classEndTime)
+            while (slotEndTime < classEndTime)
             {
                 if (_excluded != null)
                 {
@@ -169,13 +168,13 @@ namespace CyvaZa.Views
                     }
                 }
 
-                classStartTime = workingStart.AddMinutes(duration);
-                if (classStartTime > classEndTime)
+                slotEndTime = workingStart.AddMinutes(duration);
+                if (slotEndTime > classEndTime)
                     break;
 
                 // The "hh:mmtt-hh:mmtt" text is parsed again on submit, so the dash separator and
                 // this format must stay in step with that code.
-                availableStartTimes.Add($"{workingStart.ToString("hh:mmtt")}-{classStartTime.ToString("hh:mmtt")}");
+                availableStartTimes.Add($"{workingStart.ToString("hh:mmtt")}-{slotEndTime.ToString("hh:mmtt")}");
                 workingStart = workingStart.AddMinutes(30);
             }
 

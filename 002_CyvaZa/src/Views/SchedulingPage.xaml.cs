@@ -27,7 +27,7 @@ namespace CyvaZa.Views
 
         private int _assessmentTypeId;
         private int _subjectId;
-        private DateTime _selectedTime;
+        private DateTime _selectedDate;
         private readonly List<string> _groupClassChoice;
 
         public SchedulingPage()
@@ -161,10 +161,10 @@ namespace CyvaZa.Views
             SetLoadingState();
 
             // Selected month in DateTime
-            int newSelectedTime = Convert.ToInt32(selectedDate.ToString("MM"));
+            int selectedMonth = Convert.ToInt32(selectedDate.ToString("MM"));
 
             // The default DateTime for dates
-            _selectedTime = selectedDate;
+            _selectedDate = selectedDate;
 
             // The hint label is removed before the first request and is not added back here.
             if (ClassesGrid.Children.Contains(InformationLabel))
@@ -178,7 +178,7 @@ namespace CyvaZa.Views
             VM.GroupSelected = groupClassIndex == 1;
             try
             {
-                await VM.RequestSchedule(_assessmentTypeId, _subjectId, newSelectedTime, _selectedTime);
+                await VM.RequestSchedule(_assessmentTypeId, _subjectId, selectedMonth, _selectedDate);
 
                 // The callback returns false, so it runs once, a quarter second later. This gives
                 // the new classes time to lay out before the page scrolls to them.

@@ -37,7 +37,7 @@ namespace CyvaZa.Views
             BackgroundColor = Resource<Color>("TBBlue");
 
             PrivacyButton = CreateMenuRow("PrivacyButton", UserControls.Icon.UserSecret, "Privacy_Policy", OnPrivacyPolicyButtonClicked);
-            AboutButton = CreateMenuRow("AboutButton", UserControls.Icon.InfoCircle, "About", OnAboutPolicyButtonClicked);
+            AboutButton = CreateMenuRow("AboutButton", UserControls.Icon.InfoCircle, "About", OnAboutButtonClicked);
             UserGuideButton = CreateMenuRow("UserGuideButton", UserControls.Icon.BookReader, "User_Guide", OnUserGuideButtonClicked);
             LanguageButton = CreateMenuRow("LanguageButton", UserControls.Icon.Language, "Language", OnLanguageButtonClicked);
             LogoutButton = CreateMenuRow("LogoutButton", UserControls.Icon.SignOut, "Sign_Out", OnLogoutButtonClicked);
@@ -189,7 +189,7 @@ namespace CyvaZa.Views
             await Navigation.PushModalAsync(customWebView); 
         }
 
-        async void OnAboutPolicyButtonClicked(object sender, EventArgs e)
+        async void OnAboutButtonClicked(object sender, EventArgs e)
         {
             var customWebView = new CustomWebView(UrlConstant.ABOUT_URL, _.GetString("About") + " Brightfield Academy");
             await Navigation.PushModalAsync(customWebView);

@@ -81,11 +81,11 @@ namespace CyvaZa.Views
                     {
                         // amount is in cents and the plans are sold in US dollars, so 2500 shows as
                         // "$25.00" whatever the device culture.
-                        var temp = (subPlansList.plans[i].amount / 100.0).ToString("C", CultureInfo.GetCultureInfo("en-US"));
+                        var formattedAmount = (subPlansList.plans[i].amount / 100.0).ToString("C", CultureInfo.GetCultureInfo("en-US"));
                         var name = subPlansList.plans[i].plan_name;
-                        // temp already holds the dollar sign, so the example gives
+                        // formattedAmount already holds the dollar sign, so the example gives
                         // "$25.00 for 60 Minutes of Tutoring."
-                        var price = temp + " for " + subPlansList.plans[i].minutes_of_tutoring + " Minutes of Tutoring.";
+                        var price = formattedAmount + " for " + subPlansList.plans[i].minutes_of_tutoring + " Minutes of Tutoring.";
                         var currency = "USD";
                         var prodId = subPlansList.plans[i].id;
                         // Qty takes the plan amount in cents, not the minutes.
@@ -175,12 +175,12 @@ namespace CyvaZa.Views
                     });
                     if (paytype == "stripe")
                         await DisplayAlert("Note", "Stripe payments may take a few moments to update your credit balance", "OK");
-                    var temp = App.NavigationPage;
+                    var navigationPage = App.NavigationPage;
                     // Removes the page just below the top of the app's navigation stack, then pops
                     // the top one. This needs at least two pages on the stack, or the index is -1
                     // and the exception goes to the catch below.
-                    temp.Navigation.RemovePage(temp.Navigation.NavigationStack[temp.Navigation.NavigationStack.Count - 2]);
-                    await temp.PopAsync();
+                    navigationPage.Navigation.RemovePage(navigationPage.Navigation.NavigationStack[navigationPage.Navigation.NavigationStack.Count - 2]);
+                    await navigationPage.PopAsync();
                 }
                 catch (Exception err)
                 {

@@ -88,7 +88,7 @@ namespace CyvaZa.Views.Payment
                     .Select(formattedFeature => formattedFeature.Trim())
                     .ToList();
 
-                var features = item.feature_description
+                var featureExplanations = item.feature_description
                 .Select(explanation => "- " + explanation)
                 .Select(formattedExplanation => formattedExplanation.Trim())
                 .ToList();
@@ -96,8 +96,8 @@ namespace CyvaZa.Views.Payment
                 // Each list row is given 42 units so the non-scrolling ListView can show every
                 // line; three features give a HeightRequest of 126.
                 var featureHeight = (featureList.Count * 42);
-                var featureExplanationHeight = (features.Count * 42);
-                SubProductLists.Add(new SubProductCell() { Name = item.plan_name, Description = item.description, Price = (prodPrice), Currency = "USD", ProdId = item.id, Qty = item.amount, Features = featureList, FeatureHeight = featureHeight, FeatureExplanations = features, DescriptionHeight = featureExplanationHeight });
+                var featureExplanationHeight = (featureExplanations.Count * 42);
+                SubProductLists.Add(new SubProductCell() { Name = item.plan_name, Description = item.description, Price = (prodPrice), Currency = "USD", ProdId = item.id, Qty = item.amount, Features = featureList, FeatureHeight = featureHeight, FeatureExplanations = featureExplanations, DescriptionHeight = featureExplanationHeight });
             }
 
             SubPListView.ItemsSource = SubProductLists;

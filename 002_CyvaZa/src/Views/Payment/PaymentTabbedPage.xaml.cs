@@ -17,13 +17,13 @@ namespace CyvaZa.Views.Payment
 		/// </summary>
 		public PaymentTabbedPage() : this(null, null) { }
 
-		public PaymentTabbedPage(CustomPlan customPlane, int? courseId)
+		public PaymentTabbedPage(CustomPlan customPlan, int? courseId)
 		{
 			InitializeComponent();
 			// Each tab is wrapped in its own NavigationPage so it keeps a separate navigation
 			// stack.
-			Children.Add(new NavigationPage(new PaymentCoursePlansPage(customPlane, courseId)) { Title = _.GetString("Course_Plans") }); 
-			Children.Add(new NavigationPage(new PaymentStudyCredits(customPlane)) { Title = _.GetString("Study_Credits") });
+			Children.Add(new NavigationPage(new PaymentCoursePlansPage(customPlan, courseId)) { Title = _.GetString("Course_Plans") }); 
+			Children.Add(new NavigationPage(new PaymentStudyCredits(customPlan)) { Title = _.GetString("Study_Credits") });
 		}
 	}
 }
