@@ -55,6 +55,12 @@ namespace CyvaZa.ViewModels
         public bool UploadVis { get { return uploadvis; } set { if (uploadvis == value) return; uploadvis = value; NotifyPropertyChanged("UploadVis"); } }
         public bool uLabelVis { get { return ulabelvis; } set { if (ulabelvis == value) return; ulabelvis = value; NotifyPropertyChanged("uLabelVis"); } }
         public bool uNextButtonVis { get { return unextbutton; } set { if (unextbutton == value) return; unextbutton = value; NotifyPropertyChanged("uNextButtonVis"); } }
+        /// <summary>Shows the upload failure with the Next button, so the student can go on.</summary>
+        protected void ShowUploadError()
+        {
+            uLabelText = "There was a server error. Please try again later.";
+            uNextButtonVis = true;
+        }
         public FormattedString LblInstructions { get { return lblinstructions; } set { if (lblinstructions == value) return; lblinstructions = value; NotifyPropertyChanged("LblInstructions"); } }
 
 

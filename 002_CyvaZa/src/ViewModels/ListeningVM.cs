@@ -350,8 +350,7 @@ namespace CyvaZa.ViewModels
             }
             catch (Exception e)
             {
-                uLabelText = "There was a server error. Please try again later.";
-                uNextButtonVis = true;
+                ShowUploadError();
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
             }
         }

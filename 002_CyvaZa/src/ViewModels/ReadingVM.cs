@@ -1049,8 +1049,7 @@ namespace CyvaZa.ViewModels
             }
             catch (Exception e)
             {
-                uLabelText = "There was a server error. Please try again later.";
-                uNextButtonVis = true;
+                ShowUploadError();
                 Crashes.TrackError(e);
                 Crashes.TrackError(e,
                     new Dictionary<string, string>

@@ -982,8 +982,7 @@ namespace CyvaZa.ViewModels
             {
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex, new Dictionary<string, string> { { "File: SpeakingVM", "Method: GetUploadBuckets" } });
-                uLabelText = "There was a server error. Please try again later.";
-                uNextButtonVis = true;
+                ShowUploadError();
             }
         }
 
@@ -1026,8 +1025,7 @@ namespace CyvaZa.ViewModels
             {
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex, new Dictionary<string, string> { { "File: SpeakingVM", "Method: UploadQuestion" } });
-                uLabelText = "There was a server error. Please try again later.";
-                uNextButtonVis = true;
+                ShowUploadError();
             }
         }
         #endregion

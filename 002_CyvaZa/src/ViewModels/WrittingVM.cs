@@ -416,8 +416,7 @@ namespace CyvaZa.ViewModels
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "File: WritingVM", "Method: GetUploadBuckets" } });
-                uLabelText = "There was a server error. Please try again later.";
-                uNextButtonVis = true;
+                ShowUploadError();
             }
         }
         public async Task UploadQuestion(QuestionUploadEntity uploadurl)
@@ -445,8 +444,7 @@ namespace CyvaZa.ViewModels
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "File: WritingVM", "Method: UploadQuestion" } });
-                uLabelText = "There was a server error. Please try again later.";
-                uNextButtonVis = true;
+                ShowUploadError();
             }
         }
         private RWLS_Entity TempWritingResponse = new RWLS_Entity();

@@ -44,6 +44,8 @@ namespace CyvaZa.net
 
     private const string XmlEscapes = "&(amp|lt|gt|quot|apos|#[0-9]+|#x[0-9a-fA-F]+);";
 
+    private static string DeEntitize(string xml) => HtmlEntity.DeEntitize(Regex.Replace(xml, XmlEscapes, "&amp;$1;"));
+
 
     public async Task<RWLS_Entity> DownloadFile(string tempString)
     {
@@ -215,7 +217,7 @@ namespace CyvaZa.net
           // HTML entities are decoded before parsing so entity references that XML does not define
           // do not stop the reader. XML's own escapes are escaped once more first, so the decoding
           // hands them to the reader unchanged.
-          var xmlFile = HtmlEntity.DeEntitize(Regex.Replace(client.DownloadString(tempXMLString), XmlEscapes, "&amp;$1;"));
+          var xmlFile = DeEntitize(client.DownloadString(tempXMLString));
           var stringReader = new StringReader(xmlFile);
           using (var reader = XmlReader.Create(stringReader,
             new XmlReaderSettings {DtdProcessing = DtdProcessing.Parse, XmlResolver = null}))
@@ -235,7 +237,7 @@ namespace CyvaZa.net
         // The WebClient is never used here; the XML text is passed in directly.
         using (WebClient client = new WebClient())
         {
-          var xmlFile = HtmlEntity.DeEntitize(Regex.Replace(xmlString, XmlEscapes, "&amp;$1;"));
+          var xmlFile = DeEntitize(xmlString);
           var stringReader = new StringReader(xmlFile);
           using (var reader = XmlReader.Create(stringReader,
             new XmlReaderSettings {DtdProcessing = DtdProcessing.Parse, XmlResolver = null}))
